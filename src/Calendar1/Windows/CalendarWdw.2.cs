@@ -1,0 +1,889 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using Calendar1.MultiDayView;
+using Calendar1.Entities;
+using PrivoVan;
+using Calendar1.Reports;
+using System.ComponentModel;
+using Calendar1.Utilities;
+using Calendar1.Handler;
+using Calendar1.Dialogs;
+using Calendar1.Data;
+using Calendar1.UserControls;
+using System.Linq.Expressions;
+
+namespace Calendar1.Windows
+{
+    public partial class CalendarWdw : Window, INotifyPropertyChanged
+    {
+        #region Implements
+        /// <summary>
+        /// Keeps _selectedCalRows in step with row selection changes from one month column, tracks
+        /// the shift anchor and end rows, widens a shift range across columns, and then rebuilds
+        /// the selected entry list and the context menu.
+        /// </summary>
+        public void CalRowsSelectedEH(int pMonthColIdx, List<Windows.ViewModel.CalRowVM> pAddedRows, List<Windows.ViewModel.CalRowVM> pRemovedRows, bool pArrowKeyPressed, bool pCtrlPressed, bool pShiftPressed, bool pDoneByUser)
+        {
+            foreach (Windows.ViewModel.CalRowVM r in pAddedRows)
+            {
+                if (!_selectedCalRows.Contains(r)) _selectedCalRows.Add(r);
+            }
+
+            // With shift held, rows the control reports as removed stay selected, so a shift range
+            // adds to the current selection.
+            if (!pShiftPressed)
+            {
+                foreach (Windows.ViewModel.CalRowVM r in pRemovedRows)
+                {
+                    _selectedCalRows.Remove(r);
+                }
+            }
+
+            if (pDoneByUser)
+            {
+                if (!pShiftPressed)
+                {
+                    // A single row picked without shift becomes the anchor. A single row picked
+                    // with shift becomes the end of the range. Selections of several rows leave
+                    // both unchanged.
+                    if (pAddedRows != null && pAddedRows.Count == 1) _selectionStartCalRow = pAddedRows[0];
+                }
+                else
+                {
+                    if (pAddedRows != null && pAddedRows.Count == 1) _selectionEndCalRow = pAddedRows[0];
+                }
+            }
+
+            // A plain click or arrow move clears every other month column, so only one column
+            // keeps a selection.
+            if (!pCtrlPressed)
+            {
+                if (!pShiftPressed)
+                {
+                    if (pDoneByUser)
+                    {
+                        int i = 0;
+                        foreach (MonthCalendarUC mcUC in _monthCalUCs)
+                        {
+                            if (i != pMonthColIdx) mcUC.DeSelectRows();
+                            i++;
+                        }
+                    }
+                }
+            }
+
+            DateTime minSelDT = DateTime.MinValue;
+            DateTime maxSelDT = DateTime.MaxValue;
+            if (pShiftPressed)
+            {
+                if (pDoneByUser)
+                {
+                    // A range needs at least two selected rows. With fewer, min and max stay at
+                    // DateTime.MinValue and MaxValue.
+                    if (_selectedCalRows.Count >= 2)
+                    {
+                        if (!pArrowKeyPressed)  //selection by mouse
+                        {
+                            minSelDT = _selectedCalRows.Min(r => r.Date);
+                            maxSelDT = _selectedCalRows.Max(r => r.Date);
+                        }
+                        else    //selection by arrowkey
+                        {
+                            // With arrow keys the range runs from the anchor row to the row
+                            // reached last, not over everything selected. The swap below covers
+                            // moving backwards from the anchor.
+                            minSelDT = _selectionStartCalRow.Date;
+                            maxSelDT = _selectionEndCalRow.Date;
+                            if (minSelDT > maxSelDT)
+                            {
+                                DateTime h;
+                                h = maxSelDT;
+                                maxSelDT = minSelDT;
+                                minSelDT = h;
+                            }
+                        }
+                        // This takes the first column whose month number equals the range start's
+                        // month. That is the right column only when each month number appears once
+                        // in the view, so a range whose month is not shown throws.
+                        int i = _monthCalUCs.Where(r => r.Month == minSelDT.Month).First().Index;
+
+                        if ((minSelDT.Month != maxSelDT.Month))
+                        {
+                            // Day indexes in a month control are zero based, so day 1 is index 0.
+                            // A range from 28 March to 3 May selects March from index 27, all of
+                            // April, then May up to index 2.
+                            _monthCalUCs[i].SelectFrom(minSelDT.Day - 1);  //-1: originally day = 1 is index = 0
+                            i++;
+                            // This stops at the column of the end month. After the loop, i is that
+                            // column unless it ran off the end. In that case the SelectTo call
+                            // below would index past the array.
+                            while (i < _monthCalUCs.Length && _monthCalUCs[i].Month != maxSelDT.Month)
+                            {
+                                _monthCalUCs[i].SelectAll();
+                                i++;
+                            }
+                            _monthCalUCs[i].SelectTo(maxSelDT.Day - 1);
+                        }
+                        else
+                        {
+                            _monthCalUCs[i].SelectFromTo(minSelDT.Day - 1, maxSelDT.Day - 1);
+                        }
+                    }
+                }
+            }
+
+            if (pShiftPressed)
+            {
+                // Shift plus arrow keys can shrink the range, so rows outside the new bounds are
+                // dropped. Rows are removed in place and i only advances when a row is kept.
+                // Without shift and doneByUser the bounds stay Min/Max, so nothing is removed.
+                if (pArrowKeyPressed)
+                {
+                    int i = 0;
+                    while (i < _selectedCalRows.Count)
+                    {
+                        Windows.ViewModel.CalRowVM r = _selectedCalRows[i];
+                        if (r.Date < minSelDT) _selectedCalRows.Remove(r);
+                        else if (r.Date > maxSelDT) _selectedCalRows.Remove(r);
+                        else i++;
+                    }
+                }
+            }
+
+            // pAddedRows is dereferenced here without the null check used above, so callers must
+            // always pass a list, which may be empty.
+            if (pAddedRows.Count > 0)
+            {
+                _lastSelectedCalRow = pAddedRows.Last();
+            }
+
+            _selEntries.Clear();
+
+            // Sorting puts the selected rows in a fixed order, so the entries collected below come
+            // out in that order and paste one after another in a stable sequence.
+            _selectedCalRows.Sort(); 		// revolving; is relevant for sequential pasting
+            foreach (Windows.ViewModel.CalRowVM r in _selectedCalRows)
+            {
+                foreach (Entry e in r.Entries) _selEntries.Add(e);
+            }
+
+            // Both single-entry and empty selections get the normal calendar menu. Only more than
+            // one entry switches to the multi-selection menu.
+            if ((_selEntries.Count > 1))
+            {
+                this.grdMonthCals.ContextMenu = (ContextMenu)FindResource("ctmMultiSelection");
+            }
+            else if ((_selEntries.Count == 1))
+            {
+                this.grdMonthCals.ContextMenu = (ContextMenu)FindResource("ctmCalendar");
+            }
+            else
+            {
+                this.grdMonthCals.ContextMenu = (ContextMenu)FindResource("ctmCalendar");
+            }
+        }
+
+        /// <summary>
+        /// The match is by month number only, so with 12 or more months shown, a month number that
+        /// appears twice resolves to the earlier column.
+        /// </summary>
+        private MonthCalendarUC GetMonthUC(DateTime pDate)
+        {
+            MonthCalendarUC mcUC = _monthCalUCs.Where(r => r.Month == pDate.Month).First();
+            return mcUC;
+        }
+
+        //From MonthCalendarUC (wrapper-class VM) when a date-cell is double-clicked
+        public void CalRowDoubleClickEH(Windows.ViewModel.CalRowVM pSelCalRow)
+        {
+            // A double-click on a day with no entries starts a new entry. On a day with entries it
+            // opens the day view.
+            if (pSelCalRow == null) { return; }
+            _lastSelectedCalRow = pSelCalRow;
+            int i = _lastSelectedCalRow.Entries.Count;
+            if (i <= 0)
+            {
+                HandleNewEntryExecuted(null, null);
+            }
+            else
+            {
+                HandleDayViewExecuted(null, null);
+            }
+        }
+
+        /// <summary>
+        /// Moves the single-day cursor between month columns and days. Stepping past the first or
+        /// last column scrolls the view one month and then reselects the same day.
+        /// </summary>
+        private void CursorHorVertMoveEH(int pMonthIdx, Windows.ViewModel.CalRowVM pSelCalRow, Constants.Direction pDirection)
+        {
+
+            if (pDirection == Constants.Direction.Right)
+            {
+                int i = pMonthIdx + 1;
+                if (i < _monthCalUCs.Length)
+                {
+                    // This keeps the day number in the next column. Whether a day missing there,
+                    // such as the 31st, is handled is up to SelectSingleDay.
+                    _monthCalUCs[i].SelectSingleDay(pSelCalRow.Date.Day);
+                }
+                else
+                {
+                    System.Media.SystemSounds.Asterisk.Play();
+                    HandleGoFwd1CmdExecuted(null, null);
+                    this.scvMonths.Focus();
+                    // After scrolling forward the columns shift left, so the same column index now
+                    // shows the next month.
+                    _monthCalUCs[pMonthIdx].SelectSingleDay(pSelCalRow.Date.Day);
+                }
+
+            }
+            else if (pDirection == Constants.Direction.Left)
+            {
+                int i = pMonthIdx - 1;
+                if (i >= 0)
+                {
+                    _monthCalUCs[i].SelectSingleDay(pSelCalRow.Date.Day);
+                }
+                else
+                {
+                    System.Media.SystemSounds.Asterisk.Play();
+                    HandleGoBwd1CmdExecuted(null, null);
+                    _monthCalUCs[pMonthIdx].Focus();
+                    // After scrolling backward the new month appears in column 0.
+                    _monthCalUCs[0].SelectSingleDay(pSelCalRow.Date.Day);
+
+                }
+            }
+            else if (pDirection == Constants.Direction.Down)
+            {
+                bool ctrlPressed = (Keyboard.Modifiers & ModifierKeys.Control) > 0;
+
+                DateTime d = pSelCalRow.Date;
+                // Days.Count is the length of the month, so the last day moves to day 1 of the
+                // next column. Ctrl clears the previous selection instead of extending it.
+                if (d.Day < _monthCalDats[pMonthIdx].Days.Count)
+                {
+                    if (ctrlPressed) _monthCalUCs[pMonthIdx].DeSelectRows();
+                    _monthCalUCs[pMonthIdx].SelectSingleDay(pSelCalRow.Date.Day + 1);
+                }
+                else
+                {
+                    if (pMonthIdx < (_monthCalUCs.Length - 1))
+                    {
+                        if (ctrlPressed)
+                        {
+                            _monthCalUCs[pMonthIdx].DeSelectRows();
+                            _monthCalUCs[pMonthIdx + 1].DeSelectRows();
+                        }
+                        _monthCalUCs[pMonthIdx + 1].SelectSingleDay(1);
+                    }
+                    else
+                    {
+                        System.Media.SystemSounds.Asterisk.Play();
+                    }
+                }
+            }
+            else if (pDirection == Constants.Direction.Up)
+            {
+                bool ctrlPressed = (Keyboard.Modifiers & ModifierKeys.Control) > 0;
+
+                DateTime d = pSelCalRow.Date;
+                if (d.Day > 1)
+                {
+                    if (ctrlPressed) _monthCalUCs[pMonthIdx].DeSelectRows();
+                    _monthCalUCs[pMonthIdx].SelectSingleDay(pSelCalRow.Date.Day - 1);
+                }
+                else
+                {
+                    if (pMonthIdx > 0)
+                    {
+                        if (ctrlPressed)
+                        {
+                            _monthCalUCs[pMonthIdx].DeSelectRows();
+                            _monthCalUCs[pMonthIdx - 1].DeSelectRows();
+                        }
+                        // Moving up from day 1 lands on the last day of the previous column, given
+                        // by its Days.Count.
+                        _monthCalUCs[pMonthIdx - 1].SelectSingleDay(_monthCalDats[pMonthIdx - 1].Days.Count);
+                    }
+                    else
+                    {
+                        System.Media.SystemSounds.Asterisk.Play();
+                    }
+                }
+            }
+        }
+        #endregion
+
+        private void DragNDropStartedEH(Windows.ViewModel.CalRowVM pStartCalRowVM, DragDropEffects pDrDrEff)
+        {
+            _dragStartCalRowVM = pStartCalRowVM;
+            _dragDropEffects = pDrDrEff;
+        }
+
+        /// <summary>
+        /// Finishes a drag. When a whole day was dragged (_dragStartCalRowVM was set by the start
+        /// event), every entry of that day is shifted by the day difference. Otherwise only
+        /// pSourceEntry is. Copy adds new entries, anything else moves the originals.
+        /// </summary>
+        private void DragNDropEndedEH(Windows.ViewModel.CalRowVM pDropDay, Entry pSourceEntry, DragDropEffects pDndEffects)
+        {
+            if ((_dragStartCalRowVM != null) && (_dragStartCalRowVM.Entries.Count > 0))
+            {
+                // The offset is a whole TimeSpan, so entry times of day are kept. Dragging 3 May
+                // to 5 May adds 2 days to Date and ToDate.
+                TimeSpan ts = pDropDay.Date - _dragStartCalRowVM.Date;
+
+                foreach (Entry e1 in _dragStartCalRowVM.Entries)
+                {
+                    if (_dragDropEffects == DragDropEffects.Copy)
+                    {
+                        // A ToDate of DateTime.MinValue means there is no end date, and it must
+                        // stay MinValue rather than be shifted.
+                        _calEntryData.AddEntry(new Entry(e1.Group, e1.Date + ts, e1.ToDate > DateTime.MinValue ? e1.ToDate + ts : DateTime.MinValue,
+                                                         e1.Name, e1.Comment, e1.AlarmLevel, e1.TextmarkerValue)
+                                               { IsBeginOfPeriod = e1.IsBeginOfPeriod, IsEndOfPeriod = e1.IsEndOfPeriod });
+                    }
+                    else
+                    {
+                        // Reminders are keyed by the old ID, so they are re-keyed before Date
+                        // changes. The ID is a struct, so editing the local copy leaves e1.ID as
+                        // it was until then.
+                        Entry.IDStruct idStruct = e1.ID;
+                        idStruct.DateNTime = idStruct.DateNTime + ts;
+                        Global.AlarmJobs.ModifyEntryReminders(e1.ID, idStruct);
+                        e1.Date += ts;
+                        if (e1.ToDate > DateTime.MinValue) e1.ToDate += ts;
+                        // Only groups stored on disk are written immediately. Other changes rely
+                        // on DataChanged being saved when the window closes.
+                        if (e1.Group.IsDiskGroup) e1.Group.WriteToFile();
+                    }
+                }
+                // Cleared so the next single-entry drop is not taken for a whole-day drag.
+                _dragStartCalRowVM = null;
+                _calEntryData.DataChanged = true;
+                DoUpdateCalendar();
+
+            }
+            else
+            {
+                if (pSourceEntry != null)
+                {
+                    TimeSpan ts;
+                    // A birthday entry keeps its birth date. The offset is measured from this
+                    // year's occurrence (birth date plus Age years), so the move does not jump by
+                    // the person's age.
+                    if (pSourceEntry.IsBirthday)
+                        ts = pDropDay.Date - (pSourceEntry.Date.Date).AddYears(pSourceEntry.Age);
+                    else
+                        ts = pDropDay.Date - pSourceEntry.Date.Date;
+
+                    if (pDndEffects == DragDropEffects.Copy)
+                    {
+                        _calEntryData.AddEntry(new Entry(pSourceEntry.Group, pSourceEntry.Date + ts, pSourceEntry.ToDate > DateTime.MinValue ? pSourceEntry.ToDate + ts : DateTime.MinValue,
+                                                 pSourceEntry.Name, pSourceEntry.Comment, pSourceEntry.AlarmLevel, pSourceEntry.TextmarkerValue)
+                                               { IsBeginOfPeriod = pSourceEntry.IsBeginOfPeriod, IsEndOfPeriod = pSourceEntry.IsEndOfPeriod });
+                    }
+                    else
+                    {   //For moved Entries
+                        Entry.IDStruct idStruct = pSourceEntry.ID;
+                        idStruct.DateNTime = idStruct.DateNTime + ts;
+                        Global.AlarmJobs.ModifyEntryReminders(pSourceEntry.ID, idStruct);
+                        pSourceEntry.Date += ts;
+                        if (pSourceEntry.ToDate > DateTime.MinValue) pSourceEntry.ToDate += ts;
+                        if (pSourceEntry.Group.IsDiskGroup) pSourceEntry.Group.WriteToFile();
+                    }
+                    _calEntryData.DataChanged = true;
+
+                    DoUpdateCalendar();
+                }
+            }
+        }
+
+        #region mouse/key handling for window
+
+        private void MenuItem_PreviewMouseUp(object sender, MouseButtonEventArgs e)
+        {
+            _menuControlPanelClick = true;
+        }
+
+        #region Button "Save as Startup Settings"
+        private void btnSaveAsStandard_Click(object sender, RoutedEventArgs e)
+        {
+            if (MsgBoxes.Question(TG.get("Msg_QstSaveAsStartupSettings"), TG.get("Gen_BetterAsked"), Name: "SaveAsStartupSetup") == MessageBoxResult.No)
+                return;
+            Global.CalUserStartSetup = CreateCurrentUserSetup();
+
+            bool result = Global.CalUserStartSetup.SaveToXML();
+            if (!result)
+            {
+                MsgBoxes.Error(TG.get("Msg_ErrSavingSettings") + "\n--------------------\n" + Global.CalUserStartSetup.ErrorText, TG.get("Gen_SaveError"));
+            }
+        }
+        #endregion
+
+        #region Button "Home"
+        private void btnHome_Click(object sender, RoutedEventArgs e)
+        {
+
+            ResetColumnWidths();
+            _calTimParams.StartYear = _HomeCal.StartYear;
+            _calTimParams.StartMonth = _HomeCal.StartMonth;
+            CreateCalendarWdw(null, null);
+        }
+        #endregion
+
+        #region Buttons for montly calendar count
+        private void tbxCntMonth_KeyUp(object sender, KeyEventArgs e)
+        {
+            if ((sender as TextBox) != tbxCntMonth) return;
+            if ((e != null && (e.Key == Key.Return || e.Key == Key.Tab))) CntMonthSet();
+        }
+
+        private void btnCntMonthPLus_Click(object sender, RoutedEventArgs e)
+        {
+            int i = Util.TextBoxToInt(tbxCntMonth);
+            if (i == int.MinValue) return;
+            i++;
+            // AUTOUPDATE_CYCLES also serves as the upper limit for the month count here. The lower
+            // limit is 3, the same as in CntMonthSet.
+            if (i > AUTOUPDATE_CYCLES)
+            {
+                MsgBoxes.Warning(TG.get("Msg_WrongMonthCount", 3.ToString(), AUTOUPDATE_CYCLES.ToString()));
+                return;
+            }
+
+            tbxCntMonth.Text = i.ToString();
+
+        }
+
+        private void btnCntMonthMinus_Click(object sender, RoutedEventArgs e)
+        {
+            int i = Util.TextBoxToInt(tbxCntMonth);
+            if (i == int.MinValue) return;
+            i--;
+            if (i < 3)
+            {
+                MsgBoxes.Warning(TG.get("Msg_WrongMonthCount", 3.ToString(), AUTOUPDATE_CYCLES.ToString()));
+                return;
+            }
+            tbxCntMonth.Text = i.ToString();
+
+        }
+
+        private void tbxCntMonth_MouseWheel(object sender, MouseWheelEventArgs e)
+        {
+            // Scrolling the wheel down increases the count and scrolling up decreases it.
+            if (e.Delta < 0) btnCntMonthPLus_Click(null, null);
+            else btnCntMonthMinus_Click(null, null);
+
+        }
+
+        private void tbxCntMonth_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            if (e.MiddleButton == MouseButtonState.Pressed)
+            {
+                CntMonthSet();
+                e.Handled = true;
+            }
+        }
+
+        private void btnCntMonthSet_Click(object sender, RoutedEventArgs e)
+        {
+            CntMonthSet();
+        }
+        private void CntMonthSet()
+        {
+            // TextBoxToInt returns int.MinValue for text that is invalid or out of range. The box
+            // is then reset to the current count.
+            int i = Util.TextBoxToInt(this.tbxCntMonth, 3, AUTOUPDATE_CYCLES);
+            CalUserSetup cUserSetup = CreateCurrentUserSetup();
+            if (i > int.MinValue)
+            {
+                this.MoveFocus(new TraversalRequest(FocusNavigationDirection.Previous));
+                if (i != _calTimParams.CntMonth)
+                {
+                    cUserSetup.CntMonths = i;
+                    _calTimParams = cUserSetup.CreateCalTimeParams();
+                    _calTimParams.CntMonth = i;
+                    // Cleared so CreateCalendarWdw builds a new set of month columns for the new
+                    // count.
+                    _monthCalUCs = null;
+                    cUserSetup.ResetColumnWidths();
+                    CreateCalendarWdw(null, cUserSetup);
+                    _monthCalUCs[0].MoveFocus(new TraversalRequest(FocusNavigationDirection.Up));
+                }
+            }
+            else
+            {
+                tbxCntMonth.Text = cUserSetup.CntMonths.ToString();
+                return;
+            }
+        }
+        #endregion
+        #endregion
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            // Compared with the saved colour file, so the user is only asked when colours differ
+            // from what is on disk.
+            ColorSetup cs = ColorSetup.LoadFromXML();
+            if (!Global.ColorSetup.Equals(cs))
+            {
+                if (MsgBoxes.Question(TG.get("Msg_QstSaveColorSetup")) == MessageBoxResult.Yes)
+                {
+                    Global.ColorSetup.SaveToXML();
+                }
+            }
+
+            if (_wdwSticker != null && _wdwSticker.HasChanged)
+            {
+                if (Global.StickerSetup == null) Global.StickerSetup = new StickerSetup();
+                Global.StickerSetup.SaveToXML(_wdwSticker, this);
+            }
+            if (Global.WindowDataTable.HasChanged) Global.WindowDataTable.SaveTableToXML();
+
+        }
+
+        #region on Window closed
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            if (_calEntryData.DataChanged)
+            {
+                bool result = _calEntryData.WriteToEntryFile();
+                if (!result)
+                {
+                    MsgBoxes.Error(_calEntryData.ErrorText, TG.get("Gen_Error"));
+                }
+            }
+
+            // Skipped when the window is closed only to change language, so the app can reopen the
+            // window instead of ending the process.
+            if (!_windowCloseForLanguageChange) Environment.Exit(0);
+        }
+
+        #endregion
+
+        private void grdMonthCals_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Delete)
+            {
+                if (_selEntries != null)
+                {
+                    if (_selEntries.Count <= 1) HandleDeleteEntryExecuted(null, null);
+                    else HandleDeleteEntriesExecuted(null, null);
+                }
+                e.Handled = true;
+            }
+            else if (e.Key == Key.Return)
+            {
+                HandleNewEntryExecuted(null, null);
+                e.Handled = true;
+            }
+        }
+
+
+        #region Radiobuttons for Group-Selection
+        #region radioMode
+        private void rbnAll_Click(object sender, RoutedEventArgs e)
+        {
+            foreach (Group g in _allGroups)
+            {
+                g.IsSelected = true;
+                if (!_selGroups.Contains(g)) _selGroups.Add(g);
+            }
+            DoUpdateCalendar();
+            DoUpdateGroupSelectors();
+            _radioMode = false;
+        }
+
+        private void rbnAllOff_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            foreach (Group g in _allGroups)
+            {
+                g.IsSelected = false;
+            }
+            _selGroups.Clear();
+            DoUpdateCalendar();
+            DoUpdateGroupSelectors();
+            _radioMode = false;
+        }
+
+        private void rbnAllTerins_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            foreach (Group g in _allGroups)
+            {
+                if ((g.Kind == Group.Kinds.Termin) && (!g.IsPublic))
+                {
+                    g.IsSelected = true;
+                    if (!_selGroups.Contains(g)) _selGroups.Add(g);
+                }
+                else
+                {
+                    g.IsSelected = false;
+                    if (_selGroups.Contains(g)) _selGroups.Remove(g);
+                }
+            }
+            DoUpdateCalendar();
+            DoUpdateGroupSelectors();
+            _radioMode = false;
+        }
+
+        private void rbnAllBirthdays_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            foreach (Group g in _allGroups)
+            {
+                if (g.Kind == Group.Kinds.BirthdayGroup)
+                {
+                    g.IsSelected = true;
+                    if (!_selGroups.Contains(g)) _selGroups.Add(g);
+                }
+                else
+                {
+                    g.IsSelected = false;
+                    if (_selGroups.Contains(g)) _selGroups.Remove(g);
+                }
+            }
+            DoUpdateCalendar();
+            DoUpdateGroupSelectors();
+            _radioMode = false;
+        }
+
+
+        private void rbnStartSetup_Click(object sender, RoutedEventArgs e)
+        {
+            Global.CalUserStartSetup = CalUserSetup.LoadFromXML();
+            _calTimParams.StartYear = -1;
+            RebuiltMonthCalUCs = true;
+            CreateCalendarWdw(null, Global.CalUserStartSetup);
+            _radioMode = false;
+        }
+
+
+        private void rbnRadioMode_Click(object sender, System.Windows.RoutedEventArgs e)
+        {
+            if (rbnRadioMode.IsChecked == true)
+            {
+                _radioMode = true;
+            }
+            DeSelectAllGroups();
+        }
+        #endregion
+
+        #endregion
+
+        private void MenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            MsgBoxes.Info(TG.get("Msg_CalfilePath") + _calEntryData.EntryFilePath, TG.get("Gen_Info"));
+        }
+
+        #region Window handling
+
+        private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            // Any key or mouse-up resets the auto-update countdown to its full value.
+            _autoupdateCycles = AUTOUPDATE_CYCLES;
+
+            // Key gestures are matched and run here by hand, so shortcuts work even when a focused
+            // child would otherwise handle the key.
+            foreach (InputBinding CB in InputBindings)
+            {
+                KeyGesture kg = CB.Gesture as KeyGesture;
+                if (kg != null)
+                {
+                    if (kg.Key == e.Key && kg.Modifiers == Keyboard.Modifiers)
+                    {
+                        if (CB.Command != null)
+                        {
+                            CB.Command.Execute(0);
+                            e.Handled = true;
+                        }
+                    }
+                }
+            }
+
+            foreach (CommandBinding CB in CommandBindings)
+            {
+                RoutedCommand RC = CB.Command as RoutedCommand;
+                if (RC != null)
+                {
+                    foreach (var ig in RC.InputGestures)
+                    {
+                        KeyGesture kg = ig as KeyGesture;
+                        if (kg != null)
+                        {
+                            if (kg.Key == e.Key && kg.Modifiers == Keyboard.Modifiers)
+                            {
+                                RC.Execute(0, this);
+                                e.Handled = true;
+                            }
+                        }
+                    }
+                }
+            }
+            if (e.Handled) return;
+
+            // Typing a letter or digit on a day cell opens a new entry with that character as its
+            // first letter. Shift keeps it upper case, otherwise it is lowered. The field is
+            // cleared afterwards so later new entries start empty.
+            if (Keyboard.FocusedElement is DataGridCell)
+            {
+                char c = (char)KeyInterop.VirtualKeyFromKey(e.Key);
+                if (char.IsLetter(c) || char.IsDigit(c))
+                {
+                    if ((Keyboard.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift)
+                    {
+                        _firstEntryChar = c.ToString();
+                    }
+                    else
+                    {
+                        _firstEntryChar = c.ToString().ToLower();
+                    }
+                    HandleNewEntryExecuted(null, null);
+                    _firstEntryChar = null;
+                    e.Handled = true;
+                }
+            }
+
+        }
+
+        private void Window_PreviewMouseUp(object sender, MouseButtonEventArgs e)
+        {
+            _autoupdateCycles = AUTOUPDATE_CYCLES;
+
+        }
+
+        private void Window_LocationChanged(object sender, EventArgs e)
+        {
+            if (_wdwSticker != null)
+            {
+                _wdwSticker.UpdatePosition(Left - _wdwLeft, Top - _wdwTop);
+            }
+            _wdwLeft = Left;
+            _wdwTop = Top;
+        }
+
+        private void Window_Activated(object sender, EventArgs e)
+        {
+            // The start-up work runs once: restoring scroll position, the sticker window,
+            // reminders, and the countdown and update dialogs.
+            if (!_isWindowActivated)
+            {
+                _isWindowActivated = true;
+                if (WindowState == System.Windows.WindowState.Maximized)
+                {
+                    brdGroupSelectors.MaxWidth = pnlMain.ActualWidth;
+                }
+
+                if (_calUserSetup.HorScrollOffset > 0)
+                {
+                    scvMonths.ScrollToHorizontalOffset(_calUserSetup.HorScrollOffset);
+                }
+                if (_calUserSetup.VertScrollOffset > 0)
+                {
+                    scvMonths.ScrollToVerticalOffset(_calUserSetup.VertScrollOffset);
+                }
+
+                _wdwLeft = Left;
+                _wdwTop = Top;
+                if (_wdwSticker == null)
+                {
+                    if (Global.StickerSetup != null && Global.StickerSetup.WdwIsVisible)
+                    {
+                        _wdwSticker = new StickerWdw(Global.StickerSetup, this, false);
+                        _wdwSticker.Show();
+                        _wdwSticker.HasChanged = false;
+                        _wdwSticker.Owner = this;
+                        this.Activate();
+                    }
+                }
+
+                if (Global.CalendarOptions.AtProgramStart_DoRemind)
+                {
+                    // When reminders are also shown at computer start, an autostart launch skips
+                    // this check so they do not appear twice.
+                    if ((!Global.CalendarOptions.AtComputerStart_DoRemind) || (Global.CallMode != Global.CallModeEn.AutoStart))
+                    {
+                        Reminding.CheckAlarms(Global.CalendarOptions.Reminding_ShowEmptyMsgToo, Global.CalendarOptions.Reminding_OnlyOnceADay);
+                    }
+                }
+				AlarmJobHandling.ShowMissedReminders();
+
+                if (Global.RunMode == Global.RunModes.Calendar1 && CalendarStarter.IsFirstK1StartOfDay)
+                {
+                    if (ExpirationChecker.ExpireStatus == ExpirationChecker.ExpirationStatus.Testing && ExpirationChecker.DaysLeft <= ExpirationChecker.DaysLeftToStartCountdown)
+                    {
+                        CountdownDlg cd = new CountdownDlg();
+                        cd.ShowDialog();
+                    }
+                    bool check = NewVersionChecker.DoCheck();
+                    if (check)
+                    {
+                        NewVersionChecker.GetVersions(true);
+                        CheckNewVersionDlg cnvDlg = new CheckNewVersionDlg(NewVersionChecker.RunningVersion, NewVersionChecker.CurrentVersion);
+						cnvDlg.ShowDialog();
+						if (cnvDlg.DownloadStarted)
+                        {
+                            // The process exits once a download starts. Otherwise the refused
+                            // version is recorded so the prompt is not shown again for it.
+                            Environment.Exit(0);
+                            return;
+                        }
+                        else
+                        {
+                            NewVersionChecker.WriteRefuredVersionCheckDate(DateTime.Now.Date, NewVersionChecker.CurrentVersion);
+                        }
+                    }
+                }
+
+            }
+        }
+
+        #region Resize (WindowState)
+
+        private void Window_StateChanged(object sender, EventArgs e)
+        {
+            if (this.WindowState == WindowState.Minimized)
+            {
+                DoRefreshCalendar();
+            }
+            else if (this.WindowState == WindowState.Normal)
+            {
+                double w = (_calUserSetup.WindowWidth > _standardWidth) ? _calUserSetup.WindowWidth : _standardWidth;
+                // The stored width is never allowed below the standard width. 17 is subtracted
+                // from it before the columns are sized.
+                ExpandCompressColWidths(w - 17);
+                brdGroupSelectors.MaxWidth = double.PositiveInfinity;
+            }
+            else if (this.WindowState == WindowState.Maximized)
+            {
+                ExpandCompressColWidths(SystemParameters.PrimaryScreenWidth);
+                brdGroupSelectors.MaxWidth = SystemParameters.PrimaryScreenWidth;
+            }
+        }
+
+        private void WindowSizeOrPosChangedByUser()
+        {
+            if (this.ActualWidth > _standardWidth)
+            {
+                ExpandCompressColWidths(pnlMain.ActualWidth);
+            }
+
+            if (this.WindowState == WindowState.Normal)
+            {
+                _calUserSetup.StoreWindowPosAndSize(this);
+            }
+        }
+        #endregion
+        #endregion
+
+		private void mni0SetTextmarker_Click(object sender, RoutedEventArgs e)
+		{
+
+		}
+	}
+}
