@@ -1,0 +1,58 @@
+using System;
+
+using Calendar1.Entities;
+using Calendar1.Utilities;
+
+using Xunit;
+
+namespace Calendar1.Tests
+{
+    /// <summary>
+    /// Holiday lines of the country files and the calendar week shown once a week in the month view.
+    /// </summary>
+    public class HolidayTests
+    {
+        [Fact]
+        public void Parse_AbsoluteLine_TakesNameDateFreeLevelAndPriority()
+        {
+            Holiday hd = Holiday.Parse("New Year 1 1 F 1 -", 2026, "BY");
+
+            Assert.Equal("New Year", hd.Name);
+            Assert.Equal(new DateTime(2026, 1, 1), hd.Date);
+            Assert.Equal(HolidayFreeLevelEn.Full, hd.HolFreeLevel);
+            Assert.Equal(HolidayPriorityEn.High, hd.Priority);
+        }
+
+        [Fact]
+        public void Parse_StateFilter_KeepsListedStateAndDropsOthers()
+        {
+            Assert.NotNull(Holiday.Parse("Epiphany 6 1 F 2 BW,BY,ST", 2026, "BY"));
+            Assert.Null(Holiday.Parse("Epiphany 6 1 F 2 BW,BY,ST", 2026, "NW"));
+            Assert.Equal(string.Empty, Holiday.ErrorText);
+            Assert.Null(Holiday.Parse("Not in Bavaria 1 5 F 2 !BY", 2026, "BY"));
+        }
+
+        [Fact]
+        public void Parse_InvalidDateOrTooFewFields_GivesErrorText()
+        {
+            Assert.Null(Holiday.Parse("No day 31 4 F 1 -", 2026, "BY"));
+            Assert.Contains("Date", Holiday.ErrorText);
+            Assert.Null(Holiday.Parse("Short 1 1 F", 2026, "BY"));
+            Assert.Contains("Minimum", Holiday.ErrorText);
+        }
+
+        [Fact]
+        public void GetCalendarWeek_YearEnd_BelongsToTheRightYear()
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+
+            DateUtils.CalendarWeek cw = DateUtils.GetCalendarWeek(new DateTime(2024, 12, 30));
+            Assert.Equal(2025, cw.Year);
+            Assert.Equal(1, cw.Week);
+
+            cw = DateUtils.GetCalendarWeek(new DateTime(2021, 1, 3));
+            Assert.Equal(2020, cw.Year);
+            Assert.Equal(53, cw.Week);
+        }
+    }
+}
