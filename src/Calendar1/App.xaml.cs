@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows;
 
 using PrivoVan;
-using PrivoVan.Log;
 using Utl = Calendar1.Utilities;
 using Constants = Calendar1.Constants;
 
@@ -73,7 +72,7 @@ namespace Calendar1
                     // Reset first; CheckAlarms can set it so the calendar window opens after a
                     // popup.
                     Handler.Reminding.DoOpenCalendarAfterPopup = false;
-                    if (Data.Global.CalendarOptions.AtComputerStart_DoRemind && resCalStart == CalendarStarter.Result.OK)
+                    if (Data.Global.CalendarOptions.AtComputerStart_DoRemind && resCalStart == CalendarStarter.Result.Ok)
                     {
                         Handler.Reminding.CheckAlarms(Data.Global.CalendarOptions.Reminding_ShowEmptyMsgToo, Data.Global.CalendarOptions.Reminding_OnlyOnceADay);
                         Handler.AlarmJobHandling.ShowMissedReminders();
@@ -123,7 +122,7 @@ namespace Calendar1
             }
             
 
-            if (resCalStart == CalendarStarter.Result.OK)
+            if (resCalStart == CalendarStarter.Result.Ok)
             {
                 _calStarter.CreateCalendarWdw();
             }
@@ -138,7 +137,7 @@ namespace Calendar1
                     if (thankYouWdw.KeyFileImported)
                     {
                         resCalStart = _calStarter.GetSetupAndEntryData();
-                        if (resCalStart == CalendarStarter.Result.OK)
+                        if (resCalStart == CalendarStarter.Result.Ok)
                         {
                             _calStarter.CreateCalendarWdw();
                         }
@@ -156,7 +155,7 @@ namespace Calendar1
 
             // Ends the process whenever no calendar window was created, because OnExplicitShutdown
             // would keep it alive.
-            if (resCalStart != CalendarStarter.Result.OK || Data.Global.RunMode == Data.Global.RunModeEn.ReminderCheckOnly)
+            if (resCalStart != CalendarStarter.Result.Ok || Data.Global.RunMode == Data.Global.RunModeEn.ReminderCheckOnly)
             {
                 Environment.Exit(0);
             }

@@ -93,7 +93,7 @@ namespace Calendar1
          bool hdsSet = false;
          // Holiday descriptions are limited to the configured state and detail level; only a false
          // result stops the start, an error text alone just warns.
-         hdsSet = HdsOfYears.SetHolidayDescriptions(onlyRelevantForState: Global.BasicSetup.StateIndex, detailLevel: Global.BasicSetup.DetailLevel); // mystate or all detaillevel
+         hdsSet = HdsOfYears.SetHolidayDescriptions(pStateIdx: Global.BasicSetup.StateIndex, pDetailLevel: Global.BasicSetup.DetailLevel); // mystate or all detaillevel
          if (!string.IsNullOrEmpty(HdsOfYears.ErrorText))
             MsgBoxes.Warning(TG.get("Prob_In_CountryFile", Global.BasicSetup.CountryShortcut, HdsOfYears.ErrorText));
          if (!hdsSet)

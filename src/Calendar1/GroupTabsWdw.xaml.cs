@@ -407,7 +407,7 @@ namespace Calendar1
 
       // Age sorting is offered only for birthday groups. Leaving one while age sort is active
       // resets to ascending date and rebuilds all tabs.
-      if (_selectedGroup.Kind == Group.Kinds.Geburtstag)
+      if (_selectedGroup.Kind == Group.Kinds.Birthday)
       {
         rbnSortAge.IsEnabled = true;
       }
@@ -625,7 +625,7 @@ namespace Calendar1
     {
       // A new group defaults to the kind of the currently selected group, or Person when none is
       // selected.
-      NewGroupDlg ngD = new NewGroupDlg(_calEntryData, _selectedGroup, _selectedGroup != null ? _selectedGroup.Kind : Group.Kinds.Person);
+      NewGroupDlg ngD = new NewGroupDlg(_calEntryData, _selectedGroup, _selectedGroup != null ? _selectedGroup.Kind : Group.Kinds.Birthday);
       ngD.ShowDialog();
       if (ngD.Group != null)
       {

@@ -137,7 +137,7 @@ namespace PrivoVan
             return new DateTime(pDT.Year, pDT.Month, pDT.Day, pDT.Hour, pDT.Minute, pDT.Second, DateTimeKind.Unspecified);
         }
 
-        public static DateTime DTMinute(DateTime pDT)
+        public static DateTime DTMinute(this DateTime pDT)
         {
             return new DateTime(pDT.Year, pDT.Month, pDT.Day, pDT.Hour, pDT.Minute, 0, DateTimeKind.Unspecified);
         }
@@ -1429,7 +1429,7 @@ namespace PrivoVan
             return new DateTime(pYear, m, n);
         }
 
-        public static String ReplaceUmlaute(String pText)
+        public static String ReplaceUmlaute(this String pText)
         {
             if (pText == null)
             {

@@ -154,9 +154,11 @@ namespace Calendar1.Data
         /// <returns></returns>
         public static CalUserSetup LoadFromXML()
         {
-            // Unlike CalendarOptions, there is no fallback here when the read returns null. A file
-            // without ColumnWidths or AllGroupNames also throws below.
+            // Null when nothing was read (e.g. no file yet): the caller then uses GetInitialized().
+            // A file without ColumnWidths or AllGroupNames throws below.
             CalUserSetup CUS = PrivoVan.Util.ReadFromXML<CalUserSetup>(Global.UserSetupFilePath);
+            if (CUS == null)
+                return null;
             // Fewer than 12 stored widths are all replaced by -1, meaning no width has been set.
             if (CUS.ColumnWidths.Length < 12)
             {

@@ -14,7 +14,6 @@ using Calendar1.Entities;
 using Calendar1.Handler;
 using Calendar1.Windows;
 using Calendar1.Utilities;
-using Calendar1.Properties;
 
 namespace Calendar1.Data
 {

@@ -122,7 +122,7 @@ namespace Calendar1.Data
             // The URL must download successfully before it is added or reactivated; on failure
             // nothing in the list changes.
             Util.InternetResult xDlResult = Util.DownLoadFilePlus(pUrl, String.Empty);
-            if (xDlResult != Util.InternetResult.FileDone)
+            if (xDlResult != Util.InternetResult.Ok)
             {
                     ErrorText = "Fehler beim Downlaod von --- " + pUrl + " --- !\n\n " +
                         Util.ErrorText;

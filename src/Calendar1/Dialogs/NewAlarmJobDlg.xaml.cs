@@ -77,7 +77,7 @@ namespace Calendar1.Dialogs
 
 
   }
-  public NewAlarmJobDlg() : this(TG.Get("AlarmJobNew_DefaultMessage")) { }
+  public NewAlarmJobDlg() : this(TG.get("AlarmJobNew_DefaultMessage")) { }
 
   public NewAlarmJobDlg(Entry pEn)
   {
@@ -167,7 +167,7 @@ namespace Calendar1.Dialogs
    InitializeComponent();
    SetTbxwidths();
 
-   tblHeadLine.Text=TG.Get("AlarmJobNew_EditTODRem");
+   tblHeadLine.Text=TG.get("AlarmJobNew_EditTODRem");
 
    _alarmJob=pAlarmJob;
    grdRemind.RowDefinitions[0].Height=new GridLength(0);
@@ -243,7 +243,7 @@ namespace Calendar1.Dialogs
 
   void btnOk_Click(object sender,RoutedEventArgs e)
   {
-   System.Diagnostics.Process.Start(TG.Get("Gen_ApplUrlFullVersion"));
+   System.Diagnostics.Process.Start(TG.get("Gen_ApplUrlFullVersion"));
   }
 
   private void rbnClickEH(object sender,RoutedEventArgs e)
@@ -307,7 +307,7 @@ namespace Calendar1.Dialogs
    if (string.IsNullOrEmpty(tbxText.Text)==false) alarmText=tbxText.Text;
    else
    {
-    _errorStr=TG.Get("AlarmJobNew_MsgEnterText");
+    _errorStr=TG.get("AlarmJobNew_MsgEnterText");
     tbxText.Focus();
     return false;
    }
@@ -326,7 +326,7 @@ namespace Calendar1.Dialogs
      {
       if ((now-fireDT).TotalHours<12)
       {
-       if (MsgBoxes.Question(TG.Get("AlarmJobNew_QstRemTomorrow"))!=MessageBoxResult.Yes)
+       if (MsgBoxes.Question(TG.get("AlarmJobNew_QstRemTomorrow"))!=MessageBoxResult.Yes)
        {
         tbxRemindAt.SelectAll();
         tbxRemindAt.Focus();
@@ -345,7 +345,7 @@ namespace Calendar1.Dialogs
      }
      else if (fireDT<now)
      {
-      _errorStr=TG.Get("AlarmJobNew_MsgTimeOver");
+      _errorStr=TG.get("AlarmJobNew_MsgTimeOver");
       tbxRemindAt.SelectAll();
       tbxRemindAt.Focus();
       return false;
@@ -358,7 +358,7 @@ namespace Calendar1.Dialogs
     // TimeSpan.MinValue is the failure value from ParseTimeSpan.
     if (tsp==TimeSpan.MinValue)
     {
-     _errorStr=TG.Get("AlarmJobNew_MsgTimeInvalid");
+     _errorStr=TG.get("AlarmJobNew_MsgTimeInvalid");
      tbxRemindIn.SelectAll();
      tbxRemindIn.Focus();
      return false;
@@ -371,7 +371,7 @@ namespace Calendar1.Dialogs
     TimeSpan tsp=ParseTimeSpan(tbxRemindBefore.Text);
     if (tsp==TimeSpan.MinValue)
     {
-     _errorStr=TG.Get("AlarmJobNew_MsgTimeInvalid");
+     _errorStr=TG.get("AlarmJobNew_MsgTimeInvalid");
      tbxRemindBefore.SelectAll();
      tbxRemindBefore.Focus();
      return false;
@@ -379,7 +379,7 @@ namespace Calendar1.Dialogs
     fireDT=_entry.Date.DTMinute()-tsp;
     if (fireDT<now)
     {
-     _errorStr=TG.Get("AlarmJobNew_MsgTimeOver");
+     _errorStr=TG.get("AlarmJobNew_MsgTimeOver");
      tbxRemindBefore.SelectAll();
      tbxRemindBefore.Focus();
      return false;
@@ -511,7 +511,7 @@ namespace Calendar1.Dialogs
   {
    // The words for today and tomorrow must be the same ones DTFromTbx compares against, so that
    // the displayed text can be read back.
-   string te=pDT.Date==_today ? TG.Get("Gen_Today") : (pDT.Date-_today==TimeSpan.FromDays(1) ? TG.Get("Gen_Tomorrow") : pDT.ToShortDateString());
+   string te=pDT.Date==_today ? TG.get("Gen_Today") : (pDT.Date-_today==TimeSpan.FromDays(1) ? TG.get("Gen_Tomorrow") : pDT.ToShortDateString());
    return te+" "+PrivoVan.Util.HourMinuteStr(pDT.TimeOfDay);
   }
 
@@ -525,7 +525,7 @@ namespace Calendar1.Dialogs
    {
     string locStr=dtStrs[0];
     dtStrs=new string[2];
-    dtStrs[0]=TG.Get("Gen_Today");
+    dtStrs[0]=TG.get("Gen_Today");
     dtStrs[1]=locStr;
    }
    if (dtStrs.Length>=2)
@@ -533,11 +533,11 @@ namespace Calendar1.Dialogs
     string ds;
     // The comparison ignores case and surrounding spaces, and turns the word into today's short
     // date so that DateTime.TryParse can read it.
-    if (dtStrs[0].Trim().ToLower()==TG.Get("Gen_Today").ToLower())
+    if (dtStrs[0].Trim().ToLower()==TG.get("Gen_Today").ToLower())
     {
      ds=_today.ToShortDateString();
     }
-    else if (dtStrs[0].Trim().ToLower()==TG.Get("Gen_Tomorrow").ToLower())
+    else if (dtStrs[0].Trim().ToLower()==TG.get("Gen_Tomorrow").ToLower())
     {
      ds=(_today +TimeSpan.FromDays(1)).ToShortDateString();
     }
@@ -553,7 +553,7 @@ namespace Calendar1.Dialogs
 
     if (ok==false)
     {
-     errorMsg=TG.Get("AlarmJobNew_MsgDateTineInvalid");
+     errorMsg=TG.get("AlarmJobNew_MsgDateTineInvalid");
     }
 
    }
@@ -574,7 +574,7 @@ namespace Calendar1.Dialogs
    string s;
    string[] dtStrs=pDateStr.Split(new char[] { ' ' },StringSplitOptions.RemoveEmptyEntries);
 
-   if (dtStrs.Length==0) s=TG.Get("Gen_Today")+" "+PrivoVan.Util.HourMinuteStr(pTsp);
+   if (dtStrs.Length==0) s=TG.get("Gen_Today")+" "+PrivoVan.Util.HourMinuteStr(pTsp);
    else s=dtStrs[0]+" "+PrivoVan.Util.HourMinuteStr(pTsp);
    return s;
   }
@@ -638,7 +638,7 @@ namespace Calendar1.Dialogs
      }
      catch (Exception e)
      {
-      MsgBoxes.Info(e.Message,TG.Get("AlarmJobNew_MsgSondProb"));
+      MsgBoxes.Info(e.Message,TG.get("AlarmJobNew_MsgSondProb"));
      }
      break;
     default:

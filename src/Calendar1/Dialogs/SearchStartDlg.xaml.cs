@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using PrivoVan;
 using C1 = Calendar1;
 using Data = Calendar1.Data;
-using Log = PrivoVan.Log;
 using C1Wdw = Calendar1.Windows;
 using Dlgs = Calendar1.Dialogs;
 
@@ -40,7 +39,7 @@ namespace Calendar1.Dialogs
         {
             get
             {
-                return _searchRange == Calendar1.Handler.Searcher.SearchRange.General ? Visibility.Visible : Visibility.Collapsed;
+                return _searchRange == Calendar1.Handler.Searcher.SearchRange.All ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 

@@ -73,7 +73,7 @@ namespace Calendar1.Handler
 
 
             Util.InternetResult res = Util.DownLoadFilePlus(inetAbsHolFilepath, tempAbsHolFilepath);
-            if (res == Util.InternetResult.okay)
+            if (res == Util.InternetResult.Ok)
             {
 
                 DateTime newLastModificationDate = GetModificationDate(tempAbsHolFilepath);

@@ -10,7 +10,7 @@ using System.Windows;
 using Calendar1.Entities;
 using PrivoVan;
 using Calendar1.Constants;
-using Calendar1.Data.Global;
+using Calendar1.Data;
 
 using Calendar1.Utilities;
 
@@ -394,9 +394,9 @@ namespace Calendar1.Handler
 
                         g.SortTermine();
 
-                        // Only calendar groups carry their group sign in the header, e.g. "A:
+                        // Only birthday groups carry their group sign in the header, e.g. "B:
                         // Name" instead of " Name".
-                        string grpsign = (g.Kind == Entities.Kind.CALENDAR) ? g.GroupSign + ":" : "";
+                        string grpsign = (g.Kind == Group.Kinds.Birthday) ? g.GroupSign + ":" : "";
                         sw.WriteLine(MRG + "--------------------- " + grpsign + " " + g.NamePure + " --------------------------");
 
                         if (IsPublic)

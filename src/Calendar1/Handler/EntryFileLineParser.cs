@@ -119,7 +119,7 @@ namespace Calendar1.Handler {
          else if ((v = GetPropertyValueOneOnly("TM", pLine)) != String.Empty) {
              int i;
              var success = Int32.TryParse(v, out i);
-             if (success && i >= 0 && i <= (int)Consts.TM.TMF)
+             if (success && i >= 0 && i <= (int)Consts.TM.NotSet)
                      pGroup.TextmarkerValue = (Consts.TM)i;
          }
       }
@@ -136,7 +136,7 @@ namespace Calendar1.Handler {
          }
          var bDate = DateTime.MinValue;
          var alarm = -1;
-         var span = (int)Consts.TM.TMF;
+         var span = (int)Consts.TM.NotSet;
          #region Control Tag
          var controlStr = GetControlStr(pLine);
          if (!string.IsNullOrEmpty(controlStr)) {
@@ -219,7 +219,7 @@ namespace Calendar1.Handler {
          var pStart = DateTime.MinValue;
          var pEnd = DateTime.MinValue;
          var alarm = -1;
-         var span = (int)Consts.TM.TMF;
+         var span = (int)Consts.TM.NotSet;
          #region Control Tag
          var controlStr = GetControlStr(pLine);
          if (!string.IsNullOrEmpty(controlStr)) {

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Windows;
 
 using Calendar1.Entities;
@@ -194,7 +193,7 @@ namespace Calendar1.Handler
 
       DateTime dt1 = DateTime.MinValue;
       int alarmDays = -1;
-      int tmColorNbr = (int)Consts.TM.None;
+      int tmColorNbr = (int)Consts.TM.NotSet;
 
       // ctrl string vorhanden ? " #* A=2 Z=0" 
       string s = GetControlStr(pLine);
@@ -308,7 +307,7 @@ namespace Calendar1.Handler
       DateTime dt2 = DateTime.MinValue;
 
       int alarmDays = -1;
-      int tmColorNbr = (int)Consts.TM.None;
+      int tmColorNbr = (int)Consts.TM.NotSet;
 
       // ctrl string vorhanden ? " #* A=2 Z=0" 
       string s = GetControlStr(pLine);

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Diagnostics;             // Process
 
 using Calendar1.Constants;
-using Calendar1.Interfaces;
 using Calendar1.Windows;
 
 using PrivoVan;
@@ -366,7 +365,7 @@ namespace Calendar1.Handler
             break;
         } // foreach
         // The warning shows only in interactive mode; other run modes fail silently.
-        if(!validLine && Global.RunMode == RunModes.Interactive)
+        if(!validLine && Global.RunMode == Global.RunModeEn.Window)
           ApplUtil.WarningMsgBox("Die vorhandene Keydatei enthält keinen gültigen Schlüssel.", "Hinweis");
       }
 

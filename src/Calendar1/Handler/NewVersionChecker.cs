@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using Microsoft.Win32;
 
 using Calendar1.Constants;
-using Calendar1.Interfaces;
 using Calendar1.Windows;
 
 using PrivoVan;

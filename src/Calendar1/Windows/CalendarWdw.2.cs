@@ -4,10 +4,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Calendar1.MultiDayView;
 using Calendar1.Entities;
 using PrivoVan;
-using Calendar1.Reports;
 using System.ComponentModel;
 using Calendar1.Utilities;
 using Calendar1.Handler;
@@ -415,7 +413,7 @@ namespace Calendar1.Windows
         #region Button "Save as Startup Settings"
         private void btnSaveAsStandard_Click(object sender, RoutedEventArgs e)
         {
-            if (MsgBoxes.Question(TG.get("Msg_QstSaveAsStartupSettings"), TG.get("Gen_BetterAsked"), Name: "SaveAsStartupSetup") == MessageBoxResult.No)
+            if (MsgBoxes.Question(TG.get("Msg_QstSaveAsStartupSettings"), TG.get("Gen_BetterAsked"), null, null, "SaveAsStartupSetup") == MessageBoxResult.No)
                 return;
             Global.CalUserStartSetup = CreateCurrentUserSetup();
 
@@ -637,7 +635,7 @@ namespace Calendar1.Windows
         {
             foreach (Group g in _allGroups)
             {
-                if (g.Kind == Group.Kinds.BirthdayGroup)
+                if (g.Kind == Group.Kinds.Birthday)
                 {
                     g.IsSelected = true;
                     if (!_selGroups.Contains(g)) _selGroups.Add(g);
@@ -813,7 +811,7 @@ namespace Calendar1.Windows
                 }
 				AlarmJobHandling.ShowMissedReminders();
 
-                if (Global.RunMode == Global.RunModes.Calendar1 && CalendarStarter.IsFirstK1StartOfDay)
+                if (Global.RunMode == Global.RunModeEn.Window && CalendarStarter.IsFirstK1StartOfDay)
                 {
                     if (ExpirationChecker.ExpireStatus == ExpirationChecker.ExpirationStatus.Testing && ExpirationChecker.DaysLeft <= ExpirationChecker.DaysLeftToStartCountdown)
                     {

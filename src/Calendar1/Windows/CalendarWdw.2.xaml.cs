@@ -10,10 +10,9 @@ using Calendar1.Data;
 using Calendar1.Entities;
 using Calendar1.Windows.ViewModel;
 using Calendar1.Utilities;
-using Calendar1.Windows.Reminders;
 
 namespace Calendar1.Windows{
-    public partial class CalendarWdw : Window, INotifyPropertyChanged, IStyleConnector{
+    public partial class CalendarWdw : Window, INotifyPropertyChanged {
         /// <summary>
         /// Builds the main calendar window: creates every routed command with its shortcuts, binds
         /// the handlers, then loads the groups and user setup. pCalEntryData supplies the groups

@@ -17,7 +17,6 @@ using Calendar1.UserControls;
 using Calendar1.Constants;
 using Calendar1.Utilities;
 using Calendar1.Windows.ViewModel;
-using Calendar1.ViewModel;
 
 
 

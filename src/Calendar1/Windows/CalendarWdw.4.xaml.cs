@@ -23,38 +23,6 @@ namespace Calendar1.Windows {
 
    public partial class CalendarWdw : Window, INotifyPropertyChanged {
 
-      // ------------ constants and members -------------
-
-      public static RoutedUICommand RenameGroup { get; } = new RoutedUICommand(TG.get("Lbl_RenameGroup"), "RenameGroup", typeof(CalendarWdw));
-
-      private Window _helpWdw;
-      private Window _helpUpgradeWdw;
-
-      private CalEntryData _calEntryData;
-      private List<Group> _allGroups;
-      private List<Group> _selGroups;
-      private Group _lastSelectedGroup;
-      private CalRowVM _lastSelectedCalRow;
-      private List<CalRowVM> _selectedCalRows;
-      private List<Entry> _selEntries;
-
-      /// <summary>
-      /// Static so that CheckDuplikateGroup, which the rename dialog calls back while it is open,
-      /// can see which group is being renamed. HandleRenameGroupExecuted sets it before the dialog
-      /// opens.
-      /// </summary>
-      private static Group _renameGroup;
-
-      private SearchStartDlg _dlgSearchStart;
-
-      // ------------ properties -------------
-
-      public System.Windows.Media.SolidColorBrush CurTextmarkerColor {
-         get {
-            return Global.ColorSetup.CurTextmarkerColor;
-         }
-      }
-
       /// <summary>
       /// Saves the new colour index, then notifies the current colour and all four visibility
       /// properties so every marker button updates. It then runs the use-textmarker handler with
@@ -574,7 +542,7 @@ namespace Calendar1.Windows {
          Group g = this.GetPrivateGroupToTreat(e);
          // A new group takes the kind of the group it is based on. When there is no group, it is
          // private.
-         Group.Kinds gt = (Group.Kinds)(g != null ? g.Kind : Group.Kinds.Private);
+         Group.Kinds gt = (Group.Kinds)(g != null ? g.Kind : Group.Kinds.Termin);
          this.NewGroupExecuted(g, gt);
       }
       // --------------------------------------------------------

@@ -108,8 +108,6 @@ namespace Calendar1.Windows {
     /// </summary>
     private bool _differentColWidthMode = false;
 
-    public event PropertyChangedEventHandler PropertyChanged;
-
     #region UICommands
 
     /// <summary>

@@ -247,7 +247,7 @@ namespace Calendar1.Windows
             if (groupExisting) // Zielgruppe existiert bereits
             {
                 // prüfen, Art zur Vorgabe Zielgruppenart passt
-                if (_setupWork.OL_BirthdaysOnly && groups.First<Group>().Kind !=  Group.Kinds.GeburtstagTod)
+                if (_setupWork.OL_BirthdaysOnly && groups.First<Group>().Kind !=  Group.Kinds.Birthday)
                 {
                     MsgBoxes.Warning(TG.get("OLDlg_msg_AimMustBeBirthdayGroupET"));
                     tbxAimGroupName.SelectAll();

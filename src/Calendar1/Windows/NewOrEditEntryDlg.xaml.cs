@@ -14,7 +14,6 @@ using Calendar1.Entities;
 using Calendar1.Data;
 using Calendar1.Constants;
 using Calendar1.Handler;
-using Calendar1.Actions;
 
 using PrivoVan;
 

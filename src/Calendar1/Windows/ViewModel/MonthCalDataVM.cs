@@ -240,7 +240,7 @@ namespace Calendar1.Windows.ViewModel
                     DateTime dtFromEntry = entry.Date;
                     // A 29 February date in a ByDate (yearly) group falls on 1 March in non-leap
                     // years. The trial DateTime throws when the displayed year has no 29 February.
-                    if (group.Kind == Group.Kinds.ByDate && dtFromEntry.Day == 29 && dtFromEntry.Month == 2)
+                    if (group.Kind == Group.Kinds.Birthday && dtFromEntry.Day == 29 && dtFromEntry.Month == 2)
                     {
                         if (this._month == 2 || this._month == 3)
                         {
