@@ -1,0 +1,280 @@
+using System;
+using System.Globalization;
+using System.Text;
+
+using Calendar1.Constants;
+using Calendar1.Data;
+
+namespace Calendar1.Entities
+{
+    /// <summary>
+    /// An appointment or birthday of a group. A period is held in its group as two linked entries,
+    /// a begin half and an end half, each with ToDate MinValue.
+    /// </summary>
+    public class Entry : IComparable
+    {
+        #region const
+        /// <summary> Reminding.LevelNotSet: the entry uses the reminding level of its group.
+        /// </summary>
+        private const int LEVEL_NOT_SET = -1;
+        /// <summary> Date and time formats of the entry file, read back by EntryFileLineParser.
+        /// </summary>
+        private const string FILE_DATE_FORMAT = "dd.MM.yyyy";
+        private const string FILE_TIME_FORMAT = "HH:mm";
+        /// <summary> A deactivated entry is written as a comment line ("#x"), which the parser skips.
+        /// </summary>
+        private const string DEACTIVATED_TAG = "#x ";
+        #endregion const
+
+        #region IDStruct
+        /// <summary>
+        /// Identifies an entry by name and date/time, e.g. for the short-term reminders of an entry.
+        /// It is a value copy: changing it leaves the entry alone.
+        /// </summary>
+        public struct IDStruct
+        {
+            private string _name;
+            private DateTime _dateNTime;
+
+            public string Name { get { return _name; } set { _name = value; } }
+            public DateTime DateNTime { get { return _dateNTime; } set { _dateNTime = value; } }
+
+            /// <summary> pEntry null gives an empty ID (a reminder without entry).
+            /// </summary>
+            public IDStruct(Entry pEntry)
+            {
+                _name = pEntry != null ? pEntry.Name.Trim() : null;
+                _dateNTime = pEntry != null ? pEntry.Date : DateTime.MinValue;
+            }
+        }
+        #endregion IDStruct
+
+        #region fields
+        private String _name;
+        private String _comment;
+        #endregion fields
+
+        #region properties
+
+        /// <summary> decides the order of CompareTo for all entries.
+        /// </summary>
+        public static SortFor SortFor { get; set; }
+
+        public Group Group { get; set; }
+        /// <summary> date (with time of day, if given) of the entry, for birthdays the birth date.
+        /// </summary>
+        public DateTime Date { get; set; }
+        /// <summary> end of a period; DateTime.MinValue for a single date.
+        /// </summary>
+        public DateTime ToDate { get; set; }
+        public String Name
+        {
+            get { return _name; }
+            set { _name = value ?? String.Empty; }
+        }
+        public String Comment
+        {
+            get { return _comment; }
+            set { _comment = value ?? String.Empty; }
+        }
+        /// <summary> days of reminding before the entry; -1: level of the group, -2: never.
+        /// </summary>
+        public int AlarmLevel { get; set; }
+        public Consts.TM TextmarkerValue { get; set; }
+        /// <summary> own textmarker, else the textmarker of the group.
+        /// </summary>
+        public Consts.TM TextmarkerResult
+        {
+            get { return TextmarkerValue != Consts.TM.NotSet || Group == null ? TextmarkerValue : Group.TextmarkerValue; }
+        }
+        public Boolean IsBeginOfPeriod { get; set; }
+        public Boolean IsEndOfPeriod { get; set; }
+        /// <summary> the other half of a period.
+        /// </summary>
+        public Entry PartnerEntry { get; set; }
+        public Boolean Deaktivated { get; set; }
+
+        /// <summary> computed on each read from name and date.
+        /// </summary>
+        public IDStruct ID { get { return new IDStruct(this); } }
+
+        public Boolean HasTime { get { return Date.TimeOfDay != TimeSpan.Zero; } }
+        public String TimeStr { get { return HasTime ? Date.ToString("t") : String.Empty; } }
+
+        public Boolean IsBirthday { get { return Group != null && Group.Kind == Group.Kinds.Birthday; } }
+        /// <summary> age reached in the current year (Global.Today).
+        /// </summary>
+        public int Age { get { return Global.Today.Year - Date.Year; } }
+
+        /// <summary> one line for a day row and the reminder popup, e.g. "10:30 Dentist" or "Anna (40)".
+        /// </summary>
+        public String CalRowStr
+        {
+            get
+            {
+                if (IsBirthday)
+                    return Name.Trim() + " (" + Age + ")";
+                return (HasTime ? TimeStr + " " : String.Empty) + NameWithBeginEndPrefix.Trim();
+            }
+        }
+        /// <summary> name shown on the days of a period.
+        /// </summary>
+        public String PeriodName { get { return Name.Trim(); } }
+        /// <summary> name with the begin/end shortcut of the country file for period halves.
+        /// </summary>
+        public String NameWithBeginEndPrefix
+        {
+            get
+            {
+                if (IsBeginOfPeriod)
+                    return CountryFileData.LangBeginSC + " " + Name;
+                if (IsEndOfPeriod)
+                    return CountryFileData.LangEndSC + " " + Name;
+                return Name;
+            }
+        }
+
+        #endregion properties
+
+        #region ctors
+
+        public Entry(Group pGroup, DateTime pDate, DateTime pToDate, String pName, String pComment, int pAlarmLevel, Consts.TM pTextmarkerValue)
+        {
+            Group = pGroup;
+            Date = pDate;
+            ToDate = pToDate;
+            Name = pName;
+            Comment = pComment;
+            AlarmLevel = pAlarmLevel;
+            TextmarkerValue = pTextmarkerValue;
+            IsBeginOfPeriod = false;
+            IsEndOfPeriod = false;
+            PartnerEntry = null;
+            Deaktivated = false;
+        }
+
+        public Entry(Group pGroup, DateTime pDate, DateTime pToDate, String pName, String pComment)
+            : this(pGroup, pDate, pToDate, pName, pComment, LEVEL_NOT_SET, Consts.TM.NotSet) { }
+
+        #endregion ctors
+
+        #region methods
+
+        /// <summary> links both halves of a period to each other.
+        /// </summary>
+        public void LinkToPartner(Entry pPartner)
+        {
+            PartnerEntry = pPartner;
+            if (pPartner != null)
+                pPartner.PartnerEntry = this;
+        }
+
+        /// <summary> begin half of a period.
+        /// </summary>
+        public Entry FromEntry()
+        {
+            Entry _e = Half(Date);
+            _e.IsBeginOfPeriod = true;
+            return _e;
+        }
+
+        /// <summary> end half of a period.
+        /// </summary>
+        public Entry ToEntry()
+        {
+            Entry _e = Half(ToDate);
+            _e.IsEndOfPeriod = true;
+            return _e;
+        }
+
+        private Entry Half(DateTime pDate)
+        {
+            return new Entry(Group, pDate, DateTime.MinValue, Name, Comment, AlarmLevel, TextmarkerValue) { Deaktivated = Deaktivated };
+        }
+
+        /// <summary> value copy (the partner is shared, not copied).
+        /// </summary>
+        public Entry Clone()
+        {
+            return (Entry)MemberwiseClone();
+        }
+
+        /// <summary> copy to be written to the entry file: a begin half carries the end of its period as ToDate.
+        /// </summary>
+        public Entry CloneForWrite()
+        {
+            Entry _e = Clone();
+            if (IsBeginOfPeriod && PartnerEntry != null)
+                _e.ToDate = PartnerEntry.Date;
+            return _e;
+        }
+
+        public void PadName(int pLength)
+        {
+            Name = Name.PadRight(pLength);
+        }
+
+        /// <summary> date text of the edit dialog, in the date format its parser reads: date [time] [ - date [time]].
+        /// </summary>
+        public String DatesToEditDlgStr()
+        {
+            String _s = DateStr(Date, FILE_DATE_FORMAT, FILE_TIME_FORMAT);
+            if (ToDate != DateTime.MinValue)
+                _s += " - " + DateStr(ToDate, FILE_DATE_FORMAT, FILE_TIME_FORMAT);
+            return _s;
+        }
+
+        /// <summary> line of the entry file, read back by EntryFileLineParser:
+        /// appointments "date [time] [- date [time]] name", birthdays "name date",
+        /// then "# comment" and "#* Alarm=n" when set. pMaxNameLength aligns the comments.
+        /// </summary>
+        public String ToCalFileLine(int pMaxNameLength)
+        {
+            StringBuilder _sb = new StringBuilder();
+            if (Deaktivated)
+                _sb.Append(DEACTIVATED_TAG);
+            if (IsBirthday)
+                _sb.Append(Name.Trim().PadRight(pMaxNameLength) + "  " + Date.ToString(FILE_DATE_FORMAT, CultureInfo.InvariantCulture));
+            else
+            {
+                _sb.Append(DateStr(Date, FILE_DATE_FORMAT, FILE_TIME_FORMAT));
+                if (ToDate != DateTime.MinValue)
+                    _sb.Append(" - " + DateStr(ToDate, FILE_DATE_FORMAT, FILE_TIME_FORMAT));
+                _sb.Append(" " + Name.Trim().PadRight(pMaxNameLength));
+            }
+            if (Comment.Length > 0)
+                _sb.Append("   # " + Comment);
+            if (AlarmLevel != LEVEL_NOT_SET)
+                _sb.Append("  #*  Alarm=" + AlarmLevel.ToString());
+            return _sb.ToString().TrimEnd();
+        }
+
+        private static String DateStr(DateTime pDT, String pDateFormat, String pTimeFormat)
+        {
+            String _s = pDT.ToString(pDateFormat, CultureInfo.InvariantCulture);
+            if (pDT.TimeOfDay != TimeSpan.Zero)
+                _s += " " + pDT.ToString(pTimeFormat, CultureInfo.InvariantCulture);
+            return _s;
+        }
+
+        public override String ToString()
+        {
+            return CalRowStr;
+        }
+
+        /// <summary> order for List.Sort: by date and time for the entry file, by time of day for tooltips.
+        /// </summary>
+        public int CompareTo(object pObj)
+        {
+            Entry _o = pObj as Entry;
+            if (_o == null)
+                return 1;
+            int _res = SortFor == SortFor.Tooltips
+                       ? Date.TimeOfDay.CompareTo(_o.Date.TimeOfDay)
+                       : Date.CompareTo(_o.Date);
+            return _res != 0 ? _res : String.Compare(Name, _o.Name, StringComparison.CurrentCulture);
+        }
+
+        #endregion methods
+    }
+}
