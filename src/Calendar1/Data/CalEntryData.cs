@@ -287,7 +287,7 @@ namespace Calendar1.Data
 
         /// <summary>
         /// Takes the entries of a public group into a new private group of the same name, placed
-        /// after the private groups; the public group file is no longer loaded.
+        /// after the private groups, and saves it; the public group file is no longer loaded.
         /// </summary>
         public bool MakePublicGroupToPrivate(Group pGroup)
         {
@@ -308,8 +308,9 @@ namespace Calendar1.Data
             _groups.Insert(CountPrivateGroups, privateGroup);
             Global.PublicGroupFileInfos.DeleteFileInfo(pGroup.PublGrFiInfo);
             Global.PublicGroupFileInfos.SaveToXMLFile();
+            // saved at once, like the list of public group files, so a reload finds the group
             DataChanged = true;
-            return true;
+            return WriteToEntryFile();
         }
         #endregion groups
 
