@@ -41,8 +41,8 @@ namespace Calendar1.UserControls
         /// </summary>
         public bool IsChecked
         {
-            get { return tgbGroup.IsChecked == true; }
-            set { tgbGroup.IsChecked = value; }
+            get { return cbxGroup.IsChecked == true; }
+            set { cbxGroup.IsChecked = value; }
         }
 
         public GroupAcDeactivatedEH GroupActivatedInform { get; set; }
@@ -80,7 +80,7 @@ namespace Calendar1.UserControls
             set
             {
                 _isBold = value;
-                tgbGroup.FontWeight = _isBold ? FontWeights.Bold : FontWeights.Normal;
+                tblGroupName.FontWeight = _isBold ? FontWeights.Bold : FontWeights.Normal;
             }
         }
 
@@ -158,7 +158,8 @@ namespace Calendar1.UserControls
                 // The commands go to this selector, not to the element that has the focus.
                 mi.CommandTarget = this;
                 string kind = mi.Tag as string;
-                if ((kind == "Private" && pGroup.IsPublic) || (kind == "Public" && !pGroup.IsPublic))
+                if ((kind == "Private" && pGroup.IsPublic) || (kind == "Public" && !pGroup.IsPublic)
+                    || (kind == "Writable" && !pGroup.IsWritable))
                     mi.Visibility = Visibility.Collapsed;
             }
         }
@@ -173,13 +174,13 @@ namespace Calendar1.UserControls
             if (GroupActivatedInform != null) GroupActivatedInform(_groupSelIdx);
         }
 
-        private void tgbGroup_Click(object sender, RoutedEventArgs e)
+        private void cbxGroup_Click(object sender, RoutedEventArgs e)
         {
             GroupAcDeactivatedEH inform = IsChecked ? GroupActivatedInform : GroupDeActivatedInform;
             if (inform != null) inform(_groupSelIdx);
         }
 
-        private void tgbGroup_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        private void cbxGroup_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             if (GroupDoubleClickInform != null) GroupDoubleClickInform(_groupSelIdx);
         }

@@ -212,7 +212,7 @@ namespace Calendar1.UserControls
             dgrDays.CurrentCell = new DataGridCellInfo(row, dgrDays.Columns[0]);
             DataGridCell cell = dgrDays.GetCell(idx, 0);
             if (cell != null) cell.Focus();
-            EndCodeSelection(true, true);
+            EndCodeSelection(true, true, row);
         }
 
         private void BeginCodeSelection()
@@ -221,12 +221,17 @@ namespace Calendar1.UserControls
             _selBeforeCode = dgrDays.SelectedItems.OfType<CalRowVM>().ToList();
         }
 
-        private void EndCodeSelection(bool pArrowKey, bool pDoneByUser)
+        /// <summary>
+        /// pCursorRow is reported as added even when it was selected before: with Shift it ends
+        /// the range, which may shrink to it.
+        /// </summary>
+        private void EndCodeSelection(bool pArrowKey, bool pDoneByUser, CalRowVM pCursorRow = null)
         {
             _selectionByCode = false;
             List<CalRowVM> selNow = dgrDays.SelectedItems.OfType<CalRowVM>().ToList();
             List<CalRowVM> added = selNow.Except(_selBeforeCode).ToList();
             List<CalRowVM> removed = _selBeforeCode.Except(selNow).ToList();
+            if (pCursorRow != null && !added.Contains(pCursorRow)) added.Add(pCursorRow);
             if (added.Count > 0 || removed.Count > 0)
                 RaiseRowsSelected(added, removed, pArrowKey, pDoneByUser);
         }
