@@ -189,7 +189,7 @@ namespace Calendar1.Windows.ViewModel
         /// </summary>
         public bool HasCollision
         {
-            get { return _entries.Count > 1 && _entries.Any(e => e.Group != null && e.Group.ShowCollision); }
+            get { return _entries.Count > 1 && _entries.Any(e => e.Group.ShowCollision); }
         }
 
         /// <summary>
