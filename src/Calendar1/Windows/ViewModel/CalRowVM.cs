@@ -273,7 +273,7 @@ namespace Calendar1.Windows.ViewModel
         /// </summary>
         public bool SetCalRowTextsAndColors(bool pPlaceWeekMark)
         {
-            _entryViews = _entries.Select(e => new EntryView(e)).ToList();
+            _entryViews = SortedEntries().Select(e => new EntryView(e)).ToList();
 
             bool markDone = true;
             _weekText = string.Empty;
@@ -309,16 +309,24 @@ namespace Calendar1.Windows.ViewModel
             HolFreeLevel = holidays.Count > 0 ? holidays[0].HolFreeLevel : HolidayFreeLevelEn.WorkDay;
         }
 
+        /// <summary>
+        /// The entries of the day in the order of their time of day.
+        /// </summary>
+        private List<Entry> SortedEntries()
+        {
+            List<Entry> sorted = new List<Entry>(_entries);
+            Entry.SortFor = SortFor.Tooltips;
+            sorted.Sort();
+            return sorted;
+        }
+
         private string CreateToolTipText()
         {
             StringBuilder sb = new StringBuilder();
             if (!string.IsNullOrEmpty(HolidayText)) sb.AppendLine(HolidayText);
             foreach (string name in _periodNames) sb.AppendLine(name);
 
-            List<Entry> sorted = new List<Entry>(_entries);
-            Entry.SortFor = SortFor.Tooltips;
-            sorted.Sort();
-            foreach (Entry e in sorted)
+            foreach (Entry e in SortedEntries())
             {
                 sb.Append(e.Group.Name + ": " + e.CalRowStr);
                 if (!string.IsNullOrEmpty(e.Comment)) sb.Append("  (" + e.Comment + ")");
