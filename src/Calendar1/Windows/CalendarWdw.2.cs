@@ -679,6 +679,153 @@ namespace Calendar1.Windows
             MsgBoxes.Info(TG.get("Msg_CalfilePath") + _calEntryData.EntryFilePath, TG.get("Gen_Info"));
         }
 
+        #region Menu country, detail level, view
+
+        /// <summary>
+        /// The header names the current country (and state); the items are the countries of the
+        /// country files, those with states carry their states as sub items.
+        /// </summary>
+        private void SetMenu0Country(string pCountryShortcut)
+        {
+            if (Global.Countries == null)
+                Global.LoadConutries();
+
+            string header = CountryFileData.CountryName;
+            if (CountryFileData.HasStates && Global.BasicSetup.StateIndex >= 0 && Global.BasicSetup.StateIndex < CountryFileData.StateNames.Length)
+                header += " - " + CountryFileData.StateNames[Global.BasicSetup.StateIndex];
+            mni0Country.Header = header;
+
+            mni0Country.Items.Clear();
+            foreach (Country country in Global.Countries)
+            {
+                bool isCurrent = country.Shortcut == pCountryShortcut;
+                MenuItem mniCountry = new MenuItem() { Header = country.Name, Tag = country, IsChecked = isCurrent };
+                for (int i = 0; i < country.StateNames.Count; i++)
+                {
+                    mniCountry.Items.Add(new MenuItem() { Header = country.StateNames[i], Tag = i, IsChecked = isCurrent && i == Global.BasicSetup.StateIndex });
+                }
+                mni0Country.Items.Add(mniCountry);
+            }
+        }
+
+        /// <summary>
+        /// A click on a country without states or on a state (the clicked item is the original
+        /// source) chooses country and state; holidays and calendar are loaded anew.
+        /// </summary>
+        private void mni0Country_Click(object sender, RoutedEventArgs e)
+        {
+            MenuItem mni = e.OriginalSource as MenuItem;
+            if (mni == null || mni == mni0Country)
+                return;
+
+            Country country = mni.Tag as Country;
+            int stateIdx = 0;
+            if (country == null)
+            {
+                country = (Country)((MenuItem)mni.Parent).Tag;
+                stateIdx = (int)mni.Tag;
+            }
+            Global.BasicSetup.CountryShortcut = country.Shortcut;
+            Global.BasicSetup.StateIndex = stateIdx;
+            Global.BasicSetup.SaveToXML();
+            ReloadHolidays(true);
+        }
+
+        /// <summary>
+        /// The header names the current detail level, whose item is checked.
+        /// </summary>
+        private void SetMenuItemsDetailLevel()
+        {
+            HolidayDetailLevelEn level = Global.BasicSetup.DetailLevel;
+            mni1DetailLevelLow.IsChecked = level == HolidayDetailLevelEn.Low;
+            mni1DetailLevelMedium.IsChecked = level == HolidayDetailLevelEn.Medium;
+            mni1DetailLevelHigh.IsChecked = level == HolidayDetailLevelEn.High;
+            mni0DetailLevel.Header = TG.get("DetailLevel_" + level.ToString());
+        }
+
+        private void mni1DetailLevelLow_Click(object sender, RoutedEventArgs e)
+        {
+            SetDetailLevel(HolidayDetailLevelEn.Low);
+        }
+
+        private void mni1DetailLevelMedium_Click(object sender, RoutedEventArgs e)
+        {
+            SetDetailLevel(HolidayDetailLevelEn.Medium);
+        }
+
+        private void mni1DetailLevelHigh_Click(object sender, RoutedEventArgs e)
+        {
+            SetDetailLevel(HolidayDetailLevelEn.High);
+        }
+
+        private void SetDetailLevel(HolidayDetailLevelEn pDetailLevel)
+        {
+            Global.BasicSetup.DetailLevel = pDetailLevel;
+            Global.BasicSetup.SaveToXML();
+            ReloadHolidays(false);
+        }
+
+        /// <summary>
+        /// Takes the holidays of the chosen state and detail level, after reading the country file
+        /// anew when the country changed (as at program start), and shows the months again.
+        /// </summary>
+        private void ReloadHolidays(bool pReadCountryFile)
+        {
+            if (pReadCountryFile)
+            {
+                CountryFileData.ReadInCountryTextFile(Global.BasicSetup.CountryShortcut);
+                if (CountryFileData.HasError || !CountryFileData.OK)
+                {
+                    MsgBoxes.Warning(CountryFileData.ErrorText);
+                    Global.BasicSetup.CountryShortcut = Global.COUNTRY_SHORTNAMES[0];
+                    Global.BasicSetup.SaveToXML();
+                    CountryFileData.ReadInCountryTextFile(Global.BasicSetup.CountryShortcut);
+                }
+                AbsoluteHolidayFileHandler.UpdateAbsoluteHolidayFilesCurAndNextYear();
+                // Month and day names come from the country file.
+                Constants.Consts.Setup();
+            }
+            HdsOfYears.SetHolidayDescriptions(Global.BasicSetup.StateIndex, Global.BasicSetup.DetailLevel);
+            if (!string.IsNullOrEmpty(HdsOfYears.ErrorText))
+                MsgBoxes.Warning(TG.get("Prob_In_CountryFile", Global.BasicSetup.CountryShortcut, HdsOfYears.ErrorText));
+
+            SetMenu0Country(Global.BasicSetup.CountryShortcut);
+            SetMenuItemsDetailLevel();
+            DoRefreshCalendarLight();
+        }
+
+        /// <summary>
+        /// Moon phases are marked when the month rows are built, so the months are built anew.
+        /// </summary>
+        private void mni1ShowMoonPhases_Click(object sender, RoutedEventArgs e)
+        {
+            Global.BasicSetup.ShowMoonPhases = !Global.BasicSetup.ShowMoonPhases;
+            Global.BasicSetup.SaveToXML();
+            mni1ShowMoonPhases.IsChecked = Global.BasicSetup.ShowMoonPhases;
+            DoRefreshCalendarLight();
+        }
+
+        /// <summary>
+        /// One item per language of Global.LANGUAGES, named in its own language; the current one
+        /// is checked. The items run LanguageSetupCmd with the language code.
+        /// </summary>
+        private void SetMni1ChangeLanguage()
+        {
+            mni1SetLanguage.Items.Clear();
+            foreach (string lang in Global.LANGUAGES)
+            {
+                mni1SetLanguage.Items.Add(new MenuItem()
+                {
+                    Header = new System.Globalization.CultureInfo(lang).NativeName,
+                    Command = LanguageSetupCmd,
+                    CommandParameter = lang,
+                    IsChecked = lang == Global.Lang.ToString().ToLower()
+                });
+            }
+        }
+
+        #endregion
+
         #region Window handling
 
         private void Window_PreviewKeyDown(object sender, KeyEventArgs e)

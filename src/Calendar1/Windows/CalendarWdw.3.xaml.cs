@@ -286,6 +286,161 @@ namespace Calendar1.Windows
             Current = this;
         }
 
+        /// <summary>
+        /// Redraws the calendar from memory: the rows of every month get the entries of the
+        /// selected groups again, then the month controls show them.
+        /// </summary>
+        public void DoUpdateCalendar()
+        {
+            for (int iMonth = 0; iMonth < _monthCalDats.Length; iMonth++)
+            {
+                _monthCalDats[iMonth].FillInEntries(_selGroups, CalRowVM.EntryClearMode.EntriesOnly);
+                _monthCalUCs[iMonth].SetData(_monthCalDats[iMonth]);
+            }
+        }
+
+        /// <summary>
+        /// Reloads all groups from their files and rebuilds the window with its current layout.
+        /// Changed private entries are written first; the undo command clears DataChanged before,
+        /// so its changes are dropped.
+        /// </summary>
+        public void DoRefreshCalendar()
+        {
+            CalUserSetup calUserSetup = CreateCurrentUserSetup();
+
+            if (_calEntryData.DataChanged)
+                _calEntryData.WriteToEntryFile();
+
+            _calEntryData.LoadEntries();
+            CreateCalendarWdw(_calEntryData.Groups, calUserSetup);
+        }
+
+        /// <summary>
+        /// Fills the existing month columns with the months of _calTimParams. With columns of
+        /// their own widths each width moves with its month.
+        /// </summary>
+        private void DoRefreshCalendarLight()
+        {
+            if (_differentColWidthMode)
+            {
+                // For example a step from March to May moves every width two columns to the left.
+                int cntShift = (_calTimParams.StartYear - _monthCalDats[0].Year) * 12 + _calTimParams.StartMonth - _monthCalDats[0].Month;
+                if (cntShift != 0)
+                    ShiftColumnWidths(cntShift);
+            }
+
+            int month = _calTimParams.StartMonth;
+            int year = _calTimParams.StartYear;
+            for (int iMonth = 0; iMonth < _calTimParams.CntMonth; iMonth++)
+            {
+                _monthCalDats[iMonth] = new MonthCalDataVM(month, year, _selGroups);
+                NextMonth(ref month, ref year);
+            }
+
+            // The rows of the old months are gone, as in CreateCalendarWdw.
+            _selectedCalRows.Clear();
+            _selEntries.Clear();
+            _selectionStartCalRow = _selectionEndCalRow = null;
+
+            DoUpdateCalendar();
+        }
+
+        /// <summary>
+        /// A snapshot of the window as a user setup: shown months, group selection and colours,
+        /// column widths (-1 while all columns are equal), window position and scroll offsets.
+        /// </summary>
+        public CalUserSetup CreateCurrentUserSetup()
+        {
+            int cntGroups = _allGroups.Count;
+            string[] allGroupNames = new string[cntGroups];
+            int[] fgColorIdxs = new int[cntGroups];
+            int[] bgColorIdxs = new int[cntGroups];
+            int[] textmarkerColorIdxs = new int[cntGroups];
+            bool[] isBold = new bool[cntGroups];
+            bool[] showCollision = new bool[cntGroups];
+            for (int i = 0; i < cntGroups; i++)
+            {
+                Group gr = _allGroups[i];
+                allGroupNames[i] = gr.Name;
+                fgColorIdxs[i] = gr.GroupFgColorIdx;
+                bgColorIdxs[i] = gr.GroupBgColorIdx;
+                textmarkerColorIdxs[i] = (int)gr.TextmarkerValue;
+                isBold[i] = gr.IsBold;
+                showCollision[i] = gr.ShowCollision;
+            }
+
+            double[] columnWidths = new double[CalUserSetup.MAX_CNT_MONTH];
+            for (int i = 0; i < columnWidths.Length; i++)
+                columnWidths[i] = (_differentColWidthMode && i < grdMonthCals.ColumnDefinitions.Count) ? grdMonthCals.ColumnDefinitions[i].ActualWidth : -1;
+
+            CalUserSetup calUserSetup = new CalUserSetup(_calTimParams.StartYear, _calTimParams.StartMonth, _calTimParams.CntMonth, 0,
+                                                         _selGroups.Select(g => g.Name).ToArray(), allGroupNames,
+                                                         fgColorIdxs, bgColorIdxs, textmarkerColorIdxs, isBold, showCollision, columnWidths,
+                                                         _calUserSetup.WindowTop, _calUserSetup.WindowLeft,
+                                                         _calUserSetup.WindowWidth, _calUserSetup.WindowHeight, WindowState);
+            calUserSetup.SetCntMonthsInPast(_calTimParams);
+            // A maximized or minimized window keeps the normal position stored last.
+            if (WindowState == WindowState.Normal && IsLoaded)
+                calUserSetup.StoreWindowPosAndSize(this);
+            calUserSetup.HorScrollOffset = scvMonths.HorizontalOffset;
+            calUserSetup.VertScrollOffset = scvMonths.VerticalOffset;
+            return calUserSetup;
+        }
+
+        /// <summary>
+        /// pMonth runs from 1 to 12; December is followed by January of the next year.
+        /// </summary>
+        private static void NextMonth(ref int pMonth, ref int pYear)
+        {
+            pMonth++;
+            if (pMonth > 12)
+            {
+                pMonth = 1;
+                pYear++;
+            }
+        }
+
+        /// <summary>
+        /// The width of each month column when all are equal and fill the window (never narrower
+        /// than the standard width): frame, vertical scroll bar and splitters are taken off first.
+        /// Sets _monthUCMinWith to a third of it.
+        /// </summary>
+        private double GetEqualMonthWidth(double pWindowWidth)
+        {
+            double windowWidth = (pWindowWidth > _standardWidth) ? pWindowWidth : _standardWidth;
+            int cntMonth = _calTimParams.CntMonth;
+            double equalWidth = Math.Floor((windowWidth - 2 * WINDOW_FRAME_WIDTH - SystemParameters.VerticalScrollBarWidth
+                                            - (cntMonth - 1) * WIDTH_GRIDSPLITTER) / cntMonth);
+            _monthUCMinWith = Math.Floor(equalWidth / 3);
+            return equalWidth;
+        }
+
+        /// <summary>
+        /// Fits the month columns to a new window width: equal columns get the new equal width,
+        /// columns of their own widths are all scaled by the same factor.
+        /// </summary>
+        private void ExpandCompressColWidths(double pNewWindowWidth)
+        {
+            _equalMonthUCWith = GetEqualMonthWidth(pNewWindowWidth);
+            double sumWidths = grdMonthCals.ColumnDefinitions.Sum(c => c.ActualWidth);
+            double factor = sumWidths > 0 ? _equalMonthUCWith * grdMonthCals.ColumnDefinitions.Count / sumWidths : 1;
+            foreach (ColumnDefinition colDef in grdMonthCals.ColumnDefinitions)
+            {
+                double colWidth = (_differentColWidthMode && sumWidths > 0) ? Math.Floor(colDef.ActualWidth * factor) : _equalMonthUCWith;
+                colDef.MinWidth = _monthUCMinWith;
+                colDef.Width = new GridLength(Math.Max(colWidth, _monthUCMinWith), GridUnitType.Pixel);
+            }
+        }
+
+        /// <summary>
+        /// Back to equal column widths, which the next CreateCalendarWdw applies.
+        /// </summary>
+        private void ResetColumnWidths()
+        {
+            _calUserSetup.ResetColumnWidths();
+            _differentColWidthMode = false;
+        }
+
         private void HandleCloseExecuted(object sender, ExecutedRoutedEventArgs e)
         {
             Close();

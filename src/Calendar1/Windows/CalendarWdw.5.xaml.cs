@@ -4,10 +4,14 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Shapes;
 using System.ComponentModel;
 using System.Runtime.Serialization.Formatters.Binary;
 using Calendar1.Data;
 using Calendar1.Entities;
+using Calendar1.Windows.ViewModel;
 using Calendar1.Utilities;
 using System.Windows.Threading;
 
@@ -67,6 +71,27 @@ namespace Calendar1.Windows {
             i = 0;
             foreach (ColumnDefinition g in grdMonthCals.ColumnDefinitions) {
                 g.Width = new GridLength(columns[i++]);
+            }
+        }
+
+        /// <summary>
+        /// Remembers the width of the splitter's column (its Tag holds the column index) when a
+        /// drag begins.
+        /// </summary>
+        private void gspl_DragStarted(object sender, DragStartedEventArgs e) {
+            GridSplitter gspl = (GridSplitter)sender;
+            _colWidthAtLastDragStart = grdMonthCals.ColumnDefinitions[(int)gspl.Tag].Width.Value;
+        }
+
+        /// <summary>
+        /// The splitter moves the border between its column and the next one; the MinWidth
+        /// (_monthUCMinWith) of both columns limits it. A column that leaves its width at the drag
+        /// start ends the mode of equal widths, so its width is kept in the user setup.
+        /// </summary>
+        private void gspl_DragDelta(object sender, DragDeltaEventArgs e) {
+            GridSplitter gspl = (GridSplitter)sender;
+            if (grdMonthCals.ColumnDefinitions[(int)gspl.Tag].Width.Value != _colWidthAtLastDragStart) {
+                _differentColWidthMode = true;
             }
         }
 
@@ -181,6 +206,99 @@ namespace Calendar1.Windows {
         #endregion
 
         #region Layout
+        private bool _contentLoaded;
+
+        private DockPanel pnlMain;
+        private Menu menuBar;
+        private MenuItem mni0Country;
+        private MenuItem mni0DetailLevel;
+        private MenuItem mni1DetailLevelLow;
+        private MenuItem mni1DetailLevelMedium;
+        private MenuItem mni1DetailLevelHigh;
+        private MenuItem mni1ShowMoonPhases;
+        private MenuItem mni1SetLanguage;
+        private MenuItem mni0CalendarSettigns;
+        private ToolBar tlbCommon;
+        private ToolBar tlbReminding;
+        private Button btnSticker;
+        private ScrollViewer scvMonths;
+        /// <summary>
+        /// The grid of the month columns and the panel of the group selectors are printed, so
+        /// Printing and PrintViewUC read them.
+        /// </summary>
+        internal Grid grdMonthCals;
+        private ScrollViewer scvBottomArea;
+        private DockPanel BottomArea;
+        private DockPanel pnlControl;
+        private Button btnClose;
+        private Button btnOneMonthBackw;
+        private Button btnHalfPageBackw;
+        private Button btnPageBackw;
+        private Button btnOpenTextfile;
+        private Button btnSaveAsStandard;
+        private Button btnPageForw;
+        private Button btnHalfPageForw;
+        private Button btnOneMonthForw;
+        private TextBox tbxCntMonth;
+        private Button btnCntMonthMinus;
+        private Button btnCntMonthPLus;
+        private Button btnCntMonthSet;
+        private RadioButton rbnAllOff;
+        private RadioButton rbnAllOn;
+        private RadioButton rbnAllTerins;
+        private RadioButton rbnAllBirthdays;
+        private RadioButton rbnStartSetup;
+        private RadioButton rbnRadioMode;
+        private DockPanel dcpGroupSelectors;
+        private ScrollViewer scvGroupSelectors;
+        private Border brdGroupSelectors;
+        internal WrapPanel stpGroupSelectors;
+
+        /// <summary>
+        /// Adds one menu item per command to pMenu; the item takes its header from the command's
+        /// text. A null command adds a separator.
+        /// </summary>
+        private static void AddMenuItems(ItemsControl pMenu, params ICommand[] pCommands) {
+            foreach (ICommand cmd in pCommands) {
+                if (cmd == null) {
+                    pMenu.Items.Add(new Separator());
+                }
+                else {
+                    pMenu.Items.Add(new MenuItem() { Command = cmd });
+                }
+            }
+        }
+
+        /// <summary>
+        /// The context menu of the day rows: for one or no selected entry (ctmCalendar) or for
+        /// several (ctmMultiSelection). Both end with the three reminder items, the short-term
+        /// entry reminder third from the end, whose header HandleNewShortTermEntryReminderCanExecute
+        /// sets.
+        /// </summary>
+        private ContextMenu CreateDayRowsContextMenu(bool pMultiSelection) {
+            ContextMenu ctm = new ContextMenu();
+            ctm.DataContext = this;
+            if (pMultiSelection) {
+                AddMenuItems(ctm, DeleteEntries, null, CopyCmd, CutCmd, PasteCmd, SelectAll, null);
+            }
+            else {
+                AddMenuItems(ctm, NewEntry, EditEntry, DeleteEntry, DayView, null, CopyCmd, CutCmd, PasteCmd, ReDoCmd, SelectAll, null);
+            }
+            MenuItem mniTextmarker = new MenuItem() { Command = UseTextmarker };
+            Rectangle rctTextmarker = new Rectangle() { Width = 12, Height = 12 };
+            rctTextmarker.SetBinding(Shape.FillProperty, new Binding("CurTextmarkerColor"));
+            mniTextmarker.Icon = rctTextmarker;
+            ctm.Items.Add(mniTextmarker);
+            RoutedUICommand[] colorCmds = { SetTextmarkerColor1, SetTextmarkerColor2, SetTextmarkerColor3, SetTextmarkerColor4 };
+            for (int i = 0; i < colorCmds.Length; i++) {
+                MenuItem mniColor = new MenuItem() { Command = colorCmds[i] };
+                mniColor.SetBinding(UIElement.VisibilityProperty, new Binding("TextmarkerColor" + (i + 1) + "Visib"));
+                ctm.Items.Add(mniColor);
+            }
+            AddMenuItems(ctm, DeleteTextmarks, null, NewShortTermEntryReminder, NewShortTermReminder, ManageRemindersCmd);
+            return ctm;
+        }
+
         /// <summary>
         /// Builds the window layout and connects the event handlers
         /// </summary>
@@ -198,9 +316,14 @@ namespace Calendar1.Windows {
             StateChanged += new EventHandler(Window_StateChanged);
             LocationChanged += new EventHandler(Window_LocationChanged);
 
+            Resources.Add("ctmCalendar", CreateDayRowsContextMenu(false));
+            Resources.Add("ctmMultiSelection", CreateDayRowsContextMenu(true));
+
             ContextMenu = new ContextMenu();
             MenuItem mniContextInfo = new MenuItem();
             mniContextInfo.PreviewMouseUp += new MouseButtonEventHandler(MenuItem_PreviewMouseUp);
+            mniContextInfo.Header = TG.get("Gen_Info");
+            mniContextInfo.Click += new RoutedEventHandler(MenuItem_Click);
             ContextMenu.Items.Add(mniContextInfo);
 
             pnlMain = new DockPanel();
@@ -218,31 +341,53 @@ namespace Calendar1.Windows {
             mni0DetailLevel = new MenuItem();
             menuBar.Items.Add(mni0DetailLevel);
             mni1DetailLevelLow = new MenuItem();
+            mni1DetailLevelLow.Header = TG.get("DetailLevel_Low");
             mni1DetailLevelLow.Click += new RoutedEventHandler(mni1DetailLevelLow_Click);
             mni0DetailLevel.Items.Add(mni1DetailLevelLow);
             mni1DetailLevelMedium = new MenuItem();
+            mni1DetailLevelMedium.Header = TG.get("DetailLevel_Medium");
             mni1DetailLevelMedium.Click += new RoutedEventHandler(mni1DetailLevelMedium_Click);
             mni0DetailLevel.Items.Add(mni1DetailLevelMedium);
             mni1DetailLevelHigh = new MenuItem();
+            mni1DetailLevelHigh.Header = TG.get("DetailLevel_High");
             mni1DetailLevelHigh.Click += new RoutedEventHandler(mni1DetailLevelHigh_Click);
             mni0DetailLevel.Items.Add(mni1DetailLevelHigh);
 
             MenuItem mniView = new MenuItem();
+            mniView.Header = TG.get("CalWdw_mni_View");
             menuBar.Items.Add(mniView);
             mni1ShowMoonPhases = new MenuItem();
+            mni1ShowMoonPhases.Header = TG.get("CalWdw_mni_ShowMoonPhases");
+            mni1ShowMoonPhases.IsChecked = Global.BasicSetup.ShowMoonPhases;
             mni1ShowMoonPhases.Click += new RoutedEventHandler(mni1ShowMoonPhases_Click);
             mniView.Items.Add(mni1ShowMoonPhases);
             mni1SetLanguage = new MenuItem();
+            mni1SetLanguage.Header = TG.get("Cmd_SetLanguage");
             mniView.Items.Add(mni1SetLanguage);
             MenuItem mniLanguage = new MenuItem();
             mniLanguage.Click += new RoutedEventHandler(MenuItem_Click);
             mni1SetLanguage.Items.Add(mniLanguage);
+            AddMenuItems(mniView, null, ShowSticker, NormalizeColumnWidthCmd, RefreshCalendar);
 
+            // The calendar menu is a control panel click (_menuControlPanelClick): the Outlook
+            // commands then take the last selected group, not a group selector.
             MenuItem mniInfo = new MenuItem();
             mniInfo.PreviewMouseUp += new MouseButtonEventHandler(MenuItem_PreviewMouseUp);
+            mniInfo.Header = TG.get("CalWdw_mni_Calendar");
+            AddMenuItems(mniInfo, OpenCalFile, ChangeCalFile, null, NewEntry, SearchCmd, PrintCmd, null,
+                         OpenGroupWdw, NewGroup, NewTerminGroup, NewBDGroup, null,
+                         LoadPublicGroupFileFromDisk, LoadPublicGroupFileFromNet, LoadFromK1All, LoadFromK1Ferien, LoadFromK1Sport, ManagePublicGroups, null,
+                         LoadFromOutlookCalendar, WriteToOutlookCalendar, null,
+                         NewShortTermReminder, ManageRemindersCmd, CheckAlarms);
             menuBar.Items.Add(mniInfo);
 
             mni0CalendarSettigns = new MenuItem();
+            mni0CalendarSettigns.Header = TG.get("CalWdw_mni_Settings");
+            AddMenuItems(mni0CalendarSettigns, CalendarOptionssCmd, ColorSetupCmd, null, CheckVersionCmd, HelpCmd, UpgradeCmd, AboutCmd, null, BuyRequestCmd, ImportKeyFileCmd);
+            // Upgrade, buy request and key file import are offered by licence status only.
+            ((MenuItem)mni0CalendarSettigns.Items[5]).Visibility = HelpUpgradeVisibility;
+            ((MenuItem)mni0CalendarSettigns.Items[8]).Visibility = BuyRequestMIVisibility;
+            ((MenuItem)mni0CalendarSettigns.Items[9]).Visibility = BuyRequestMIVisibility;
             menuBar.Items.Add(mni0CalendarSettigns);
 
             // Toolbars
@@ -259,13 +404,20 @@ namespace Calendar1.Windows {
             tlbCommon.Style = commonToolBarStyle;
             Button btnInfo = new Button();
             btnInfo.PreviewMouseUp += new MouseButtonEventHandler(MenuItem_PreviewMouseUp);
+            btnInfo.Content = TG.get("Gen_Info");
+            btnInfo.Click += new RoutedEventHandler(MenuItem_Click);
             tlbCommon.Items.Add(btnInfo);
             btnSticker = new Button();
+            btnSticker.Command = ShowSticker;
+            btnSticker.ToolTip = ShowSticker.Text;
             tlbCommon.Items.Add(btnSticker);
             tbtToolBars.ToolBars.Add(tlbCommon);
 
             tlbReminding = new ToolBar();
             tlbReminding.Style = remindingToolBarStyle;
+            foreach (RoutedUICommand cmd in new RoutedUICommand[] { NewShortTermReminder, ManageRemindersCmd }) {
+                tlbReminding.Items.Add(new Button() { Command = cmd, Content = cmd.Text });
+            }
             tbtToolBars.ToolBars.Add(tlbReminding);
 
             // Month calendars
@@ -273,6 +425,7 @@ namespace Calendar1.Windows {
             scvMonths.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
             grdMonthCals = new Grid();
             grdMonthCals.PreviewKeyDown += new KeyEventHandler(grdMonthCals_PreviewKeyDown);
+            grdMonthCals.ContextMenu = (ContextMenu)Resources["ctmCalendar"];
             scvMonths.Content = grdMonthCals;
 
             // Bottom area
@@ -285,6 +438,8 @@ namespace Calendar1.Windows {
             scvBottomArea.Content = BottomArea;
 
             btnClose = new Button();
+            btnClose.Command = ApplicationCommands.Close;
+            btnClose.Content = TG.get("Gen_Close");
             DockPanel.SetDock(btnClose, Dock.Right);
             BottomArea.Children.Add(btnClose);
 
@@ -305,23 +460,47 @@ namespace Calendar1.Windows {
             btnPageForw = new Button();
             btnHalfPageForw = new Button();
             btnOneMonthForw = new Button();
+            // The page tooltips depend on the month count; CreateCalendarWdw sets them.
+            btnOneMonthBackw.Command = GoBwd1Cmd;
+            btnOneMonthBackw.Content = "\u25C4";
+            btnOneMonthBackw.ToolTip = TG.get("TT_MonthsBack1", "1");
+            btnHalfPageBackw.Command = GoBwd2Cmd;
+            btnHalfPageBackw.Content = "\u25C4\u25C4";
+            btnPageBackw.Command = GoBwd3Cmd;
+            btnPageBackw.Content = "\u25C4\u25C4\u25C4";
+            btnOpenTextfile.Command = OpenCalFile;
+            btnOpenTextfile.Content = OpenCalFile.Text;
+            btnSaveAsStandard.Content = TG.get("CalWdw_btn_SaveAsStandard");
+            btnPageForw.Command = GoFwd3Cmd;
+            btnPageForw.Content = "\u25BA\u25BA\u25BA";
+            btnHalfPageForw.Command = GoFwd2Cmd;
+            btnHalfPageForw.Content = "\u25BA\u25BA";
+            btnOneMonthForw.Command = GoFwd1Cmd;
+            btnOneMonthForw.Content = "\u25BA";
+            btnOneMonthForw.ToolTip = TG.get("TT_MonthsForward1", "1");
             foreach (Button btn in new Button[] { btnOneMonthBackw, btnHalfPageBackw, btnPageBackw, btnOpenTextfile,
                                                   btnSaveAsStandard, btnPageForw, btnHalfPageForw, btnOneMonthForw }) {
                 stpNavigation.Children.Add(btn);
             }
 
             tbxCntMonth = new TextBox();
+            tbxCntMonth.Width = 30;
+            tbxCntMonth.ToolTip = TG.get("Msg_WrongMonthCount", CalUserSetup.MIN_CNT_MONTH.ToString(), CalUserSetup.MAX_CNT_MONTH.ToString());
             tbxCntMonth.KeyUp += new KeyEventHandler(tbxCntMonth_KeyUp);
             tbxCntMonth.MouseWheel += new MouseWheelEventHandler(tbxCntMonth_MouseWheel);
             tbxCntMonth.PreviewMouseDown += new MouseButtonEventHandler(tbxCntMonth_PreviewMouseDown);
             stpNavigation.Children.Add(tbxCntMonth);
             btnCntMonthMinus = new Button();
+            btnCntMonthMinus.Content = "-";
             btnCntMonthMinus.Click += new RoutedEventHandler(btnCntMonthMinus_Click);
             stpNavigation.Children.Add(btnCntMonthMinus);
             btnCntMonthPLus = new Button();
+            btnCntMonthPLus.Content = "+";
             btnCntMonthPLus.Click += new RoutedEventHandler(btnCntMonthPLus_Click);
             stpNavigation.Children.Add(btnCntMonthPLus);
             btnCntMonthSet = new Button();
+            btnCntMonthSet.Content = "OK";
+            btnCntMonthSet.ToolTip = tbxCntMonth.ToolTip;
             btnCntMonthSet.Click += new RoutedEventHandler(btnCntMonthSet_Click);
             stpNavigation.Children.Add(btnCntMonthSet);
 
@@ -331,21 +510,27 @@ namespace Calendar1.Windows {
             BottomArea.Children.Add(stpGroupModes);
 
             rbnAllOff = new RadioButton();
+            rbnAllOff.Content = TG.get("CalWdw_rbn_AllOff");
             rbnAllOff.Click += new RoutedEventHandler(rbnAllOff_Click);
             stpGroupModes.Children.Add(rbnAllOff);
             rbnAllOn = new RadioButton();
+            rbnAllOn.Content = TG.get("CalWdw_rbn_AllOn");
             rbnAllOn.Click += new RoutedEventHandler(rbnAll_Click);
             stpGroupModes.Children.Add(rbnAllOn);
             rbnAllTerins = new RadioButton();
+            rbnAllTerins.Content = TG.get("CalWdw_rbn_AllEvents");
             rbnAllTerins.Click += new RoutedEventHandler(rbnAllTerins_Click);
             stpGroupModes.Children.Add(rbnAllTerins);
             rbnAllBirthdays = new RadioButton();
+            rbnAllBirthdays.Content = TG.get("CalWdw_rbn_AllBirthdays");
             rbnAllBirthdays.Click += new RoutedEventHandler(rbnAllBirthdays_Click);
             stpGroupModes.Children.Add(rbnAllBirthdays);
             rbnStartSetup = new RadioButton();
+            rbnStartSetup.Content = TG.get("CalWdw_rbn_StartSetup");
             rbnStartSetup.Click += new RoutedEventHandler(rbnStartSetup_Click);
             stpGroupModes.Children.Add(rbnStartSetup);
             rbnRadioMode = new RadioButton();
+            rbnRadioMode.Content = TG.get("CalWdw_rbn_RadioMode");
             rbnRadioMode.Click += new RoutedEventHandler(rbnRadioMode_Click);
             stpGroupModes.Children.Add(rbnRadioMode);
 

@@ -718,6 +718,58 @@ namespace Calendar1.Windows
             DoUpdateCalendar();
         }
 
+        /// <summary>
+        /// One selector per group in stpGroupSelectors; its Tag (and GroupSelIdx) is the index of
+        /// the group in _allGroups.
+        /// </summary>
+        private void CreateGroupSelectorsUCs()
+        {
+            stpGroupSelectors.Children.Clear();
+            _groupSelectorUCs = new GroupSelectorUC[_allGroups.Count];
+            for (int i = 0; i < _allGroups.Count; i++)
+            {
+                _groupSelectorUCs[i] = new GroupSelectorUC(_allGroups[i], i, GroupActivatedEH, GroupDeActivatedEH, GroupDoubleClick,
+                                                           GroupFgColorSelectedEH, GroupBgColorSelectedEH,
+                                                           GroupIsBoldChangedEH, GroupShowCollisionsChangedEH);
+                stpGroupSelectors.Children.Add(_groupSelectorUCs[i]);
+            }
+        }
+
+        /// <summary>
+        /// The selectors show the selection state of their groups again.
+        /// </summary>
+        private void DoUpdateGroupSelectors()
+        {
+            foreach (GroupSelectorUC vGroupSelUC in _groupSelectorUCs)
+            {
+                vGroupSelUC.IsChecked = vGroupSelUC.Group.IsSelected;
+            }
+        }
+
+        private void DeSelectAllGroups()
+        {
+            foreach (Group vGroup in _allGroups)
+            {
+                vGroup.IsSelected = false;
+            }
+            _selGroups.Clear();
+            _lastSelectedGroup = null;
+            DoUpdateCalendar();
+            DoUpdateGroupSelectors();
+        }
+
+        /// <summary>
+        /// A group chosen by hand no longer matches a preset of the radio buttons; the radio mode
+        /// stays on.
+        /// </summary>
+        private void ResetPreSelection()
+        {
+            foreach (RadioButton vRbn in new RadioButton[] { rbnAllOff, rbnAllOn, rbnAllTerins, rbnAllBirthdays, rbnStartSetup })
+            {
+                vRbn.IsChecked = false;
+            }
+        }
+
         public void GroupDoubleClick(int groupIdx)
         {
             var vTabWdw = new GroupTabsWdw(_calEntryData, _allGroups[groupIdx], Data.Global.Today.Year);
@@ -738,6 +790,44 @@ namespace Calendar1.Windows
         public void CalRowSelectedEH(CalRowVM pSelCalRow)
         {
             _lastSelectedCalRow = pSelCalRow;
+        }
+
+        /// <summary>
+        /// True when the selected rows (kept sorted by date) follow each other without a gap.
+        /// </summary>
+        private bool SelectionCompact()
+        {
+            for (int i = 1; i < _selectedCalRows.Count; i++)
+            {
+                if (_selectedCalRows[i].Date != _selectedCalRows[i - 1].Date.AddDays(1)) return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// No or one row counts as a single day, several rows in a row as compact, else divers.
+        /// </summary>
+        private DaySelectionKind GetDaySelectionKind()
+        {
+            if (_selectedCalRows.Count <= 1) return DaySelectionKind.Single;
+            return SelectionCompact() ? DaySelectionKind.Compact : DaySelectionKind.Divers;
+        }
+
+        /// <summary>
+        /// Selected entries of writable groups; a period counts once when both its ends are
+        /// selected.
+        /// </summary>
+        private int RealSelectedEntryCount()
+        {
+            int vCnt = 0;
+            foreach (Entry vEntry in _selEntries)
+            {
+                if (vEntry.Group != null && vEntry.Group.IsWritable)
+                {
+                    if (!(vEntry.IsEndOfPeriod && _selEntries.Contains(vEntry.PartnerEntry))) vCnt++;
+                }
+            }
+            return vCnt;
         }
 
         #endregion

@@ -340,6 +340,30 @@ namespace Calendar1.Windows {
       }
     }
 
+    /// <summary>
+    /// A text-marker colour item is hidden while its colour is the current one.
+    /// </summary>
+    public Visibility TextmarkerColor1Visib {
+      get {
+        return Global.ColorSetup.CurTextmarkerColorIdx != Consts.TM.Yellow ? Visibility.Visible : Visibility.Collapsed;
+      }
+    }
+    public Visibility TextmarkerColor2Visib {
+      get {
+        return Global.ColorSetup.CurTextmarkerColorIdx != Consts.TM.Green ? Visibility.Visible : Visibility.Collapsed;
+      }
+    }
+    public Visibility TextmarkerColor3Visib {
+      get {
+        return Global.ColorSetup.CurTextmarkerColorIdx != Consts.TM.Orange ? Visibility.Visible : Visibility.Collapsed;
+      }
+    }
+    public Visibility TextmarkerColor4Visib {
+      get {
+        return Global.ColorSetup.CurTextmarkerColorIdx != Consts.TM.Blue ? Visibility.Visible : Visibility.Collapsed;
+      }
+    }
+
     public CalendarTimeParams CalTimParams {
       get { return _calTimParams; }
     }
