@@ -687,15 +687,19 @@ namespace Calendar1.Windows
         /// </summary>
         private void SetMenu0Country(string pCountryShortcut)
         {
-            if (Global.Countries == null)
-                Global.LoadConutries();
-
             string header = CountryFileData.CountryName;
             if (CountryFileData.HasStates && Global.BasicSetup.StateIndex >= 0 && Global.BasicSetup.StateIndex < CountryFileData.StateNames.Length)
                 header += " - " + CountryFileData.StateNames[Global.BasicSetup.StateIndex];
             mni0Country.Header = header;
 
             mni0Country.Items.Clear();
+            // The countries are read when the menu opens first, as each country file is looked
+            // for on the website before the built-in one.
+            if (Global.Countries == null)
+            {
+                mni0Country.Items.Add(new MenuItem() { Header = "...", IsEnabled = false });
+                return;
+            }
             foreach (Country country in Global.Countries)
             {
                 bool isCurrent = country.Shortcut == pCountryShortcut;
@@ -706,6 +710,14 @@ namespace Calendar1.Windows
                 }
                 mni0Country.Items.Add(mniCountry);
             }
+        }
+
+        private void mni0Country_SubmenuOpened(object sender, RoutedEventArgs e)
+        {
+            if (Global.Countries != null)
+                return;
+            Global.LoadConutries();
+            SetMenu0Country(Global.BasicSetup.CountryShortcut);
         }
 
         /// <summary>

@@ -290,7 +290,7 @@ namespace Calendar1.Windows
         /// Redraws the calendar from memory: the rows of every month get the entries of the
         /// selected groups again, then the month controls show them.
         /// </summary>
-        public void DoUpdateCalendar()
+        private void DoUpdateCalendar()
         {
             for (int iMonth = 0; iMonth < _monthCalDats.Length; iMonth++)
             {
@@ -349,7 +349,7 @@ namespace Calendar1.Windows
         /// A snapshot of the window as a user setup: shown months, group selection and colours,
         /// column widths (-1 while all columns are equal), window position and scroll offsets.
         /// </summary>
-        public CalUserSetup CreateCurrentUserSetup()
+        private CalUserSetup CreateCurrentUserSetup()
         {
             int cntGroups = _allGroups.Count;
             string[] allGroupNames = new string[cntGroups];

@@ -313,6 +313,7 @@ namespace Calendar1.Windows {
             Closing += new CancelEventHandler(Window_Closing);
             Closed += new EventHandler(Window_Closed);
             Activated += new EventHandler(Window_Activated);
+            Title = Constants.Consts.ApplName;
             StateChanged += new EventHandler(Window_StateChanged);
             LocationChanged += new EventHandler(Window_LocationChanged);
 
@@ -336,6 +337,7 @@ namespace Calendar1.Windows {
 
             mni0Country = new MenuItem();
             mni0Country.Click += new RoutedEventHandler(mni0Country_Click);
+            mni0Country.SubmenuOpened += new RoutedEventHandler(mni0Country_SubmenuOpened);
             menuBar.Items.Add(mni0Country);
 
             mni0DetailLevel = new MenuItem();
@@ -503,6 +505,13 @@ namespace Calendar1.Windows {
             btnCntMonthSet.ToolTip = tbxCntMonth.ToolTip;
             btnCntMonthSet.Click += new RoutedEventHandler(btnCntMonthSet_Click);
             stpNavigation.Children.Add(btnCntMonthSet);
+
+            // Date and time, renewed by the clock timer
+            TextBlock tblCurDateTime = new TextBlock();
+            tblCurDateTime.HorizontalAlignment = HorizontalAlignment.Right;
+            tblCurDateTime.VerticalAlignment = VerticalAlignment.Center;
+            tblCurDateTime.SetBinding(TextBlock.TextProperty, new Binding("CurDateTimeText"));
+            pnlControl.Children.Add(tblCurDateTime);
 
             StackPanel stpGroupModes = new StackPanel();
             stpGroupModes.Orientation = Orientation.Horizontal;
