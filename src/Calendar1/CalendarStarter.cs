@@ -67,13 +67,6 @@ namespace Calendar1
          // Basic setup is loaded first because the country file and holiday descriptions below
          // depend on its country, state and detail level.
          Global.BasicSetup = BasicSetup.LoadFromXML();
-         // The texts were merged for the default language before the setup was known.
-         Langs lang;
-         if (Enum.TryParse(Global.BasicSetup.Language, true, out lang) && lang != Global.Lang)
-         {
-            Global.Lang = lang;
-            App.SetLanguageDictionary();
-         }
 
          _calEntryData = new CalEntryData();
          if (!_calEntryData.GetPrivateEntryFile(Global.EntryFilePath))

@@ -603,30 +603,7 @@ namespace Calendar1.Windows {
       }
 
       // --------------------------------------------------------
-      /// <summary>
-      /// The language items pass the language code. The texts are taken into the commands and
-      /// controls when a window is built, so this window closes without ending the program and a
-      /// new one opens with the current layout.
-      /// </summary>
       private void HandleLanguageSetupCmdExecuted(object sender, ExecutedRoutedEventArgs e) {
-         string lang = e.Parameter as string;
-         if(lang == null || lang == Global.Lang.ToString().ToLower()) {
-            return;
-         }
-         Global.BasicSetup.Language = lang;
-         Global.BasicSetup.SaveToXML();
-         Global.Lang = (Langs)Enum.Parse(typeof(Langs), lang, true);
-         App.SetLanguageDictionary();
-         Consts.Setup();
-
-         Global.CalUserStartSetup = this.CreateCurrentUserSetup();
-         _timer.Stop();
-         _windowCloseForLanguageChange = true;
-         this.Close();
-         if(_wdwSticker != null) {
-            _wdwSticker.Hide();
-         }
-         new CalendarStarter().CreateCalendarWdw();
       }
       // --------------------------------------------------------
       private void HandleCalendarSettingsCmdExecuted(object sender, ExecutedRoutedEventArgs e) {
