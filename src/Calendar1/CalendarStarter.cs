@@ -156,10 +156,9 @@ namespace Calendar1
          // not count as the first start of the day.
          IsFirstK1StartOfDay = ReadLastK1StartDate() < DateTime.Now.Date;
 
-         // The date is written only on the first start of a day, so later starts the same day find
-         // today and stay false.
-         if (IsFirstK1StartOfDay)
-            WriteLastK1StartDate();
+         // Written on every start (also the first one, which has no file yet), so the next day's
+         // first start finds an earlier date.
+         WriteLastK1StartDate();
 
          c1Wdw.Show();
       }

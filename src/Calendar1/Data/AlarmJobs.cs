@@ -21,13 +21,10 @@ namespace Calendar1.Data
         public int Count { get { return Reminders.Count; } }
         public AlarmJob this[int i] { get { return Reminders[i]; } }
 
-        public string ErrorText { get; set; }
-
         #region Constructor
         public AlarmJobs()
         {
             Reminders = new List<AlarmJob>();
-            ErrorText = string.Empty;
         }
         #endregion
 
@@ -45,12 +42,7 @@ namespace Calendar1.Data
 
         public bool SaveToXMLFile()
         {
-            bool ok = Util.WriteToXML<AlarmJobs>(this, FilePath);
-            if (ok)
-                ErrorText = string.Empty;
-            else
-                ErrorText = "Fehler beim Schreiben auf <" + FilePath + ">" + Util.ErrorText;
-            return ok;
+            return Util.WriteToXML<AlarmJobs>(this, FilePath);
         }
 
         static string FilePath { get { return Path.Combine(Global.ApplDir, AlarmJobsXML_Fn); } }
