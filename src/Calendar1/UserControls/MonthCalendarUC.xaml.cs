@@ -181,9 +181,14 @@ namespace Calendar1.UserControls
             SelectFromTo(0, pTo);
         }
 
+        /// <summary>
+        /// Every row is reported as added: the window's select-all command empties its selection
+        /// before.
+        /// </summary>
         public void SelectAll()
         {
             BeginCodeSelection();
+            _selBeforeCode.Clear();
             dgrDays.SelectAll();
             EndCodeSelection(false, false);
         }

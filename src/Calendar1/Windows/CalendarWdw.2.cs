@@ -654,7 +654,8 @@ namespace Calendar1.Windows
 
         private void rbnStartSetup_Click(object sender, RoutedEventArgs e)
         {
-            Global.CalUserStartSetup = CalUserSetup.LoadFromXML();
+            // Before the first save there is no start setup file yet.
+            Global.CalUserStartSetup = CalUserSetup.LoadFromXML() ?? CalUserSetup.GetInitialized();
             _calTimParams.StartYear = -1;
             RebuiltMonthCalUCs = true;
             CreateCalendarWdw(null, Global.CalUserStartSetup);

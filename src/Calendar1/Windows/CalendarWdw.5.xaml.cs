@@ -366,9 +366,6 @@ namespace Calendar1.Windows {
             mni1SetLanguage = new MenuItem();
             mni1SetLanguage.Header = TG.get("Cmd_SetLanguage");
             mniView.Items.Add(mni1SetLanguage);
-            MenuItem mniLanguage = new MenuItem();
-            mniLanguage.Click += new RoutedEventHandler(MenuItem_Click);
-            mni1SetLanguage.Items.Add(mniLanguage);
             AddMenuItems(mniView, null, ShowSticker, NormalizeColumnWidthCmd, RefreshCalendar);
 
             // The calendar menu is a control panel click (_menuControlPanelClick): the Outlook

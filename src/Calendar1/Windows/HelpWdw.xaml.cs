@@ -44,9 +44,8 @@ namespace Calendar1.Windows
         return;
         }
       this.CommandBindings.Add(new CommandBinding(ApplicationCommands.Find, this.HandleFindExecuted));
-      // Adds Ctrl+F to the global Close command's gestures, so each new HelpWdw adds another copy
-      // of this gesture.
-      ApplicationCommands.Close.InputGestures.Add(new KeyGesture(Key.F, ModifierKeys.Control));
+      // Ctrl+F searches the help text.
+      ApplicationCommands.Find.InputGestures.Add(new KeyGesture(Key.F, ModifierKeys.Control));
 
       this.InitializeComponent();
       

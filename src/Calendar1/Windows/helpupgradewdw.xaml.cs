@@ -39,9 +39,8 @@ namespace Calendar1.Windows {
       //  Start
 
       this.CommandBindings.Add (new CommandBinding (ApplicationCommands.Find, HandleFindExecuted));
-      // Ctrl+F is added to the global Close command gestures; this changes them for the whole
-      // application, not only this window.
-      ApplicationCommands.Close.InputGestures.Add (new KeyGesture (Key.F, ModifierKeys.Control));
+      // Ctrl+F searches the upgrade text.
+      ApplicationCommands.Find.InputGestures.Add (new KeyGesture (Key.F, ModifierKeys.Control));
 
 
       InitializeComponent ();

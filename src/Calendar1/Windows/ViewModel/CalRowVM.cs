@@ -20,10 +20,9 @@ namespace Calendar1.Windows.ViewModel
     public class CalRowVM : IComparable<CalRowVM>, INotifyPropertyChanged
     {
         /// <summary>
-        /// EntriesOnly empties the row for a new fill; EntriesAndHolidays also reads the holidays
-        /// of the day again, after the country, state or detail level changed.
+        /// EntriesOnly empties the row for a new fill.
         /// </summary>
-        public enum EntryClearMode { EntriesOnly, EntriesAndHolidays }
+        public enum EntryClearMode { EntriesOnly }
 
         /// <summary>
         /// One entry as the row shows it: its one-line text in the group's colours.
@@ -257,7 +256,6 @@ namespace Calendar1.Windows.ViewModel
             _isInPeriodCnt = 0;
             _weekText = string.Empty;
             _toolTipText = null;
-            if (pEntryClearMode == EntryClearMode.EntriesAndHolidays) ReadHolidays();
         }
 
         public void AddPeriodColorIdx(int pColorIdx)
