@@ -42,6 +42,15 @@ namespace Calendar1.Tests
         }
 
         [Fact]
+        public void GetEasterSunday_BaseOfTheEasterRelativeHolidays()
+        {
+            Assert.Equal(new DateTime(2024, 3, 31), PrivoVan.Util.GetEasterSunday(2024));
+            Assert.Equal(new DateTime(2026, 4, 5), PrivoVan.Util.GetEasterSunday(2026));
+            Assert.Equal(new DateTime(2038, 4, 25), PrivoVan.Util.GetEasterSunday(2038));
+            Assert.Equal(new DateTime(2285, 3, 22), PrivoVan.Util.GetEasterSunday(2285));
+        }
+
+        [Fact]
         public void GetCalendarWeek_YearEnd_BelongsToTheRightYear()
         {
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
