@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
 
 using Calendar1.Constants;
 using Calendar1.Data;
@@ -18,7 +20,7 @@ namespace Calendar1.Tests
         [Fact]
         public void PeriodHalves_WriteCopyOfBeginHalfCarriesTheEndIntoTheFileLine()
         {
-            Entry period = new Entry(null, new DateTime(2025, 3, 5, 10, 30, 0), new DateTime(2025, 3, 7), "Trip", "passport", 3, Consts.TM.NotSet);
+            Entry period = new Entry(null, new DateTime(2025, 3, 5, 10, 30, 0), new DateTime(2025, 3, 7), "Trip", "passport", 3, Consts.TM.Green);
             Entry from = period.FromEntry();
             Entry to = period.ToEntry();
             from.LinkToPartner(to);
@@ -26,8 +28,8 @@ namespace Calendar1.Tests
             Assert.True(from.IsBeginOfPeriod && to.IsEndOfPeriod && to.PartnerEntry == from);
             Assert.Equal(DateTime.MinValue, from.ToDate);
             Assert.Equal(new DateTime(2025, 3, 7), to.Date);
-            Assert.Equal("05.03.2025 10:30 - 07.03.2025", period.DatesToEditDlgStr());
-            Assert.Equal("05.03.2025 10:30 - 07.03.2025 Trip   # passport  #*  Alarm=3", from.CloneForWrite().ToCalFileLine(4));
+            Assert.Equal("05.03.2025 10:30 - 07.03.2025", InCulture("de-DE", period.DatesToEditDlgStr));
+            Assert.Equal("05.03.2025 10:30 - 07.03.2025 Trip   # passport  #*  Alarm=3 TM=2", InCulture("de-DE", () => from.CloneForWrite().ToCalFileLine(4)));
             Assert.Equal(DateTime.MinValue, from.ToDate);
         }
 
@@ -35,10 +37,29 @@ namespace Calendar1.Tests
         public void ToCalFileLine_SingleDateWithoutAlarm_DeactivatedAsCommentLine()
         {
             Entry single = new Entry(null, new DateTime(2025, 12, 24), DateTime.MinValue, "Xmas", null);
-            Assert.Equal("24.12.2025 Xmas", single.ToCalFileLine(0));
+            Assert.Equal("24.12.2025 Xmas", InCulture("de-DE", () => single.ToCalFileLine(0)));
 
             single.Deaktivated = true;
-            Assert.Equal("#x 24.12.2025 Xmas", single.ToCalFileLine(0));
+            Assert.Equal("#x 24.12.2025 Xmas", InCulture("de-DE", () => single.ToCalFileLine(0)));
+        }
+
+        [Fact]
+        public void ToCalFileLine_DateReadsBackAsTheParserReadsIt_UnderTheCurrentCulture()
+        {
+            Entry single = new Entry(null, new DateTime(2025, 12, 24), DateTime.MinValue, "Xmas", null);
+            foreach (string culture in new[] { "de-DE", "en-US", "ja-JP" })
+            {
+                DateTime read = InCulture(culture, () => { DateTime d; DateTime.TryParse(single.ToCalFileLine(0).Split(' ')[0], out d); return d; });
+                Assert.Equal(single.Date, read);
+            }
+        }
+
+        private static T InCulture<T>(string pCulture, Func<T> pFunc)
+        {
+            CultureInfo old = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(pCulture);
+            try { return pFunc(); }
+            finally { Thread.CurrentThread.CurrentCulture = old; }
         }
 
         [Fact]

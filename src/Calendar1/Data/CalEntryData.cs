@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using Microsoft.Office.Interop.Outlook;
 using PrivoVan;
+using Calendar1.Constants;
 using Calendar1.Entities;
 using Calendar1.Handler;
 using Calendar1.Utilities;
@@ -331,8 +332,8 @@ namespace Calendar1.Data
                 return null;
             }
             Group g = _groups.FirstOrDefault(gr => gr.Name == setup.OL_GroupName);
-            if (g == null)
-                g = new Group(setup.OL_GroupName);
+            if (g == null)  // birthdays only go into a birthday group
+                g = new Group(setup.OL_BirthdaysOnly ? Consts.BirthDayGroupSign + ":" + setup.OL_GroupName : setup.OL_GroupName);
             g.ClearEntries();
             g.IsOutlookGroup = true;
             foreach (AppointmentItem ai in items)
@@ -346,13 +347,17 @@ namespace Calendar1.Data
         }
 
         /// <summary>
-        /// Adds the Outlook group after the private groups, if it is not held yet.
+        /// Places the Outlook group after the private groups, if it is not among them yet (the
+        /// caller may have appended it to the same list already).
         /// </summary>
         public void SetOutlookGroup(Group pGroup)
         {
             pGroup.IsOutlookGroup = true;
-            if (!_groups.Contains(pGroup))
+            if (!_groups.Take(CountPrivateGroups).Contains(pGroup))
+            {
+                _groups.Remove(pGroup);
                 _groups.Insert(CountPrivateGroups, pGroup);
+            }
             DataChanged = true;
         }
 
@@ -378,6 +383,8 @@ namespace Calendar1.Data
                     ai.AllDayEvent = !e.HasTime;
                     ai.Start = e.Date;
                     ai.End = toDate != DateTime.MinValue ? toDate : (e.HasTime ? e.Date : e.Date.Date.AddDays(1));
+                    if (pGroup.Kind == Group.Kinds.Birthday)   // as the import reads birthdays
+                        ai.GetRecurrencePattern().RecurrenceType = OlRecurrenceType.olRecursYearly;
                     ai.Save();
                 }
             }

@@ -17,9 +17,8 @@ namespace Calendar1.Entities
         /// <summary> Reminding.LevelNotSet: the entry uses the reminding level of its group.
         /// </summary>
         private const int LEVEL_NOT_SET = -1;
-        /// <summary> Date and time formats of the entry file, read back by EntryFileLineParser.
+        /// <summary> Time format of the entry file, read back by EntryFileLineParser.
         /// </summary>
-        private const string FILE_DATE_FORMAT = "dd.MM.yyyy";
         private const string FILE_TIME_FORMAT = "HH:mm";
         /// <summary> A deactivated entry is written as a comment line ("#x"), which the parser skips.
         /// </summary>
@@ -93,6 +92,20 @@ namespace Calendar1.Entities
         /// </summary>
         public Entry PartnerEntry { get; set; }
         public Boolean Deaktivated { get; set; }
+
+        /// <summary> date format of the entry file: day, month and year dot-separated in the order of the
+        /// current culture, as EntryFileLineParser reads them (DateTime.TryParse under the current culture).
+        /// </summary>
+        private static String FileDateFormat
+        {
+            get
+            {
+                String _p = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;
+                if (_p.IndexOf('y') < _p.IndexOf('M'))
+                    return "yyyy.MM.dd";
+                return _p.IndexOf('M') < _p.IndexOf('d') ? "MM.dd.yyyy" : "dd.MM.yyyy";
+            }
+        }
 
         /// <summary> computed on each read from name and date.
         /// </summary>
@@ -218,15 +231,15 @@ namespace Calendar1.Entities
         /// </summary>
         public String DatesToEditDlgStr()
         {
-            String _s = DateStr(Date, FILE_DATE_FORMAT, FILE_TIME_FORMAT);
+            String _s = DateStr(Date, FileDateFormat, FILE_TIME_FORMAT);
             if (ToDate != DateTime.MinValue)
-                _s += " - " + DateStr(ToDate, FILE_DATE_FORMAT, FILE_TIME_FORMAT);
+                _s += " - " + DateStr(ToDate, FileDateFormat, FILE_TIME_FORMAT);
             return _s;
         }
 
         /// <summary> line of the entry file, read back by EntryFileLineParser:
         /// appointments "date [time] [- date [time]] name", birthdays "name date",
-        /// then "# comment" and "#* Alarm=n" when set. pMaxNameLength aligns the comments.
+        /// then "# comment" and "#* Alarm=n TM=n" when set. pMaxNameLength aligns the comments.
         /// </summary>
         public String ToCalFileLine(int pMaxNameLength)
         {
@@ -234,18 +247,20 @@ namespace Calendar1.Entities
             if (Deaktivated)
                 _sb.Append(DEACTIVATED_TAG);
             if (IsBirthday)
-                _sb.Append(Name.Trim().PadRight(pMaxNameLength) + "  " + Date.ToString(FILE_DATE_FORMAT, CultureInfo.InvariantCulture));
+                _sb.Append(Name.Trim().PadRight(pMaxNameLength) + "  " + Date.ToString(FileDateFormat, CultureInfo.InvariantCulture));
             else
             {
-                _sb.Append(DateStr(Date, FILE_DATE_FORMAT, FILE_TIME_FORMAT));
+                _sb.Append(DateStr(Date, FileDateFormat, FILE_TIME_FORMAT));
                 if (ToDate != DateTime.MinValue)
-                    _sb.Append(" - " + DateStr(ToDate, FILE_DATE_FORMAT, FILE_TIME_FORMAT));
+                    _sb.Append(" - " + DateStr(ToDate, FileDateFormat, FILE_TIME_FORMAT));
                 _sb.Append(" " + Name.Trim().PadRight(pMaxNameLength));
             }
             if (Comment.Length > 0)
                 _sb.Append("   # " + Comment);
-            if (AlarmLevel != LEVEL_NOT_SET)
-                _sb.Append("  #*  Alarm=" + AlarmLevel.ToString());
+            String _ctrl = (AlarmLevel != LEVEL_NOT_SET ? " Alarm=" + AlarmLevel.ToString() : String.Empty)
+                           + (TextmarkerValue != Consts.TM.NotSet ? " TM=" + ((int)TextmarkerValue).ToString() : String.Empty);
+            if (_ctrl.Length > 0)
+                _sb.Append("  #* " + _ctrl);
             return _sb.ToString().TrimEnd();
         }
 

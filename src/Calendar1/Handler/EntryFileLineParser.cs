@@ -157,6 +157,9 @@ namespace Calendar1.Handler {
                     alarm = -1;
                 }
             }
+            int tm;
+            if (Int32.TryParse(GetPropertyValue("TM", toks), out tm) && tm >= 0 && tm <= (int)Consts.TM.NotSet)
+               span = tm;
             
          }
          #endregion
@@ -240,6 +243,9 @@ namespace Calendar1.Handler {
                     return null;
                 }
             }
+            int tm;
+            if (Int32.TryParse(GetPropertyValue("TM", toks), out tm) && tm >= 0 && tm <= (int)Consts.TM.NotSet)
+               span = tm;
          }
          #endregion Control Tag
 
