@@ -140,7 +140,13 @@ namespace Calendar1
 
          // In alarm clock popup mode the entries are not loaded.
          if (Global.RunMode != Global.RunModeEn.AlarmClockPopup)
+         {
             _calEntryData.LoadEntries();
+            // Outlook's appointments are loaded at start when the Outlook import dialog asked for it.
+            Entities.Group olGroup = Global.BasicSetup.OL_LoadAtProgramStart ? _calEntryData.LoadOutlookEntries() : null;
+            if (olGroup != null)
+               _calEntryData.SetOutlookGroup(olGroup);
+         }
 
 
          return Result.Ok;

@@ -504,9 +504,9 @@ namespace Calendar1
       eeD.ShowDialog();
       if (eeD.Entry != null)
       {
-        // The edited entry replaces the original within its own group, and the change flag is set
-        // explicitly.
-        de.Entry.Group.ReplaceEntry(de.Entry, eeD.Entry);
+        // The edited entry replaces the original in the group chosen in the dialog, and the change
+        // flag is set explicitly.
+        _calEntryData.RepalceEntry(de.Entry, eeD.Entry);
         _calEntryData.DataChanged = true;
         UpdateWindow(-1);
       }
