@@ -53,15 +53,19 @@ namespace Calendar1.Tests
         [Fact]
         public void GetCalendarWeek_YearEnd_BelongsToTheRightYear()
         {
+            System.Globalization.CultureInfo old = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                DateUtils.CalendarWeek cw = DateUtils.GetCalendarWeek(new DateTime(2024, 12, 30));
+                Assert.Equal(2025, cw.Year);
+                Assert.Equal(1, cw.Week);
 
-            DateUtils.CalendarWeek cw = DateUtils.GetCalendarWeek(new DateTime(2024, 12, 30));
-            Assert.Equal(2025, cw.Year);
-            Assert.Equal(1, cw.Week);
-
-            cw = DateUtils.GetCalendarWeek(new DateTime(2021, 1, 3));
-            Assert.Equal(2020, cw.Year);
-            Assert.Equal(53, cw.Week);
+                cw = DateUtils.GetCalendarWeek(new DateTime(2021, 1, 3));
+                Assert.Equal(2020, cw.Year);
+                Assert.Equal(53, cw.Week);
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = old; }
         }
     }
 }
