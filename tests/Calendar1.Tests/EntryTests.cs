@@ -34,6 +34,25 @@ namespace Calendar1.Tests
         }
 
         [Fact]
+        public void CopiesOf_PastedPeriodHalvesFormOnePeriod_ALoneHalfBecomesAPlainEntry()
+        {
+            Entry period = new Entry(null, new DateTime(2026, 3, 3), new DateTime(2026, 3, 5), "Trip", null);
+            Entry from = period.FromEntry();
+            Entry to = period.ToEntry();
+            from.LinkToPartner(to);
+
+            List<Entry> pasted = Entry.CopiesOf(Entry.CopiesOf(new List<Entry> { from, to }, TimeSpan.Zero), TimeSpan.FromDays(7));
+            Assert.Same(pasted[1], pasted[0].PartnerEntry);
+            Assert.Same(pasted[0], pasted[1].PartnerEntry);
+            Assert.Same(to, from.PartnerEntry);
+            Assert.Equal("10.03.2026 - 12.03.2026 Trip", InCulture("de-DE", () => pasted[0].CloneForWrite().ToCalFileLine(0)));
+
+            Entry lone = Entry.CopiesOf(new List<Entry> { to }, TimeSpan.FromDays(1))[0];
+            Assert.False(lone.IsEndOfPeriod || lone.IsBeginOfPeriod || lone.PartnerEntry != null);
+            Assert.Equal("06.03.2026 Trip", InCulture("de-DE", () => lone.ToCalFileLine(0)));
+        }
+
+        [Fact]
         public void ToCalFileLine_SingleDateWithoutAlarm_DeactivatedAsCommentLine()
         {
             Entry single = new Entry(null, new DateTime(2025, 12, 24), DateTime.MinValue, "Xmas", null);
@@ -47,7 +66,7 @@ namespace Calendar1.Tests
         public void ToCalFileLine_DateReadsBackAsTheParserReadsIt_UnderTheCurrentCulture()
         {
             Entry single = new Entry(null, new DateTime(2025, 12, 24), DateTime.MinValue, "Xmas", null);
-            foreach (string culture in new[] { "de-DE", "en-US", "ja-JP" })
+            foreach (string culture in new[] { "de-DE", "en-US", "ja-JP", "th-TH" })
             {
                 DateTime read = InCulture(culture, () => { DateTime d; DateTime.TryParse(single.ToCalFileLine(0).Split(' ')[0], out d); return d; });
                 Assert.Equal(single.Date, read);

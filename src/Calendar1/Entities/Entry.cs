@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 
@@ -93,7 +94,7 @@ namespace Calendar1.Entities
         public Entry PartnerEntry { get; set; }
         public Boolean Deaktivated { get; set; }
 
-        /// <summary> date format of the entry file: day, month and year dot-separated in the order of the
+        /// <summary> date format of the entry file: day, month and year dot-separated in the order and calendar of the
         /// current culture, as EntryFileLineParser reads them (DateTime.TryParse under the current culture).
         /// </summary>
         private static String FileDateFormat
@@ -119,16 +120,16 @@ namespace Calendar1.Entities
         /// </summary>
         public int Age { get { return Global.Today.Year - Date.Year; } }
 
-        /// <summary> one line for a day row and the reminder popup, e.g. "10:30 Dentist" or "Anna (40)".
+        /// <summary> one line for the reminder popup, e.g. "10:30 Dentist" or "Anna (40)" (age reached this year).
         /// </summary>
-        public String CalRowStr
+        public String CalRowStr { get { return CalRowStrInYear(Global.Today.Year); } }
+        /// <summary> CalRowStr with the age reached in pYear, for a day row of that year.
+        /// </summary>
+        public String CalRowStrInYear(int pYear)
         {
-            get
-            {
-                if (IsBirthday)
-                    return Name.Trim() + " (" + Age + ")";
-                return (HasTime ? TimeStr + " " : String.Empty) + NameWithBeginEndPrefix.Trim();
-            }
+            if (IsBirthday)
+                return Name.Trim() + " (" + (pYear - Date.Year) + ")";
+            return (HasTime ? TimeStr + " " : String.Empty) + NameWithBeginEndPrefix.Trim();
         }
         /// <summary> name shown on the days of a period.
         /// </summary>
@@ -212,6 +213,26 @@ namespace Calendar1.Entities
             return (Entry)MemberwiseClone();
         }
 
+        /// <summary> copies of the entries, moved by pShift (ToDate only when set), for copy and paste:
+        /// the copied halves of one period are linked to each other, a half without its partner
+        /// in pEntries becomes a plain entry.
+        /// </summary>
+        public static List<Entry> CopiesOf(List<Entry> pEntries, TimeSpan pShift)
+        {
+            List<Entry> _copies = pEntries.ConvertAll(e => e.Clone());
+            foreach (Entry _c in _copies)
+            {
+                _c.Date += pShift;
+                if (_c.ToDate > DateTime.MinValue)
+                    _c.ToDate += pShift;
+                int _partnerIdx = _c.PartnerEntry == null ? -1 : pEntries.IndexOf(_c.PartnerEntry);
+                _c.PartnerEntry = _partnerIdx >= 0 ? _copies[_partnerIdx] : null;
+                _c.IsBeginOfPeriod &= _c.PartnerEntry != null;
+                _c.IsEndOfPeriod &= _c.PartnerEntry != null;
+            }
+            return _copies;
+        }
+
         /// <summary> copy to be written to the entry file: a begin half carries the end of its period as ToDate.
         /// </summary>
         public Entry CloneForWrite()
@@ -247,7 +268,7 @@ namespace Calendar1.Entities
             if (Deaktivated)
                 _sb.Append(DEACTIVATED_TAG);
             if (IsBirthday)
-                _sb.Append(Name.Trim().PadRight(pMaxNameLength) + "  " + Date.ToString(FileDateFormat, CultureInfo.InvariantCulture));
+                _sb.Append(Name.Trim().PadRight(pMaxNameLength) + "  " + Date.ToString(FileDateFormat, CultureInfo.CurrentCulture));
             else
             {
                 _sb.Append(DateStr(Date, FileDateFormat, FILE_TIME_FORMAT));
@@ -266,7 +287,7 @@ namespace Calendar1.Entities
 
         private static String DateStr(DateTime pDT, String pDateFormat, String pTimeFormat)
         {
-            String _s = pDT.ToString(pDateFormat, CultureInfo.InvariantCulture);
+            String _s = pDT.ToString(pDateFormat, CultureInfo.CurrentCulture);
             if (pDT.TimeOfDay != TimeSpan.Zero)
                 _s += " " + pDT.ToString(pTimeFormat, CultureInfo.InvariantCulture);
             return _s;

@@ -28,10 +28,7 @@ namespace Calendar1.Handler
     public static void Copy(List<Entry> pEntriesToCopy, DateTime pSourceAreaStartDate)
     {
       _entryBuffer.Clear();
-      foreach (Entry aEntry in pEntriesToCopy)
-      {
-        _entryBuffer.Add(aEntry.Clone());
-      }
+      _entryBuffer.AddRange(Entry.CopiesOf(pEntriesToCopy, TimeSpan.Zero));
       _sourceAreaStartDate = pSourceAreaStartDate;
     }
   }

@@ -53,6 +53,9 @@ namespace Calendar1.Windows
                 else
                 {
                     if (pAddedRows != null && pAddedRows.Count == 1) _selectionEndCalRow = pAddedRows[0];
+                    // After the months were rebuilt (paging), the range starts at the first row
+                    // reached with shift.
+                    if (_selectionStartCalRow == null) _selectionStartCalRow = _selectionEndCalRow;
                 }
             }
 
@@ -336,16 +339,15 @@ namespace Calendar1.Windows
                 // The offset is a whole TimeSpan, so entry times of day are kept. Dragging 3 May
                 // to 5 May adds 2 days to Date and ToDate.
                 TimeSpan ts = pDropDay.Date - _dragStartCalRowVM.Date;
+                // The halves of a period on that day stay linked to each other in the copies, a
+                // lone half is copied as a plain entry.
+                List<Entry> copies = Entry.CopiesOf(_dragStartCalRowVM.Entries, ts);
 
                 foreach (Entry e1 in _dragStartCalRowVM.Entries)
                 {
                     if (_dragDropEffects == DragDropEffects.Copy)
                     {
-                        // A ToDate of DateTime.MinValue means there is no end date, and it must
-                        // stay MinValue rather than be shifted.
-                        _calEntryData.AddEntry(new Entry(e1.Group, e1.Date + ts, e1.ToDate > DateTime.MinValue ? e1.ToDate + ts : DateTime.MinValue,
-                                                         e1.Name, e1.Comment, e1.AlarmLevel, e1.TextmarkerValue)
-                                               { IsBeginOfPeriod = e1.IsBeginOfPeriod, IsEndOfPeriod = e1.IsEndOfPeriod });
+                        _calEntryData.AddEntry(copies[_dragStartCalRowVM.Entries.IndexOf(e1)]);
                     }
                     else
                     {
@@ -383,9 +385,8 @@ namespace Calendar1.Windows
 
                     if (pDndEffects == DragDropEffects.Copy)
                     {
-                        _calEntryData.AddEntry(new Entry(pSourceEntry.Group, pSourceEntry.Date + ts, pSourceEntry.ToDate > DateTime.MinValue ? pSourceEntry.ToDate + ts : DateTime.MinValue,
-                                                 pSourceEntry.Name, pSourceEntry.Comment, pSourceEntry.AlarmLevel, pSourceEntry.TextmarkerValue)
-                                               { IsBeginOfPeriod = pSourceEntry.IsBeginOfPeriod, IsEndOfPeriod = pSourceEntry.IsEndOfPeriod });
+                        // A half of a period is copied as a plain entry.
+                        _calEntryData.AddEntry(Entry.CopiesOf(new List<Entry> { pSourceEntry }, ts)[0]);
                     }
                     else
                     {   //For moved Entries

@@ -398,6 +398,8 @@ namespace Calendar1.Windows {
          }
 
          if(dlgDayView.DataChanged) {
+            // Cut and text marker changes of the dialog are saved like any other entry change.
+            _calEntryData.DataChanged = true;
             CalUserSetup notifySetup = this.CreateCurrentUserSetup();
             PropChanged("CurTextmarkerColor");
             this.DoUpdateCalendar();

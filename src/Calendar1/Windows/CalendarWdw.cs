@@ -501,17 +501,15 @@ namespace Calendar1.Windows
                     // copied anchor. For example, copying from Mar 3 and pasting on Mar 10 moves
                     // each entry by 7 days.
                     var vTimeSpan = _selectedCalRows.First().Date - K1ClipBoard.SourceAreaStartDate;
-                    Entry vEntry = null;
-                    foreach (var vSE in K1ClipBoard.EntryBuffer)
+                    // Copies are added, so the clipboard buffer stays intact for repeated
+                    // pastes; the halves of a copied period are linked to each other.
+                    foreach (var vEntry in Entry.CopiesOf(K1ClipBoard.EntryBuffer, vTimeSpan))
                     {
-                        // Clones are added, so the clipboard buffer stays intact for repeated
-                        // pastes.
-                        vEntry = vSE.Clone();
-                        vEntry.Date = vSE.Date + vTimeSpan;
-                        // DateTime.MinValue marks an entry without an end date. It is kept as is
-                        // rather than shifted.
-                        vEntry.ToDate = (vSE.ToDate > DateTime.MinValue) ? vSE.ToDate + vTimeSpan : DateTime.MinValue;
-                        _calEntryData.AddEntry(vEntry);
+                        // A reload replaces the group objects: the entry goes into the current
+                        // group of the same name.
+                        vEntry.Group = _calEntryData.Groups.FirstOrDefault(g => g.Name == vEntry.Group.Name);
+                        if (vEntry.Group != null)
+                            _calEntryData.AddEntry(vEntry);
                     }
                     _calEntryData.DataChanged = true;
                     DoUpdateCalendar();

@@ -477,9 +477,8 @@ namespace Calendar1.Windows {
 		}
 
 		private void lvwEntriesOfDay_SelectionChanged(object sender, SelectionChangedEventArgs e) {
-			if (e.AddedItems.Count > 0)
-				_selEntries.Clear();
-			foreach (Entry selentry in e.AddedItems) {
+			_selEntries.Clear();
+			foreach (Entry selentry in lvwEntriesOfDay.SelectedItems) {
 				if (_selEntries.Contains(selentry) == false)
 					_selEntries.Add(selentry);
 			}

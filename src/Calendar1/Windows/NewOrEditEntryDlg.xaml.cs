@@ -502,9 +502,9 @@ namespace Calendar1.Windows
                 entryName = $"{_leftStr}{_entryRunningNbr.ToString()}{_rightStr}";
                 _entryRunningNbr++;
             }
-            // Every generated entry takes the group and comment of the parsed first entry; only
-            // dates and name vary.
-            _entries.Add(new Entry(_entry.Group, pDTFrom, pDtTo, entryName, _entry.Comment));
+            // Every generated entry takes the group, comment, reminder and textmarker of the parsed
+            // first entry; only dates and name vary.
+            _entries.Add(new Entry(_entry.Group, pDTFrom, pDtTo, entryName, _entry.Comment, _entry.AlarmLevel, _entry.TextmarkerValue));
         }
 
         private void AddEntryToList(DateTime pDTFrom)

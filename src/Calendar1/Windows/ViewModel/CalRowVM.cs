@@ -34,9 +34,9 @@ namespace Calendar1.Windows.ViewModel
             public SolidColorBrush Background { get; private set; }
             public FontWeight FontWeight { get; private set; }
 
-            public EntryView(Entry pEntry)
+            public EntryView(Entry pEntry, int pYear)
             {
-                Text = pEntry.CalRowStr;
+                Text = pEntry.CalRowStrInYear(pYear);
                 // Deactivated entries stay in the row, but dimmed.
                 Foreground = pEntry.Deaktivated ? Consts.NotImportantScb : Consts.GroupFgColors[pEntry.Group.GroupFgColorIdx];
                 Background = Consts.TextmarkerColors[(int)pEntry.TextmarkerResult];
@@ -271,7 +271,7 @@ namespace Calendar1.Windows.ViewModel
         /// </summary>
         public bool SetCalRowTextsAndColors(bool pPlaceWeekMark)
         {
-            _entryViews = SortedEntries().Select(e => new EntryView(e)).ToList();
+            _entryViews = SortedEntries().Select(e => new EntryView(e, _date.Year)).ToList();
 
             bool markDone = true;
             _weekText = string.Empty;
@@ -326,7 +326,7 @@ namespace Calendar1.Windows.ViewModel
 
             foreach (Entry e in SortedEntries())
             {
-                sb.Append(e.Group.Name + ": " + e.CalRowStr);
+                sb.Append(e.Group.Name + ": " + e.CalRowStrInYear(_date.Year));
                 if (!string.IsNullOrEmpty(e.Comment)) sb.Append("  (" + e.Comment + ")");
                 sb.AppendLine();
             }
