@@ -67,6 +67,8 @@ namespace Calendar1
          // Basic setup is loaded first because the country file and holiday descriptions below
          // depend on its country, state and detail level.
          Global.BasicSetup = BasicSetup.LoadFromXML();
+         // The texts merged at start are replaced by those of the saved language.
+         SetLanguage(Global.BasicSetup.Language);
 
          _calEntryData = new CalEntryData();
          if (!_calEntryData.GetPrivateEntryFile(Global.EntryFilePath))
@@ -167,6 +169,19 @@ namespace Calendar1
          WriteLastK1StartDate();
 
          c1Wdw.Show();
+      }
+
+      /// <summary>
+      /// Sets Global.Lang to the language code pLanguage ("en", "de") and merges its dictionaries
+      /// when it is not the current language.
+      /// </summary>
+      public static void SetLanguage(string pLanguage)
+      {
+         Langs lang = (Langs)Enum.Parse(typeof(Langs), pLanguage, true);
+         if (lang == Global.Lang)
+            return;
+         Global.Lang = lang;
+         App.SetLanguageDictionary();
       }
 
       private bool CreateDir(string pPath)

@@ -158,9 +158,6 @@ namespace Calendar1.Data
                 bs = new BasicSetup();
                 bs.SaveToXML();
             }
-            // The language is forced to English after every load, whatever the file contains.
-            bs.Language = "en";
-
             // ggf. zuletzt gespeicherten Proy-Server setzen
             Util.SetProxy(bs.ProxyNodeName, bs.ProxyPortNr);
 

@@ -606,6 +606,19 @@ namespace Calendar1.Windows {
 
       // --------------------------------------------------------
       private void HandleLanguageSetupCmdExecuted(object sender, ExecutedRoutedEventArgs e) {
+         string language = e.Parameter as string;
+         if(language == null || language == Global.Lang.ToString().ToLower()) {
+            return;
+         }
+         Global.BasicSetup.Language = language;
+         Global.BasicSetup.SaveToXML();
+         CalendarStarter.SetLanguage(language);
+         // The window is closed (saving as usual) without ending the process and opened again
+         // with the texts of the new language; its timer would go on refreshing the shared data.
+         _timer.Stop();
+         _windowCloseForLanguageChange = true;
+         Close();
+         new CalendarStarter().CreateCalendarWdw();
       }
       // --------------------------------------------------------
       private void HandleCalendarSettingsCmdExecuted(object sender, ExecutedRoutedEventArgs e) {
