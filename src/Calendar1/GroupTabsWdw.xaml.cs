@@ -36,12 +36,15 @@ namespace Calendar1
 
     private static LinearGradientBrush _listBoxLGB;
 
-    // Flag indicating if there are unsaved changes in the Group
+    // Set when the entry file was reloaded: the groups are new objects, which the caller must show
+    private bool _entriesReloaded;
+
+    // Flag indicating if there are unsaved changes in the Group, or new groups after a reload
     public bool DataChanged
     {
       get
       {
-        return _calEntryData != null ? _calEntryData.DataChanged : false;
+        return _entriesReloaded || (_calEntryData != null ? _calEntryData.DataChanged : false);
       }
     }
 
@@ -672,12 +675,16 @@ namespace Calendar1
 
     private void HandleOpenTextFileExecuted(object sender, ExecutedRoutedEventArgs e)
     {
+      // Unsaved changes are written first, so the editor shows them and the reload keeps them.
+      if (_calEntryData.DataChanged)
+        _calEntryData.WriteToEntryFile();
       _calEntryData.OpenEditor(true);
       // Entries are reloaded and the tabs rebuilt only if the file content changed while it was
       // open in the editor.
       if (_calEntryData.EntryFileContentChanged())
       {
         _calEntryData.LoadEntries();
+        _entriesReloaded = true;
         UpdateWindow(-1);
       }
     }

@@ -338,9 +338,11 @@ namespace Calendar1.Data
             g.IsOutlookGroup = true;
             foreach (AppointmentItem ai in items)
             {
-                // Outlook's end of a whole-day appointment is the following midnight
+                // Outlook's end of a whole-day appointment is the following midnight; the body is
+                // the comment, its line breaks tagged as the entry file writes them
                 DateTime toDate = ai.AllDayEvent ? ai.End.AddDays(-1) : ai.End;
-                g.AddEntry(new Entry(g, ai.Start, toDate.Date > ai.Start.Date ? toDate : DateTime.MinValue, ai.Subject, string.Empty));
+                g.AddEntry(new Entry(g, ai.Start, toDate.Date > ai.Start.Date ? toDate : DateTime.MinValue, ai.Subject,
+                                     (ai.Body ?? string.Empty).Replace(Environment.NewLine, EntryFileLineParser.NewLineTag)));
             }
             g.PadNamesToMaxName();
             return g;

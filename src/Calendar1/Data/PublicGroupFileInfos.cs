@@ -131,7 +131,7 @@ namespace Calendar1.Data
             // An earlier deactivated entry with the same URL is reactivated instead of being added
             // a second time. That path neither saves nor sets LastUrl.
             var xDeactivatedInternetFiles = _fileInfos.Where(
-                fi => fi.DsplPathUrl == pUrl && fi.Status == PublicGroupFileInfo.StatusE.Deaktiviert);
+                fi => fi.Url == pUrl && fi.Status == PublicGroupFileInfo.StatusE.Deaktiviert);
             if (xDeactivatedInternetFiles.Count() == 0)
             {
                 LastUrl = pUrl;

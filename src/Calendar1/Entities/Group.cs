@@ -490,6 +490,8 @@ namespace Calendar1.Entities
 
         public void Adapt(Group pOther)
         {
+            // The name too: a downloaded net group has the name its file gives it.
+            _name = pOther._name;
             Kind = pOther.Kind;
             // The entries are re-added through AddEntry, so each entry's Group is moved to this
             // group. Period entries that are already split are added one by one.

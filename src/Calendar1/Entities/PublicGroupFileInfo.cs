@@ -306,8 +306,7 @@ namespace Calendar1.Entities
       EntryId eId= new EntryId(pEntry);
 
       int pos= _markedEntries.IndexOf(eId);
-      // The count check guards against the lists going out of step, e.g. after CheckData clears
-      // only _markedEntries.
+      // The count check guards against the lists going out of step.
       if(pos >= 0 && pos < _textmarkerValues.Count)
         return _textmarkerValues[pos];
       return Consts.TM.NotSet;
@@ -319,10 +318,12 @@ namespace Calendar1.Entities
 
     public void CheckData()
     {
-      // Clears only the entries and leaves _textmarkerValues, so the later index check is what
-      // keeps lookups in range.
+      // The entries and their parallel textmarker values are cleared together, so their indexes
+      // stay paired.
       if(_markedEntries != null)
         _markedEntries.Clear();
+      if(_textmarkerValues != null)
+        _textmarkerValues.Clear();
     }
 
     //------------------------------------------------------------------------------------

@@ -177,6 +177,7 @@ namespace Calendar1.Windows {
             // The setup is captured before LoadEntries replaces the group objects. Reloading is
             // needed so the published group appears as public.
             CalUserSetup notifySetup = this.CreateCurrentUserSetup();
+            if(_calEntryData.DataChanged) _calEntryData.WriteToEntryFile();   // pending private changes first, as DoRefreshCalendar does
             _calEntryData.LoadEntries();
             this.CreateCalendarWdw(_calEntryData.Groups, notifySetup);
          }
@@ -779,6 +780,7 @@ namespace Calendar1.Windows {
          bool ok = Global.PublicGroupFileInfos.LoadNewDiskFileInfo();
          if(ok) {
             CalUserSetup notifyData = this.CreateCurrentUserSetup();
+            if(_calEntryData.DataChanged) _calEntryData.WriteToEntryFile();   // pending private changes first, as DoRefreshCalendar does
             _calEntryData.LoadEntries();
             this.CreateCalendarWdw(_calEntryData.Groups, notifyData);
             // The error text is shown after the reload, so groups that did load are still
@@ -801,6 +803,7 @@ namespace Calendar1.Windows {
             Global.PublicGroupFileInfos.LastUrl = dlg.Url;
             if(Global.PublicGroupFileInfos.HasError == false) {
                CalUserSetup notifyData = this.CreateCurrentUserSetup();
+               if(_calEntryData.DataChanged) _calEntryData.WriteToEntryFile();   // pending private changes first, as DoRefreshCalendar does
                _calEntryData.LoadEntries();
                this.CreateCalendarWdw(_calEntryData.Groups, notifyData);
             }
@@ -828,6 +831,7 @@ namespace Calendar1.Windows {
                bool ok = Global.PublicGroupFileInfos.LoadNewNetFileInfo(dlg.Url, dlg.Filter);
                if(ok) {
                   CalUserSetup notifyData = this.CreateCurrentUserSetup();
+                  if(_calEntryData.DataChanged) _calEntryData.WriteToEntryFile();   // pending private changes first, as DoRefreshCalendar does
                   _calEntryData.LoadEntries();
                   this.CreateCalendarWdw(_calEntryData.Groups, notifyData);
                }

@@ -36,6 +36,7 @@ namespace Calendar1.Windows
                         // The current user setup is captured before the entries are reloaded. The
                         // rebuilt window can then keep the present layout and selections.
                         var vCalUserstup = CreateCurrentUserSetup();
+                        if (_calEntryData.DataChanged) _calEntryData.WriteToEntryFile();   // pending private changes first, as DoRefreshCalendar does
                         _calEntryData.LoadEntries();
                         // The whole window is rebuilt from the reloaded groups, so the new public
                         // group gets its own selector.
@@ -72,6 +73,7 @@ namespace Calendar1.Windows
                     if (rc)
                     {
                         var vCalUserstup = CreateCurrentUserSetup();
+                        if (_calEntryData.DataChanged) _calEntryData.WriteToEntryFile();   // pending private changes first, as DoRefreshCalendar does
                         _calEntryData.LoadEntries();
                         CreateCalendarWdw(_calEntryData.Groups, vCalUserstup);
                     }
@@ -205,8 +207,9 @@ namespace Calendar1.Windows
             if (rc == MessageBoxResult.Yes)
             {
                 var vRC = _calEntryData.MakePublicGroupToPrivate(vGrpSelCtrl.Group);
-                // The view is refreshed only when the conversion succeeded.
+                // The view is refreshed only when the conversion succeeded; else the user sees why.
                 if (vRC)DoRefreshCalendar();
+                else PrivoVan.MsgBoxes.Error(_calEntryData.ErrorText);
             }
         }
 

@@ -46,11 +46,12 @@ namespace Calendar1.Windows
             if (_group.IsPublic) cbxUpdateAllEntries.Visibility = Visibility.Collapsed;
 
             // Levels from 0 are days before the entry; LevelNever (and anything below 0) means no
-            // reminder.
-            if (_group.AlarmLevel >= 0)
+            // reminder. A public group reminds with the level of its file info (see Reminding).
+            int level = _group.IsPublic && _group.PublGrFiInfo != null ? _group.PublGrFiInfo.AlarmLevel : _group.AlarmLevel;
+            if (level >= 0)
             {
                 rbnDoAlarming.IsChecked = true;
-                tbxCntDaysBefore.Text = _group.AlarmLevel.ToString();
+                tbxCntDaysBefore.Text = level.ToString();
             }
             else
             {
