@@ -626,6 +626,8 @@ namespace Calendar1
 
     private void HandleNewGroupExecuted(object sender, ExecutedRoutedEventArgs e)
     {
+      if (!_calEntryData.MayAddPrivateGroup())
+        return;
       // A new group defaults to the kind of the currently selected group, or Person when none is
       // selected.
       NewGroupDlg ngD = new NewGroupDlg(_calEntryData, _selectedGroup, _selectedGroup != null ? _selectedGroup.Kind : Group.Kinds.Birthday);

@@ -263,6 +263,19 @@ namespace Calendar1.Data
         #endregion entries
 
         #region groups
+        /// <summary>
+        /// Calendar1-Free has at most Consts.MaxDisplayedGroups private groups: past that the user
+        /// gets the main window's message, the full-version page is opened and false returned.
+        /// </summary>
+        public bool MayAddPrivateGroup()
+        {
+            if (CountPrivateGroups < Consts.MaxDisplayedGroups)
+                return true;
+            MsgBoxes.Error(TG.get("Msg_MaxGroupCountReached", Consts.MaxDisplayedGroups.ToString()));
+            System.Diagnostics.Process.Start(TG.get("Gen_ApplUrlFullVersion"));
+            return false;
+        }
+
         public void InsertGroup(int pPos, Group pGroup)
         {
             _groups.Insert(Math.Max(0, Math.Min(pPos, _groups.Count)), pGroup);
@@ -319,7 +332,8 @@ namespace Calendar1.Data
         /// <summary>
         /// Loads the Outlook appointments from BasicSetup.OL_DaysBack days ago to OL_DaysForw days
         /// ahead into the group named BasicSetup.OL_GroupName (made when missing, see
-        /// SetOutlookGroup). Null on error, with ErrorText.
+        /// SetOutlookGroup). Null on error, with ErrorText, and when a new group is past the
+        /// free edition's limit (told to the user by MayAddPrivateGroup).
         /// </summary>
         public Group LoadOutlookEntries()
         {
@@ -332,6 +346,8 @@ namespace Calendar1.Data
                 return null;
             }
             Group g = _groups.FirstOrDefault(gr => gr.Name == setup.OL_GroupName);
+            if (g == null && !MayAddPrivateGroup())
+                return null;
             if (g == null)  // birthdays only go into a birthday group
                 g = new Group(setup.OL_BirthdaysOnly ? Consts.BirthDayGroupSign + ":" + setup.OL_GroupName : setup.OL_GroupName);
             g.ClearEntries();

@@ -120,7 +120,9 @@ namespace Calendar1.Windows
             var vOlsGroup = CalendarStarter.CalEntryData.LoadOutlookEntries();
             if (vOlsGroup == null)
             {
-                PrivoVan.MsgBoxes.Error(CalendarStarter.CalEntryData.ErrorText);
+                // An empty ErrorText: the group limit was reached, which the user has been told.
+                if (CalendarStarter.CalEntryData.ErrorText.Length > 0)
+                    PrivoVan.MsgBoxes.Error(CalendarStarter.CalEntryData.ErrorText);
                 return;
             }
             // An empty result is only reported. The group is still added and selected below, so

@@ -522,6 +522,8 @@ namespace Calendar1.Windows
 
         private void btnNewGroup_Click(object sender, RoutedEventArgs e)
         {
+            if (!_calEntryData.MayAddPrivateGroup())
+                return;
             NewGroupDlg ngDlg = new NewGroupDlg(_calEntryData, _entry.Group, _entry.Group.Kind);
             ngDlg.ShowDialog();   // Dies arbeitet mit Referenzen, is'klar
             if (ngDlg.Group != null)
