@@ -136,6 +136,8 @@ namespace Calendar1
          {
             WelcomeK1FreeWdw welcomeWindow = new WelcomeK1FreeWdw();
             welcomeWindow.ShowDialog();
+            // The daily AUTOSTART task of the default options, as the options dialog registers it.
+            Reminding.CreateScheduledTasksEntry(Global.CalendarOptions.AtComputerStart_DoStartCalendar || Global.CalendarOptions.AtComputerStart_DoRemind);
          }
 
          Global.WorkingInternetConnection = true;

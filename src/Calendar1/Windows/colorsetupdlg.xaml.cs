@@ -242,10 +242,8 @@ namespace Calendar1.Windows {
 
 
     void SetDesignRbns () {
-      // rbnDesign6 is not cleared here, so it stays checked once a setup no longer matches design
-      // 6.
       this.rbnDesign1.IsChecked = this.rbnDesign2.IsChecked = this.rbnDesign3.IsChecked = 
-           this.rbnDesign4.IsChecked = this.rbnDesign5.IsChecked = false;
+           this.rbnDesign4.IsChecked = this.rbnDesign5.IsChecked = this.rbnDesign6.IsChecked = false;
 
       // First match wins, so if two presets have the same values the lower number is shown.
       if (this._csWork.IsDesgin1 ()) {
@@ -304,6 +302,8 @@ namespace Calendar1.Windows {
       this.cbxMarkSaturday.IsChecked = this._csWork.MarkSaturdays;
       this.rbnMonthHeader3D.IsChecked = this._csWork.MonthHeader3D;
       this.rbnMonthHeaderPlain.IsChecked = !this._csWork.MonthHeader3D;
+      // Also after a design was picked, Save is enabled while the setup differs from the saved one.
+      this.btnSave.IsEnabled = !this._csWork.Equals (this._csOrig);
 
       // Cleared last, after all controls are set, so none of these assignments cause a
       // GetMaskFields round trip.
