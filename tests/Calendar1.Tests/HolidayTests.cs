@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 
 using Calendar1.Entities;
+using Calendar1.Handler;
 using Calendar1.Utilities;
 
 using Xunit;
@@ -8,8 +11,10 @@ using Xunit;
 namespace Calendar1.Tests
 {
     /// <summary>
-    /// Holiday lines of the country files and the calendar week shown once a week in the month view.
+    /// Holiday lines of the country files, the yearly holiday files from the website and the
+    /// calendar week shown once a week in the month view.
     /// </summary>
+    [Collection(SettingsFolder.Collection)]
     public class HolidayTests
     {
         [Fact]
@@ -39,6 +44,23 @@ namespace Calendar1.Tests
             Assert.Contains("Date", Holiday.ErrorText);
             Assert.Null(Holiday.Parse("Short 1 1 F", 2026, "BY"));
             Assert.Contains("Minimum", Holiday.ErrorText);
+        }
+
+        [Fact]
+        public void GetContent_YearlyFileFromTheWebsite_MovingHolidaysOfThatYearOnTheirDates()
+        {
+            using (SettingsFolder folder = new SettingsFolder())
+            {
+                string countries = Directory.CreateDirectory(Path.Combine(folder.Dir, "Countries")).FullName;
+                foreach (string file in new[] { "Holidays_2026_BRA.txt", "Holidays_2027_BRA.txt" })
+                    File.Copy(Website.PathOf("Countries", file), Path.Combine(countries, file));
+
+                List<Holiday> hds = AbsoluteHolidayFileHandler.GetContent("BRA", 2026).ConvertAll(line => Holiday.Parse(line, 2026, "SP"));
+                Assert.Equal(new[] { new DateTime(2026, 2, 16), new DateTime(2026, 2, 17), new DateTime(2026, 2, 18), new DateTime(2026, 10, 4), new DateTime(2026, 10, 25) },
+                             hds.ConvertAll(hd => hd.Date));
+                Assert.Equal("Carnival Monday", hds[0].Name);
+                Assert.Equal("Eleições, 2º turno", hds[4].Name);
+            }
         }
 
         [Fact]
