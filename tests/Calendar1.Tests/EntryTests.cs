@@ -6,6 +6,7 @@ using System.Threading;
 using Calendar1.Constants;
 using Calendar1.Data;
 using Calendar1.Entities;
+using Calendar1.Handler;
 
 using Xunit;
 
@@ -41,7 +42,8 @@ namespace Calendar1.Tests
             Entry to = period.ToEntry();
             from.LinkToPartner(to);
 
-            List<Entry> pasted = Entry.CopiesOf(Entry.CopiesOf(new List<Entry> { from, to }, TimeSpan.Zero), TimeSpan.FromDays(7));
+            K1ClipBoard.Copy(new List<Entry> { from, to }, from.Date);
+            List<Entry> pasted = Entry.CopiesOf(K1ClipBoard.EntryBuffer, new DateTime(2026, 3, 10) - K1ClipBoard.SourceAreaStartDate);
             Assert.Same(pasted[1], pasted[0].PartnerEntry);
             Assert.Same(pasted[0], pasted[1].PartnerEntry);
             Assert.Same(to, from.PartnerEntry);

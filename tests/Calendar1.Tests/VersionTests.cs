@@ -1,7 +1,6 @@
 using System;
-using System.Reflection;
 
-using Calendar1.Data;
+using Calendar1.Handler;
 
 using Xunit;
 
@@ -16,9 +15,7 @@ namespace Calendar1.Tests
         [Fact]
         public void GetVersionFromK1VersionFile_NewestVersionOfTheWebsiteTable()
         {
-            // NewVersionChecker is internal to the program; its public method is called by name.
-            MethodInfo read = typeof(Global).Assembly.GetType("Calendar1.Handler.NewVersionChecker").GetMethod("GetVersionFromK1VersionFile");
-            Assert.Equal(new Version(1, 1, 0, 0), read.Invoke(null, new object[] { Website.PathOf("Menue", "Versionen.html"), null }));
+            Assert.Equal(new Version(1, 1, 0, 0), NewVersionChecker.GetVersionFromK1VersionFile(Website.PathOf("Menue", "Versionen.html"), null));
         }
     }
 }
