@@ -36,15 +36,16 @@ namespace Calendar1
 
     private static LinearGradientBrush _listBoxLGB;
 
-    // Set when the entry file was reloaded: the groups are new objects, which the caller must show
-    private bool _entriesReloaded;
+    // Set when changes were written or the entry file reloaded here (new group objects): the caller
+    // must show the groups anew
+    private bool _writtenOrReloaded;
 
-    // Flag indicating if there are unsaved changes in the Group, or new groups after a reload
+    // Flag indicating if there are unsaved changes in the Group, or changes written or reloaded here
     public bool DataChanged
     {
       get
       {
-        return _entriesReloaded || (_calEntryData != null ? _calEntryData.DataChanged : false);
+        return _writtenOrReloaded || (_calEntryData != null ? _calEntryData.DataChanged : false);
       }
     }
 
@@ -679,14 +680,17 @@ namespace Calendar1
     {
       // Unsaved changes are written first, so the editor shows them and the reload keeps them.
       if (_calEntryData.DataChanged)
+      {
         _calEntryData.WriteToEntryFile();
+        _writtenOrReloaded = true;
+      }
       _calEntryData.OpenEditor(true);
       // Entries are reloaded and the tabs rebuilt only if the file content changed while it was
       // open in the editor.
       if (_calEntryData.EntryFileContentChanged())
       {
         _calEntryData.LoadEntries();
-        _entriesReloaded = true;
+        _writtenOrReloaded = true;
         UpdateWindow(-1);
       }
     }
