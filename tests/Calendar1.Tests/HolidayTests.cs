@@ -64,6 +64,17 @@ namespace Calendar1.Tests
         }
 
         [Fact]
+        public void HolidaysOfYear_StateChange_ReformationDayFreeInMecklenburgVorpommernNotInBerlin()
+        {
+            DateTime reformationDay = new DateTime(2026, 10, 31);
+            HolidaysOfYear.StateIndex = 7; // Mecklenburg-Vorpommern
+            Assert.True(HolidaysOfYear.GetInstance(2026).GetHolidayName(reformationDay).IsFree);
+
+            HolidaysOfYear.StateIndex = 2; // Berlin
+            Assert.False(HolidaysOfYear.GetInstance(2026).GetHolidayName(reformationDay).IsFree);
+        }
+
+        [Fact]
         public void GetEasterSunday_BaseOfTheEasterRelativeHolidays()
         {
             Assert.Equal(new DateTime(2024, 3, 31), PrivoVan.Util.GetEasterSunday(2024));

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 using Calendar1.Constants;
 using Calendar1.Entities;
@@ -8,8 +9,10 @@ using Xunit;
 namespace Calendar1.Tests
 {
     /// <summary>
-    /// Text markers that the user sets on the entries of a public group, kept in its file info.
+    /// Public groups: the text markers that the user sets on their entries, kept in the file info,
+    /// and the lock file of a group being edited.
     /// </summary>
+    [Collection(SettingsFolder.Collection)]
     public class PublicGroupFileInfoTests
     {
         [Fact]
@@ -25,6 +28,21 @@ namespace Calendar1.Tests
 
             Assert.Equal(Consts.TM.Blue, pgfi.GetTextmarkerValue(y));
             Assert.Equal(Consts.TM.NotSet, pgfi.GetTextmarkerValue(x));
+        }
+
+        [Fact]
+        public void RemoveLock_OwnFileOnly_LeavesTheLockOfAnotherUser()
+        {
+            using (SettingsFolder folder = new SettingsFolder())
+            {
+                PublicGroupFileInfo pgfi = new PublicGroupFileInfo(Path.Combine(folder.Dir, "Team.txt"));
+                Assert.True(pgfi.WriteGroupLockFile());
+                pgfi.RemoveLock(PublicGroupFileInfo.OwnFileOnly);
+                Assert.True(new PublicGroupFileInfo(pgfi.Path).WriteGroupLockFile());
+
+                pgfi.RemoveLock(PublicGroupFileInfo.OwnFileOnly);
+                Assert.True(File.Exists(pgfi.Path + ".LOCKED"));
+            }
         }
     }
 }

@@ -155,12 +155,15 @@ namespace Calendar1.Data
         public static CalUserSetup LoadFromXML()
         {
             // Null when nothing was read (e.g. no file yet): the caller then uses GetInitialized().
-            // A file without ColumnWidths or AllGroupNames throws below.
+            // A file without group names gets empty name lists, as GetInitialized() has.
             CalUserSetup CUS = PrivoVan.Util.ReadFromXML<CalUserSetup>(Global.UserSetupFilePath);
             if (CUS == null)
                 return null;
-            // Fewer than 12 stored widths are all replaced by -1, meaning no width has been set.
-            if (CUS.ColumnWidths.Length < 12)
+            CUS.AllGroupNames = CUS.AllGroupNames ?? new string[0];
+            CUS.SelGroupNames = CUS.SelGroupNames ?? new string[0];
+            // Missing or fewer than 12 stored widths are all replaced by -1, meaning no width has
+            // been set.
+            if (CUS.ColumnWidths == null || CUS.ColumnWidths.Length < 12)
             {
                 CUS.ColumnWidths = new double[] { -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 };
             }

@@ -334,7 +334,7 @@ namespace Calendar1.Data {
       // The lower two digits are the day of the month.
       int day = pDay % 100;
       DateTime dt = new DateTime(pYear, pMonth, day);
-      int diff = 1 - (int)dt.DayOfWeek; // negative values means, we have to go backward
+      int diff = wday - (int)dt.DayOfWeek; // negative values means, we have to go backward
       if (diff > 0) { diff -= 7; }
       return dt.AddDays(diff);
     }

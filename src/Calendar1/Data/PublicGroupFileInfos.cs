@@ -104,11 +104,11 @@ namespace Calendar1.Data
                     }
                     HasChanged = true;
                 }
-                if (xIsDirty)               // wenn etwas hinzugekommen ist
-                    SaveToXMLFile();
+                if (xIsDirty && !SaveToXMLFile())               // wenn etwas hinzugekommen ist
+                    xSb.Append(ErrorText);
             }
 
-            // xSb is never filled here, so this call always clears ErrorText.
+            // xSb holds only a failed save's error text, so this clears ErrorText otherwise.
             ErrorText = xSb.ToString();
             return xNewLoaded;
         }
@@ -119,8 +119,8 @@ namespace Calendar1.Data
         /// </summary>
         public Boolean LoadNewNetFileInfo(String pUrl, String pFilter)
         {
-            // The URL must download successfully before it is added or reactivated; on failure
-            // nothing in the list changes.
+            // The URL must download successfully before it is added or reactivated; on a failed
+            // download nothing in the list changes.
             Util.InternetResult xDlResult = Util.DownLoadFilePlus(pUrl, String.Empty);
             if (xDlResult != Util.InternetResult.Ok)
             {
@@ -129,22 +129,22 @@ namespace Calendar1.Data
                 return false;
             }
             // An earlier deactivated entry with the same URL is reactivated instead of being added
-            // a second time. That path neither saves nor sets LastUrl.
+            // a second time. That path does not set LastUrl. Either way the list is saved, and a
+            // failed save returns false with its ErrorText.
             var xDeactivatedInternetFiles = _fileInfos.Where(
                 fi => fi.Url == pUrl && fi.Status == PublicGroupFileInfo.StatusE.Deaktiviert);
             if (xDeactivatedInternetFiles.Count() == 0)
             {
                 LastUrl = pUrl;
                 FileInfos.Add(new PublicGroupFileInfo(pUrl, pFilter, true));     // eigetragen und "geprueft"
-                SaveToXMLFile();
-                ErrorText = String.Empty;
             }
             else            // war schon vorhanden und deaktiviert
             {
                 foreach (var xFi in xDeactivatedInternetFiles)
                     xFi.Status = PublicGroupFileInfo.StatusE.Aktiv;         // reaktivieren
             }
-            return true;
+            ErrorText = String.Empty;
+            return SaveToXMLFile();
         }
 
         public void DeleteFileInfo(Int32 pIdx)

@@ -354,7 +354,8 @@ namespace Calendar1.Entities
       string path = Path + ".LOCKED";
 
       // An existing lock file by anyone blocks this instance and sets ErrorText to "LOCKED". The
-      // check and the write are not atomic.
+      // file is created only if it does not exist yet, so of two users locking at the same moment
+      // the second one gets "LOCKED" too.
       if (File.Exists(path))
       {
         _errorText = "LOCKED";
@@ -363,7 +364,7 @@ namespace Calendar1.Entities
 
       try
       {
-        using (StreamWriter sw = new StreamWriter(path, false, Encoding.Unicode))
+        using (StreamWriter sw = new StreamWriter(new FileStream(path, FileMode.CreateNew), Encoding.Unicode))
         {
           sw.Write("\n  Locked by " + Environment.MachineName + @"\" + Environment.UserName + "\n");
           // Set inside the using, so a write failure after the file is opened still marks this
@@ -375,7 +376,7 @@ namespace Calendar1.Entities
       }
       catch (Exception x)
       {
-        _errorText = x.Message;
+        _errorText = File.Exists(path) ? "LOCKED" : x.Message;
         success = false;
       }
       return success;
@@ -389,9 +390,10 @@ namespace Calendar1.Entities
     public void RemoveLock(bool pAnyFile)
     {
       // OwnFileOnly removes only a lock this instance wrote. AnyFile also clears a lock left by
-      // other users.
+      // other users. Either way this instance no longer holds a lock afterwards.
       if (!pAnyFile && !_isLocked)
         return;
+      _isLocked = false;
 
       string path = Path + ".LOCKED";
       if (!File.Exists(path))

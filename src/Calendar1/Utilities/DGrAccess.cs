@@ -46,9 +46,9 @@ namespace Calendar1.Utilities
                 DataGridCellsPresenter presenter = GetVisualChild<DataGridCellsPresenter>(row);
                 if (presenter == null)
                 {
-                    // The presenter exists only once the cells are generated; scrolling to the
-                    // column forces that.
-                    grid.ScrollIntoView(row, grid.Columns[column]);
+                    // The presenter exists only once the cells are generated; scrolling the row's
+                    // data item to the column forces that.
+                    grid.ScrollIntoView(row.Item, grid.Columns[column]);
                     presenter = GetVisualChild<DataGridCellsPresenter>(row);
                 }
                 // Throws if the presenter is still null after scrolling.

@@ -55,12 +55,17 @@ namespace Calendar1.Utilities
 
                 // Print a display of the window at the scaled size.
                 ScaleTransform scaletrans = new ScaleTransform(scale, scale);
-                // LayoutTransform is left set after printing, so the window stays scaled on screen
-                // as well.
+                // The window's own LayoutTransform and size are set back after printing, so the
+                // window is laid out on screen as before.
+                Transform oldTransform = this.LayoutTransform;
+                Size sz_window = new Size(this.ActualWidth, this.ActualHeight);
                 this.LayoutTransform = scaletrans;
                 this.Measure(sz_scaled);
                 this.Arrange(new Rect(pt_upper_left, sz_scaled));
                 dialog.PrintVisual(this, "JobDescription");
+                this.LayoutTransform = oldTransform;
+                this.Measure(sz_window);
+                this.Arrange(new Rect(sz_window));
             }
         }
     }

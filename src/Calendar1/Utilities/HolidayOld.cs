@@ -33,13 +33,14 @@ namespace Calendar1.Utilities
             get { return _stateIndex; }
             set {
 
-                // Clearing the per-year list forces GetInstance_1 to rebuild each year with the
-                // new state's work-free flags. Without the clear, earlier years would keep the old
-                // state's entries.
+                // Clearing the per-year list and the single slot forces GetInstance_1 and
+                // GetInstance to rebuild each year with the new state's work-free flags. Without
+                // the clear, earlier years would keep the old state's entries.
                 if (_InstanceList != null)
                 {
                     _InstanceList.Clear();
                 }
+                _Instance = null;
                 _stateIndex = value; 
             }
         }
@@ -52,8 +53,8 @@ namespace Calendar1.Utilities
         #endregion //Properties
 
         /// <summary>
-        /// This is a single-slot cache that is rebuilt whenever another year is asked for. It is
-        /// separate from the list used by GetInstance_1 and GetHoliday.
+        /// This is a single-slot cache that is rebuilt whenever another year is asked for or the
+        /// state has changed. It is separate from the list used by GetInstance_1 and GetHoliday.
         /// </summary>
         public static HolidaysOfYear GetInstance(int pYear)
         {
@@ -251,7 +252,7 @@ namespace Calendar1.Utilities
                     this._holidays.Add(new HolidayOld(true, new DateTime(pYear, 01, 06), "Heilige Drei Könige", false));
                     this._holidays.Add(new HolidayOld(false, easter.AddDays(60), "Fronleichnam", false));
                     this._holidays.Add(new HolidayOld(true, new DateTime(pYear, 08, 15), "Mariä Himmelfahrt", false));
-                    this._holidays.Add(new HolidayOld(true, new DateTime(pYear, 10, 31), "Reformationstag", true));
+                    this._holidays.Add(new HolidayOld(true, new DateTime(pYear, 10, 31), "Reformationstag", false));
                     this._holidays.Add(new HolidayOld(true, new DateTime(pYear, 11, 01), "Allerheiligen ", false));
                     this._holidays.Add(new HolidayOld(false, this.GetBussUndBettag(), "Buß- und Bettag", false));
                     break;
@@ -296,7 +297,7 @@ namespace Calendar1.Utilities
                     this._holidays.Add(new HolidayOld(true, new DateTime(pYear, 01, 06), "Heilige Drei Könige", false));
                     this._holidays.Add(new HolidayOld(false, easter.AddDays(60), "Fronleichnam", false));
                     this._holidays.Add(new HolidayOld(true, new DateTime(pYear, 08, 15), "Mariä Himmelfahrt", false));
-                    this._holidays.Add(new HolidayOld(true, new DateTime(pYear, 10, 31), "Reformationstag", false));
+                    this._holidays.Add(new HolidayOld(true, new DateTime(pYear, 10, 31), "Reformationstag", true));
                     this._holidays.Add(new HolidayOld(true, new DateTime(pYear, 11, 01), "Allerheiligen ", false));
                     this._holidays.Add(new HolidayOld(false, this.GetBussUndBettag(), "Buß- und Bettag", false));
                     break;

@@ -113,7 +113,8 @@ namespace Calendar1.Utilities
             {
                int ixStart = line.IndexOf('>') + 1;
                int lastIx = line.LastIndexOf('<');
-               int len = lastIx - ixStart;
+               // A cell without a closing tag has no '<' after the '>' and gives an empty text.
+               int len = Math.Max(lastIx - ixStart, 0);
                versStr = line.Substring(ixStart, len);
             }
 
