@@ -312,6 +312,10 @@ namespace Calendar1
 
     private void mw_Closing(object sender, CancelEventArgs e)
     {
+      // The Escape gesture the constructor added to the shared Close command is removed again.
+      int n;
+      if ((n = ApplicationCommands.Close.InputGestures.Count) > 0)
+        ApplicationCommands.Close.InputGestures.RemoveAt(n - 1);
     }
 
     private void btnYearBackw_Click(object sender, RoutedEventArgs e)
@@ -442,7 +446,8 @@ namespace Calendar1
 
       if (e.AddedItems.Count < 1) return;
 
-      TabItem newTabItem = e.AddedItems[0] as TabItem;
+      // The selected tab, not the added one: a rebuild above (age sort left) has replaced the tabs.
+      TabItem newTabItem = tbcPanel.SelectedItem as TabItem;
       if (newTabItem != null)
       {
         _curLbx = newTabItem.Content as ListBox;
@@ -500,7 +505,9 @@ namespace Calendar1
         return;
 
       DisplayEntry de = lbItem.Tag as DisplayEntry;
-      if (de == null || de.Entry == null || de.Entry.Group == null)
+      // Double-click and a single search match call this directly, so the group's write right
+      // that HandleEditEntryCanExecute checks is checked here too.
+      if (de == null || de.Entry == null || de.Entry.Group == null || !de.Entry.Group.IsWritable)
         return;
 
       Entry entry = de.Entry;
@@ -860,12 +867,12 @@ namespace Calendar1
 
     /// <summary>
     /// Searches the current list box by entry reference and selects and scrolls to the first match.
-    /// It reads Items[0] before checking the count, so it expects at least one item.
+    /// An empty list (a new entry of another year or group) selects nothing.
     /// </summary>
     private void SelectEntry(Entry pEntry)
     {
       bool found = false;
-      bool done = false;
+      bool done = _curLbx.Items.Count == 0;
       int idx = 0;
       Entry curEntry = null;
       while (!found && !done)
@@ -890,7 +897,7 @@ namespace Calendar1
 
     /// <summary>
     /// Sets the background only on items whose entry is in the list. Passing Transparent undoes the
-    /// highlighting. Like SelectEntry, it reads the first item before checking the count.
+    /// highlighting. It reads the first item before checking the count.
     /// </summary>
     private void HighlightEntries(List<Entry> pEntryLis, Brush pHighlightBrush)
     {

@@ -107,12 +107,12 @@ namespace Calendar1.Windows
                                 minSelDT = h;
                             }
                         }
-                        // This takes the first column whose month number equals the range start's
-                        // month. That is the right column only when each month number appears once
-                        // in the view, so a range whose month is not shown throws.
-                        int i = _monthCalUCs.Where(r => r.Month == minSelDT.Month).First().Index;
+                        // This takes the column of the range start's month and year, so with 13 or
+                        // more months shown the later column of a month number is found too. A range
+                        // whose month is not shown throws.
+                        int i = _monthCalUCs.Where(r => r.Month == minSelDT.Month && _monthCalDats[r.Index].Year == minSelDT.Year).First().Index;
 
-                        if ((minSelDT.Month != maxSelDT.Month))
+                        if ((minSelDT.Month != maxSelDT.Month || minSelDT.Year != maxSelDT.Year))
                         {
                             // Day indexes in a month control are zero based, so day 1 is index 0.
                             // A range from 28 March to 3 May selects March from index 27, all of
@@ -122,7 +122,7 @@ namespace Calendar1.Windows
                             // This stops at the column of the end month. After the loop, i is that
                             // column unless it ran off the end. In that case the SelectTo call
                             // below would index past the array.
-                            while (i < _monthCalUCs.Length && _monthCalUCs[i].Month != maxSelDT.Month)
+                            while (i < _monthCalUCs.Length && (_monthCalUCs[i].Month != maxSelDT.Month || _monthCalDats[i].Year != maxSelDT.Year))
                             {
                                 _monthCalUCs[i].SelectAll();
                                 i++;
@@ -560,6 +560,11 @@ namespace Calendar1.Windows
                 }
             }
 
+            // The Escape gesture the constructor added to the shared Close command is removed again.
+            int n;
+            if ((n = ApplicationCommands.Close.InputGestures.Count) > 0)
+                ApplicationCommands.Close.InputGestures.RemoveAt(n - 1);
+
             // Skipped when the window is closed only to change language, so the app can reopen the
             // window instead of ending the process.
             if (!_windowCloseForLanguageChange) Environment.Exit(0);
@@ -892,6 +897,9 @@ namespace Calendar1.Windows
             if (Keyboard.FocusedElement is DataGridCell)
             {
                 char c = (char)KeyInterop.VirtualKeyFromKey(e.Key);
+                // Only the keys A-Z and 0-9 have their character as key code; a numeric keypad
+                // digit gives its digit, any other key (function keys, ...) no character.
+                if (c > 'Z') c = (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) ? (char)('0' + (e.Key - Key.NumPad0)) : '\0';
                 if (char.IsLetter(c) || char.IsDigit(c))
                 {
                     if ((Keyboard.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift)

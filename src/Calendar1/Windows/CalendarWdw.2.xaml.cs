@@ -246,7 +246,7 @@ namespace Calendar1.Windows{
             CommandBindings.Add(new CommandBinding(_showThisGroupOnly, HandleShowThisGroupOnlyExecuted, HandleShowThisGroupOnlyCanExecute));
             // Escape is added to the shared ApplicationCommands.Close gesture list, which belongs
             // to the whole application and not just this window. Each new instance of this window
-            // adds another Escape gesture to that same list.
+            // adds another Escape gesture to that same list; Window_Closed removes it again.
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Close, HandleCloseExecuted));
             ApplicationCommands.Close.InputGestures.Add(new KeyGesture(Key.Escape));
             // InitializeComponent runs after the command bindings are added. Any command

@@ -586,7 +586,8 @@ namespace Calendar1.Windows
              if (_dlgNewOrEditEntry.Entries.Count > 0 && _dlgNewOrEditEntry.Entry != null && _dlgNewOrEditEntry.Entry.Group != null)
              {
                 // A single appointment is either stored as one period over the connected selection
-                // or copied onto each selected row, keeping the time of day from the dialog.
+                // or copied onto each selected row, keeping the time of day from the dialog; with
+                // no row selected it is stored once on the dialog's date.
                 if (_dlgNewOrEditEntry.Entries.Count == 1 && _dlgNewOrEditEntry.Entry.Group.Kind == Group.Kinds.Termin)
                 {
                     Entry enttryTmp = _dlgNewOrEditEntry.Entries[0];
@@ -596,7 +597,7 @@ namespace Calendar1.Windows
                                                                enttryTmp.Name, enttryTmp.Comment,
                                                                enttryTmp.AlarmLevel, enttryTmp.TextmarkerValue));
                     }
-                    else if (_selectedCalRows.Count > -100)
+                    else if (_selectedCalRows.Count > 0)
                     {
                         string  rawPrefix = string.Empty;
                         string rawPostFix = string.Empty;

@@ -62,10 +62,10 @@ namespace Calendar1.Windows {
                   // For non-writable groups the value comes from PublGrFiInfo, not from the entry.
                   Consts.TM r = en.Group.PublGrFiInfo.GetTextmarkerValue(en);
                   if((int)r > 0) {
-                     en.Group.PublGrFiInfo.AddMarkedEntry(en, r);
+                     en.Group.PublGrFiInfo.AddMarkedEntry(en, Consts.TM.ExplDeleted);
                      en.TextmarkerValue = Consts.TM.ExplDeleted;
                      if(en.PartnerEntry != null) {
-                        en.Group.PublGrFiInfo.AddMarkedEntry(en.PartnerEntry, r);
+                        en.Group.PublGrFiInfo.AddMarkedEntry(en.PartnerEntry, Consts.TM.ExplDeleted);
                         en.PartnerEntry.TextmarkerValue = Consts.TM.ExplDeleted;
                      }
                      markedPublEntries++;
@@ -167,7 +167,7 @@ namespace Calendar1.Windows {
             Global.PublicGroupFileInfos.Add(new PublicGroupFileInfo(dlg.SelectedPath));
             // The private copy is deleted only after the file has been written and registered as
             // public, so the entries survive in the published file.
-            if(dlg.DeletePrivateGroup) {
+            if(s && dlg.DeletePrivateGroup) {
                _calEntryData.DeleteGroup(idx);
                _calEntryData.WriteToEntryFile();
             }

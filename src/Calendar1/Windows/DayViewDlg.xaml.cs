@@ -159,6 +159,9 @@ namespace Calendar1.Windows {
 				return;
 
 			foreach (Entry en in _selEntries) {
+				// Entries of read-only groups stay, as RealSelectedEntryCount and cut leave them out
+				if (en.Group != null && !en.Group.IsWritable)
+					continue;
 				_calRowVM.RemoveEntry(en);
 
 				_calEntryData.RemoveEntry(en);
@@ -205,7 +208,9 @@ namespace Calendar1.Windows {
 				_calRowVM.RemoveEntry(entry);
 
 				if (modified.ToDate == DateTime.MinValue) {
-					if (modified.Date.Day == _calRowVM.Date.Day && modified.Date.Month == _calRowVM.Date.Month)
+					// An appointment shows only in its own year, other kinds from their year on
+					if (modified.Date.Day == _calRowVM.Date.Day && modified.Date.Month == _calRowVM.Date.Month
+						&& (modified.Group.Kind == Calendar1.Entities.Group.Kinds.Termin ? modified.Date.Year == _calRowVM.Date.Year : modified.Date.Year <= _calRowVM.Date.Year))
 						_calRowVM.AddEntry(modified);
 				}
 				else {
@@ -498,6 +503,10 @@ namespace Calendar1.Windows {
 			int n;
 			if ((n = ApplicationCommands.Close.InputGestures.Count) > 0)
 				ApplicationCommands.Close.InputGestures.RemoveAt(n - 1);
+			// The other gestures the constructor added to the shared commands go as well
+			foreach (RoutedUICommand cmd in new RoutedUICommand[] { ApplicationCommands.Delete, ApplicationCommands.New, ApplicationCommands.Close, ApplicationCommands.Copy, ApplicationCommands.Cut })
+				if ((n = cmd.InputGestures.Count) > 0)
+					cmd.InputGestures.RemoveAt(n - 1);
 
 			Global.WindowDataTable.StoreWindowData("DayViewDlg", this);
 		}

@@ -117,12 +117,14 @@ namespace Calendar1.Windows
                 if (Entry != null && Entry.Group != null)
                 {
                     // A null result is taken as a cancelled edit and leaves the list unchanged. If
-                    // a different instance comes back, it takes the place of the old entry.
+                    // a different instance comes back, it takes the place of the old entry. The same
+                    // instance comes back for a deleted entry and for one left as it was; only the
+                    // one still in its group stays.
                     Entry NewEntry = this._motherWdw.HandleEditEntry(Entry);
                     if (NewEntry != null)
                     {
                         this._entriesFound.Remove(Entry);
-                        if (NewEntry != Entry) this._entriesFound.Add(NewEntry);
+                        if (NewEntry != Entry || Array.IndexOf(Entry.Group.Entries, Entry) >= 0) this._entriesFound.Add(NewEntry);
                         // Refresh is needed because a plain List raises no change notifications,
                         // so the view would not show the removal or the addition.
                         this._cvw.Refresh();
@@ -173,9 +175,12 @@ namespace Calendar1.Windows
 
             private void Window_Closed(object sender, EventArgs e)
             {
-                // Removes only the last added gesture, which is the Return gesture from the
-                // constructor.
+                // Removes the two gestures added in the constructor, the Return gesture and then
+                // the Escape gesture.
                 int lastIndex = ApplicationCommands.Close.InputGestures.Count;
+                if (lastIndex > 0)
+                    ApplicationCommands.Close.InputGestures.RemoveAt(lastIndex - 1);
+                lastIndex = ApplicationCommands.Close.InputGestures.Count;
                 if (lastIndex > 0)
                     ApplicationCommands.Close.InputGestures.RemoveAt(lastIndex - 1);
             }
