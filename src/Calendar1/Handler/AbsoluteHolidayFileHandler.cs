@@ -116,8 +116,10 @@ namespace Calendar1.Handler
             else
                 okay = false;
 
-            // if there are no new absolute holiday files, this has to be protocolled too
-            WriteLastNewAbsoluteHolFileCheckDate(absHolFileName);
+            // if there are no new absolute holiday files, this has to be protocolled too; a failed
+            // connection or copy is not, so the next start tries again
+            if ((res == Util.InternetResult.Ok || res == Util.InternetResult.UrlNotFound) && ErrorText == null)
+                WriteLastNewAbsoluteHolFileCheckDate(absHolFileName);
 
             return okay;
         }

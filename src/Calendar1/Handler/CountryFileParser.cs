@@ -131,8 +131,8 @@ namespace Calendar1.Handler
         {
             // Reloads when a different file is asked for, which resets errors and _lines for every
             // later getter.
-            if (_filePath != pFilePath || !IsReady)
-                Prepare(pFilePath);
+            if ((_filePath != pFilePath || !IsReady) && !Prepare(pFilePath))
+                return null;
 
             string country = null;
             bool countryFound = false;

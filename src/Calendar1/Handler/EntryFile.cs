@@ -216,7 +216,7 @@ namespace Calendar1.Handler
                                 nbrGroups++;
                             }
 
-                            if (CurrentGroup != null)
+                            if (CurrentGroup != null && !ignoringGroup)
                             {
                                 EntryFileLineParser.ParseGroupPropertyLine(txt, CurrentGroup);
 
@@ -309,7 +309,7 @@ namespace Calendar1.Handler
                 MsgBoxes.Warning(sbDlgPart.ToString() + _sbError.ToString(), title);
             }
             else
-                if (EntryFileLineParser.TTInfoOccured)
+                if (EntryFileLineParser.TTInfoOccured && !IsPublic)
                 {
                     WritePrivateGroups(_groups);
                 }
@@ -469,9 +469,11 @@ namespace Calendar1.Handler
 
             // Opens the file with the program associated with its type; proc can be null, in which
             // case there is nothing to wait for.
-            var proc = System.Diagnostics.Process.Start(Path);
-            if (pWaitForExit && proc != null)
-                proc.WaitForExit();
+            using (var proc = System.Diagnostics.Process.Start(Path))
+            {
+                if (pWaitForExit && proc != null)
+                    proc.WaitForExit();
+            }
 
             return true;
         }

@@ -188,7 +188,7 @@ namespace Calendar1.Handler {
                var isAgeOk = false;
                if (int.TryParse(tok2, out age) && age >= 0 && age <= MaxPlausisbleAge) {
                   isAgeOk = true;
-                  bDate = new DateTime(bDate.Year - age, bDate.Month, bDate.Day);
+                  bDate = bDate.AddYears(-age);
                   pLine = pLine.Replace(tok2, "");
                }
                if (isAgeOk)
@@ -305,7 +305,10 @@ namespace Calendar1.Handler {
          cnt++;
          if (cnt < toks1.Length) {
             var rest = toks1[cnt - 1];
-            var n = pLine.LastIndexOf(rest) + rest.Length;
+            var n = 0;
+            for (var k = 0; k < cnt - 1; k++)
+               n = pLine.IndexOf(toks1[k], n) + toks1[k].Length;
+            n = pLine.IndexOf(rest, n) + rest.Length;
             if (n >= 0)
                content = pLine.Substring(n).Trim();
          }

@@ -221,6 +221,9 @@ namespace Calendar1.Handler
           }
 
         }
+        int tm;
+        if (int.TryParse(GetPropertyValue("TM", toks), out tm) && tm >= 0 && tm <= (int)Consts.TM.NotSet)
+          tmColorNbr = tm;
       }
 
       // comment vorhanden ?
@@ -260,7 +263,7 @@ namespace Calendar1.Handler
             // A following number is read as an age and moves the year back. For example, "8.6.2011
             // 60" gives 8.6.1951. Any other token after the date is rejected as an implausible
             // age.
-            dt = new DateTime(dt.Year - age, dt.Month, dt.Day);
+            dt = dt.AddYears(-age);
             pLine = pLine.Replace(s, "");
           }
 
@@ -334,6 +337,9 @@ namespace Calendar1.Handler
           }
 
         }
+        int tm;
+        if (int.TryParse(GetPropertyValue("TM", toks), out tm) && tm >= 0 && tm <= (int)Consts.TM.NotSet)
+          tmColorNbr = tm;
       }
 
       // comment vorhanden ?
@@ -413,12 +419,15 @@ namespace Calendar1.Handler
       // suffix der Zeile,  wird für den Anzeigenamen des Termins verwendet
       string suffix = string.Empty;
       // j now points at the first token of the display text. toks1[j-1] is the last consumed date
-      // or time, and the text is taken from after its last occurrence in the line.
+      // or time, and the text is taken from after it, found by passing the tokens before it in turn.
       j++;
       if (j < toks1.Length)
       {
         string s2 = toks1[j - 1];
-        int ix = pLine.LastIndexOf(s2) + s2.Length;
+        int ix = 0;
+        for (int k = 0; k < j - 1; k++)
+          ix = pLine.IndexOf(toks1[k], ix) + toks1[k].Length;
+        ix = pLine.IndexOf(s2, ix) + s2.Length;
         if (ix >= 0)
           suffix = pLine.Substring(ix).Trim();
       }

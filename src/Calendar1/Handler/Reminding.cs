@@ -215,8 +215,8 @@ namespace Calendar1.Handler
 
 		///	<summary>
 		///	Lesen des Datums aus Text-Datei "LastAlarmcheckdate". Liegt das Datum
-		///	mehr als DaysPastMax Tage in der Vergangenheit, wird das heutige Datum
-		///	geliefert; fehlt die Datei oder ist sie unlesbar, MinValue.
+		///	mehr als DaysPastMax Tage in der Vergangenheit, wird das Datum vor
+		///	DaysPastMax Tagen geliefert; fehlt die Datei oder ist sie unlesbar, MinValue.
 		///	</summary>
 		private static DateTime ReadLastAlarmCheckDate()
 		{
@@ -237,7 +237,7 @@ namespace Calendar1.Handler
 							{
 								// Zu weit zurückliegendes Datum begrenzen
 								if ((_today - outDt).TotalDays > DaysPastMax)
-								{ outDt = _today; }
+								{ outDt = _today.AddDays(-DaysPastMax); }
 							}
 						}
 					}

@@ -108,8 +108,11 @@ namespace Calendar1.Handler
             bool success = true;
             try
             {
-                // Kept in the static field so that a later delete on XP reuses this instance.
-                _scheduledTasksXP = new ScheduledTasks();
+                // Kept in the static field so that a later delete or create on XP reuses this instance.
+                if (_scheduledTasksXP == null)
+                {
+                    _scheduledTasksXP = new ScheduledTasks();
+                }
                 Task newTask;
                 newTask = _scheduledTasksXP.CreateTask(pShortTermReminder.ID);
                 Assembly oThisAssembly = Assembly.GetExecutingAssembly();
