@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -30,10 +31,11 @@ namespace Calendar1.Dialogs
         {
             // The command texts and the Delete key gesture are set on the shared
             // ApplicationCommands instances, so they apply to every window using these commands.
-            // Each new dialog adds one more Delete gesture to that shared list.
+            // The Delete gesture is added only while that shared list lacks it.
             ApplicationCommands.Delete.Text = TG.get("Gen_Delete");
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Delete, DeleteFromListCmdH, DeleteFromListCanExec));
-            ApplicationCommands.Delete.InputGestures.Add(new KeyGesture(Key.Delete));
+            if (!ApplicationCommands.Delete.InputGestures.OfType<KeyGesture>().Any(g => g.Key == Key.Delete && g.Modifiers == ModifierKeys.None))
+                ApplicationCommands.Delete.InputGestures.Add(new KeyGesture(Key.Delete));
 
             ApplicationCommands.Open.Text = TG.get("Gen_Edit");
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Open,
@@ -75,6 +77,12 @@ namespace Calendar1.Dialogs
             this.Close();
         }
 
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            // Closing by the title bar or Alt+F4 stops the refresh too; a running timer would keep
+            // the closed window alive and reload the file every second.
+            _timer.Stop();
+        }
    
 
         /// <summary>

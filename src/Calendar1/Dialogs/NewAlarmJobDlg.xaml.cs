@@ -105,9 +105,9 @@ namespace Calendar1.Dialogs
     TimeSpan timeSpan=_entry.Date-now;
     if (timeSpan.TotalSeconds>0)
     {
-     // Days and seconds are dropped, so only the hour and minute parts of the remaining time are
-     // compared with the 15-minute default. For example, 9 min 40 s left proposes 9 minutes.
-     timeSpan=new TimeSpan(timeSpan.Hours,timeSpan.Minutes,0);
+     // Seconds are dropped, so the remaining time in whole minutes is compared with the 15-minute
+     // default. For example, 9 min 40 s left proposes 9 minutes.
+     timeSpan=new TimeSpan(timeSpan.Days,timeSpan.Hours,timeSpan.Minutes,0);
      if (timeSpan<remindBefore) remindBefore=timeSpan;
 
      tbxRemindBefore.Text=remindBefore.ToString("g");
@@ -155,8 +155,8 @@ namespace Calendar1.Dialogs
    tbxRemindIn.Text=PrivoVan.Util.HourMinuteStr(Data.Global.BasicSetup.RemindIn);
 
    SetRbns();
-   // This runs after the branches above, so At is checked even when Before was checked there.
-   rbnRemindAt.IsChecked=true;
+   // This runs after the branches above and checks At only when Before was not checked there.
+   if (rbnRemindBefore.IsChecked!=true) rbnRemindAt.IsChecked=true;
 
    tbxText.Focus();
    tbxText.SelectAll();

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -44,8 +45,9 @@ namespace Calendar1.Windows
         return;
         }
       this.CommandBindings.Add(new CommandBinding(ApplicationCommands.Find, this.HandleFindExecuted));
-      // Ctrl+F searches the help text.
-      ApplicationCommands.Find.InputGestures.Add(new KeyGesture(Key.F, ModifierKeys.Control));
+      // Ctrl+F searches the help text; the shared command gets the gesture only while it lacks it.
+      if (!ApplicationCommands.Find.InputGestures.OfType<KeyGesture>().Any(g => g.Key == Key.F && g.Modifiers == ModifierKeys.Control))
+        ApplicationCommands.Find.InputGestures.Add(new KeyGesture(Key.F, ModifierKeys.Control));
 
       this.InitializeComponent();
       

@@ -120,15 +120,6 @@ namespace Calendar1.Windows
 
         private void btnCreateGroup_Click(object sender, RoutedEventArgs e)
         {
-            // CheckDuplikateGroup returns true when the name is still free and false when it
-            // already exists.
-            if (CheckDuplikateGroup(tbxGroupName.Text) == false)
-            {
-                tbxGroupName.SelectAll();
-                tbxGroupName.Focus();
-                return;
-            }
-
             // The kind is re-read from the radio buttons, because the user may have changed the
             // preset passed to the constructor.
             _groupKind = this.GpxToKind();
@@ -147,19 +138,30 @@ namespace Calendar1.Windows
                 groupSign = groupSign + ":";
             }
             _groupNameWithPrefix = groupSign + groupPureName;
+
+            // CheckDuplikateGroup returns true when the name is still free and false when it
+            // already exists. It checks the name as it will be stored, with the sign the kind adds.
+            if (CheckDuplikateGroup(_groupNameWithPrefix) == false)
+            {
+                tbxGroupName.SelectAll();
+                tbxGroupName.Focus();
+                return;
+            }
            
             _group = new Group(_groupNameWithPrefix);
             // If the day count is invalid, return without closing so the user can correct the
-            // input. Nothing has been inserted at this point.
+            // input. Nothing has been inserted, so the group is dropped again: a dialog closed now
+            // reports no group.
             if (GetAlarmingData() == false)
-            { return; }
+            { _group = null; return; }
  
             // The index is -1 when nothing is selected. The new group then goes to position 0.
-            // With "nach", the index is raised by one, so selecting index 2 inserts the group at
-            // 3.
+            // The combo box lists only the non-public groups, so its index is taken to that group's
+            // place in the full list. With "nach", the place is raised by one.
             int pos = cbxGroup.SelectedIndex; // can be -1, because cbx List below templates
             if (pos >= 0)
             {
+                pos = _calEntryData.Groups.IndexOf(_calEntryData.Groups.Where(g => g.IsPublic == false).ElementAt(pos));
                 if (rbnAfter.IsChecked.Value) ++pos;
             }
             else

@@ -87,7 +87,12 @@ namespace Calendar1.Windows
 
         // Konstruktoren  Datumsauswahl  ohne pDaySelKind und pDlgIsReadOnly
         public NewOrEditEntryDlg(Entry pEntry, CalEntryData pCalEntryData, bool pRepeatAllowed)
-            : this(pEntry, pCalEntryData, DaySelectionKind.Single) { }
+            : this(pEntry, pCalEntryData, DaySelectionKind.Single)
+        {
+            // false takes the repeats away that the main constructor would offer.
+            _repeatAllowed = _repeatAllowed && pRepeatAllowed;
+            SetRepeatModeSelVis();
+        }
 
         // Konstruktoren  Datumsauswahl  ohne pDaySelKind und pDlgIsReadOnly
         public NewOrEditEntryDlg(Entry pEntry, CalEntryData pCalEntryData)
@@ -261,6 +266,13 @@ namespace Calendar1.Windows
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             Global.WindowDataTable.StoreWindowData("NewOrEditEntryDlg", this);
+            // Only save and delete close with DialogResult true; closing by the title bar returns
+            // nothing, as the cancel button does.
+            if (DialogResult != true)
+            {
+                _entries.Clear();
+                _entry = null;
+            }
         }
 
         private void btnSave_Click(object sender, RoutedEventArgs e)
@@ -328,6 +340,7 @@ namespace Calendar1.Windows
                     {
                         MsgBoxes.Warning(errStr);
                         dtPick.Focus();
+                        _entries.Clear();
                         return;
                     }
                 
@@ -459,7 +472,7 @@ namespace Calendar1.Windows
 
                 _cbxAutoNumerationIsChecked = cbxAutoNumeration.IsChecked;
 
-                this.Close();
+                this.DialogResult = true;
             }
             else
             {
@@ -600,9 +613,10 @@ namespace Calendar1.Windows
         private void expRepeatMode_Expanded(object sender, RoutedEventArgs e)
         {
             // Parses the mask first so the repeat labels and date limits can be based on the
-            // entered date; without a valid date the expander closes again.
-            _entry = GetEntryFromMask();
-            if (_entry == null)
+            // entered date; without a valid date the expander closes again. The parsed entry is kept
+            // apart, so the entry passed in stays for save.
+            Entry entry = GetEntryFromMask();
+            if (entry == null)
             {
                 MsgBoxes.Warning(TG.get("Reminding_Wrn_EnterDate"), TG.get("Gen_Hint"));
                 expRepeatMode.IsExpanded = false;
@@ -611,7 +625,7 @@ namespace Calendar1.Windows
             }
             else
             {
-                SetRepeatFields(_entry);
+                SetRepeatFields(entry);
             }
         }
 
@@ -874,7 +888,7 @@ namespace Calendar1.Windows
             // Datumsdependenten Checkbox-Texte setzen
             // -----------------------------------------
             int thDayOfWk = (e.Date.Day - 1) / 7 + 1;
-            tblEveryXthWeekdayOfMonth.Text = $"{TG.get("Gen_Every")} {thDayOfWk.ToString()}. {Consts.DayNames[(int)_entry.Date.DayOfWeek]} {TG.get("Gen_OfMonth")}";
+            tblEveryXthWeekdayOfMonth.Text = $"{TG.get("Gen_Every")} {thDayOfWk.ToString()}. {Consts.DayNames[(int)e.Date.DayOfWeek]} {TG.get("Gen_OfMonth")}";
             tblEveryXtDayOfMonth.Text = $"{TG.get("Gen_Every")} {e.Date.Day}{TG.get("Gen_Xth")} {TG.get("Gen_OfMonth")}";
 
             // Datepicker vorbereiten

@@ -119,16 +119,20 @@ namespace Calendar1.Windows
 			}
 
 			// None means nothing was ticked, so the window closes without asking. Any other answer
-			// except Yes keeps the window open so the user can change the ticks.
+			// except Yes keeps the window open so the user can change the ticks, and drops a request
+			// to open the calendar.
 			if (res == MessageBoxResult.None || res == MessageBoxResult.Yes)
 			{ Close(); }
+			else
+			{ DoOpenCalendar = false; }
 		}
 
 		private void btnOpenCalendar_Click(object sender, RoutedEventArgs e)
 		{
 			DoOpenCalendar = true;
 			// Goes through the close path so the confirmation question still applies. If the user
-			// declines, DoOpenCalendar stays true while the window remains open.
+			// declines, the window remains open and DoOpenCalendar is reset, so a later plain close
+			// does not open the calendar.
 			btnClose_Click(null, null);
 
 		}

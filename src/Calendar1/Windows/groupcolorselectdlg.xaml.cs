@@ -124,6 +124,8 @@ namespace Calendar1.Windows
             this._groupSelUC.GroupFgColor = this.SelectedFgColor;
             this._groupSelUC.GroupFgColorSelectInform(this._groupSelUC.GroupSelIdx, this.SelectedFgColorIdx);
             this._groupSelUC.ActivateGroup();
+
+            MonthCalendarUC.DragNDropAllowed = false;
             Application.Current.MainWindow.Activate();
         }
 

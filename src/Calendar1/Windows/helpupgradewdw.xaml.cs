@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -39,8 +40,9 @@ namespace Calendar1.Windows {
       //  Start
 
       this.CommandBindings.Add (new CommandBinding (ApplicationCommands.Find, HandleFindExecuted));
-      // Ctrl+F searches the upgrade text.
-      ApplicationCommands.Find.InputGestures.Add (new KeyGesture (Key.F, ModifierKeys.Control));
+      // Ctrl+F searches the upgrade text; the shared command gets the gesture only while it lacks it.
+      if (!ApplicationCommands.Find.InputGestures.OfType<KeyGesture> ().Any (g => g.Key == Key.F && g.Modifiers == ModifierKeys.Control))
+        ApplicationCommands.Find.InputGestures.Add (new KeyGesture (Key.F, ModifierKeys.Control));
 
 
       InitializeComponent ();

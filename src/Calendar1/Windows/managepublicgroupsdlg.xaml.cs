@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -35,9 +36,10 @@ namespace Calendar1.Windows
 		{
 			// commands
 			CommandBindings.Add(new CommandBinding(ApplicationCommands.Open, AkticeDeactiveCmdH, AkticeDeactiveCanExec));
-			// ApplicationCommands.Delete is a static shared command, so this gesture is added to
-			// every window that uses it, and again each time this dialog is constructed.
-			ApplicationCommands.Delete.InputGestures.Add(new KeyGesture(Key.Delete));
+			// ApplicationCommands.Delete is a static shared command, so this gesture applies to
+			// every window that uses it; it is added only while the command lacks it.
+			if (!ApplicationCommands.Delete.InputGestures.OfType<KeyGesture>().Any(g => g.Key == Key.Delete && g.Modifiers == ModifierKeys.None))
+				ApplicationCommands.Delete.InputGestures.Add(new KeyGesture(Key.Delete));
 			CommandBindings.Add(new CommandBinding(ApplicationCommands.Delete, DeleteFromListCmdH, DeleteFromListCanExec));
 			// The Cut command is reused to mean deleting the file from disk; it is not a clipboard
 			// cut.
@@ -333,6 +335,11 @@ namespace Calendar1.Windows
 
 				PropChanged("BtnAcDeacText");
 				PropChanged("BtnAcDeacTooltip");
+			}
+			else
+			{
+				// Nothing selected (e.g. the entry was removed): no command may act on the old one.
+				_pgfi = null;
 			}
 		}
 
