@@ -374,8 +374,8 @@ namespace PrivoVan
                 {
                     var bom = new byte[4];
                     // A file shorter than four bytes leaves the rest of the buffer as zeros. An
-                    // empty file then ends in the Default branch.
-                    fs.Read(bom, 0, 4);
+                    // empty or one-byte file then ends in the Default branch.
+                    int count = fs.Read(bom, 0, 4);
 
                     // Analyze the BOM
                     if (bom[0] == 0xff && bom[1] == 0xfe && !(bom[2] == 0 && bom[3] == 0))
@@ -403,7 +403,7 @@ namespace PrivoVan
                     {
                         rslt = Encoding.UTF7;
                     }
-                    else if (bom[0] > 0 && bom[1] == 0) // little endian code
+                    else if (count > 1 && bom[0] > 0 && bom[1] == 0) // little endian code
                     {
                         rslt = Encoding.Unicode;
                     }
@@ -617,7 +617,7 @@ namespace PrivoVan
 
             ErrorText = string.Empty;
             bool tempFileInUse = false;
-            ProxyChanged = true; // assume proxy has been changed
+            ProxyChanged = false; // assume proxy has not been changed
 
             WebClient webClient = null;
 
@@ -667,8 +667,9 @@ namespace PrivoVan
                 if (ProxyProb(msg)) // 1.Proxy problem ... open dialog window and allow user to specify server name / port respectively 
                 {
                     // The proxy dialog is shown at most once per process, which stops the
-                    // recursive retry below from prompting endlessly. After that, proxy errors
-                    // keep the preset result Ok and leave ErrorText empty.
+                    // recursive retry below from prompting endlessly. After that, or when the user
+                    // cancels the dialog, proxy errors return ProxyAuthentificatonRsequired.
+                    rslt = InternetResult.ProxyAuthentificatonRsequired;
                     if (!_proxyOneTimeOpened) // only avoid recursion
                     {
                         ProxyDlg pd = new ProxyDlg(_proxyServer, _proxyPortNr);
@@ -712,8 +713,8 @@ namespace PrivoVan
                     rslt = InternetResult.Unknown;
                 }
 
-                // In the proxy branch without a successful retry, rslt stays Ok, so ErrorText is
-                // not set. Callers cannot rely on Ok meaning the download worked.
+                // Only a successful proxy retry leaves rslt Ok here; every other failure sets
+                // ErrorText.
                 if (rslt != InternetResult.Ok)
                 {
                     ErrorText = ex.Message; // back door exit ...
@@ -757,7 +758,7 @@ namespace PrivoVan
             String rslt = null;
 
             ErrorText = string.Empty;
-            ProxyChanged = true; // assume proxy has been changed
+            ProxyChanged = false; // assume proxy has not been changed
 
             WebClient w = null;
 
@@ -837,6 +838,7 @@ namespace PrivoVan
         {
             // web-Source string ...
             string websrc = "";
+            HttpWebResponse r = null;
 
             try
             {
@@ -849,7 +851,7 @@ namespace PrivoVan
 
                 // WebProxy in die Request eindrueckeln ...
                 wr.Proxy = wp;
-                HttpWebResponse r = (HttpWebResponse)wr.GetResponse();
+                r = (HttpWebResponse)wr.GetResponse();
 
                 // mit Netstream/Streamreader einlesen ...
                 System.IO.Stream ResponseStream = r.GetResponseStream();
@@ -875,6 +877,14 @@ namespace PrivoVan
             catch (Exception ex)
             {
                 ErrorText = TG.get("Msg_ErrorReadingFromUrlViaProxy", pUrl, pProxyNode) + "\n\n" + ex.Message;
+            }
+            finally
+            {
+                // Closing the response also closes its stream and so the connection after an error.
+                if (r != null)
+                {
+                    r.Close();
+                }
             }
             #endregion
             return websrc;
@@ -1135,12 +1145,11 @@ namespace PrivoVan
 
             if (!string.IsNullOrEmpty(pSearchStr))
             {
-                // Only the first occurrence is examined. In "abc, abc" with "abc" found at 0 and
-                // followed by ',' it matches, but "xabc abc" returns false although the second one
-                // is a whole word.
+                // Each occurrence is examined until one stands as a whole word, so "xabc abc"
+                // matches by its second one.
                 int start = pText.IndexOf(pSearchStr);
                 int end = start + pSearchStr.Length;
-                if (start >= 0)
+                while (start >= 0 && !found)
                 {
                     if (start == 0 || IsLimiter(pText, start - 1))
                     {
@@ -1149,6 +1158,8 @@ namespace PrivoVan
                             found = true;
                         }
                     }
+                    start = pText.IndexOf(pSearchStr, start + 1);
+                    end = start + pSearchStr.Length;
                 }
             }
             return found;
@@ -1255,7 +1266,7 @@ namespace PrivoVan
                         }
                         // Matching is by case-insensitive substring of the folder name, and only
                         // direct subfolders of the default calendar are visited.
-                        subCals = pSubCalsFilter.Substring(idx).Trim().ToLower().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                        subCals = pSubCalsFilter.Substring(idx).Trim().ToLower().Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(c => c.Trim()).ToArray();
                     }
                     else
                     {
@@ -1305,9 +1316,8 @@ namespace PrivoVan
                 // Parse Category-Filter
                 //
                 String[] categories;
-                // Category entries are not trimmed or lowered here; OeIsValid lowers them, but a
-                // blank after a comma stays part of the name.
-                categories = !String.IsNullOrEmpty(pCategories) ? pCategories.Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries) : null;
+                // Category entries are trimmed but not lowered here; OeIsValid lowers them.
+                categories = !String.IsNullOrEmpty(pCategories) ? pCategories.Split(new Char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(c => c.Trim()).ToArray() : null;
 
                 // Evaluate total collection of collected oes by the entered filters
                 //
