@@ -517,7 +517,7 @@ namespace Calendar1
       {
         // The edited entry replaces the original in the group chosen in the dialog, and the change
         // flag is set explicitly.
-        _calEntryData.RepalceEntry(de.Entry, eeD.Entry);
+        _calEntryData.ReplaceEntry(de.Entry, eeD.Entry);
         _calEntryData.DataChanged = true;
         UpdateWindow(-1);
       }

@@ -224,7 +224,7 @@ namespace Calendar1.Data
         /// <summary>
         /// Replaces pOld by pNew; when the group of pNew is another one, the entry moves there.
         /// </summary>
-        public void RepalceEntry(Entry pOld, Entry pNew)
+        public void ReplaceEntry(Entry pOld, Entry pNew)
         {
             Group oldGroup = pOld.Group;
             if (pNew.Group == null || pNew.Group == oldGroup)

@@ -767,7 +767,7 @@ namespace Calendar1.Windows
             if (newEntry != null)
             {
                 selectedEntry = newEntry;
-                _calEntryData.RepalceEntry(pEntryToEdit, newEntry);
+                _calEntryData.ReplaceEntry(pEntryToEdit, newEntry);
 
                 int iSelEntry = _selEntries.IndexOf(pEntryToEdit);  // Ist der edierte Entry ein selektierter ?
                 if (iSelEntry >= 0)  // ja, dann ersetze in der Selectiosliste

@@ -193,7 +193,7 @@ namespace Calendar1.Windows {
 
 			Entry modified = dlg.Entry;
 			if (modified != null) {
-				_calEntryData.RepalceEntry(entry, modified);
+				_calEntryData.ReplaceEntry(entry, modified);
 
 				int itm = _selEntries.IndexOf(entry);
 				if (itm >= 0)
