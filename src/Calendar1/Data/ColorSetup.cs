@@ -244,7 +244,7 @@ namespace Calendar1.Data
         /// </summary>
         public ColorSetup()
         {
-            // The defaults come from Design5, so a fresh setup reports IsDesgin5() as true,
+            // The defaults come from Design5, so a fresh setup reports IsDesign5() as true,
             // because MarkSaturdays is set to true below.
             MonthHeaderColorIdx = Design5[0];
             SundayColorIdx = Design5[1];
@@ -318,7 +318,7 @@ namespace Calendar1.Data
         #endregion interace
 
         // check design:
-        public bool IsDesgin1()
+        public bool IsDesign1()
         {
             // A design matches only when all three indexes are equal and Saturdays are marked.
             // MonthHeader3D does not affect the result.
@@ -327,28 +327,28 @@ namespace Calendar1.Data
                      && TodayColorIdx == Design1[2] 
                      && MarkSaturdays );
         }
-        public bool IsDesgin2()
+        public bool IsDesign2()
         {
             return (MonthHeaderColorIdx == Design2[0]
                      && SundayColorIdx == Design2[1]
                      && TodayColorIdx == Design2[2] 
                      && MarkSaturdays);
         }
-        public bool IsDesgin3()
+        public bool IsDesign3()
         {
             return ( MonthHeaderColorIdx == Design3[0] 
                      && SundayColorIdx == Design3[1] 
                      && TodayColorIdx == Design3[2] 
                      && MarkSaturdays );
         }
-        public bool IsDesgin4()
+        public bool IsDesign4()
         {
             return (MonthHeaderColorIdx == Design4[0]
                      && SundayColorIdx == Design4[1]
                      && TodayColorIdx == Design4[2] 
                      && MarkSaturdays);
         }
-        public bool IsDesgin5()
+        public bool IsDesign5()
         {
             return (MonthHeaderColorIdx == Design5[0]
                      && SundayColorIdx == Design5[1]
@@ -356,7 +356,7 @@ namespace Calendar1.Data
                      && MarkSaturdays);
         }
 
-        public bool IsDesgin6()
+        public bool IsDesign6()
         {
             return ( MonthHeaderColorIdx == Design6[0]
                      && SundayColorIdx == Design6[1]

@@ -246,32 +246,32 @@ namespace Calendar1.Windows {
            this.rbnDesign4.IsChecked = this.rbnDesign5.IsChecked = this.rbnDesign6.IsChecked = false;
 
       // First match wins, so if two presets have the same values the lower number is shown.
-      if (this._csWork.IsDesgin1 ()) {
+      if (this._csWork.IsDesign1 ()) {
         this.rbnDesign1.IsChecked = true;
         return;
         }
 
-      if (this._csWork.IsDesgin2 ()) {
+      if (this._csWork.IsDesign2 ()) {
         this.rbnDesign2.IsChecked = true;
         return;
         }
 
-      if (this._csWork.IsDesgin3 ()) {
+      if (this._csWork.IsDesign3 ()) {
         this.rbnDesign3.IsChecked = true;
         return;
         }
 
-      if (this._csWork.IsDesgin4 ()) {
+      if (this._csWork.IsDesign4 ()) {
         this.rbnDesign4.IsChecked = true;
         return;
         }
 
-      if (this._csWork.IsDesgin5 ()) {
+      if (this._csWork.IsDesign5 ()) {
         this.rbnDesign5.IsChecked = true;
         return;
         }
 
-      if (this._csWork.IsDesgin6 ()) {
+      if (this._csWork.IsDesign6 ()) {
         this.rbnDesign6.IsChecked = true;
         return;
         }
