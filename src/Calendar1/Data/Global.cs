@@ -122,7 +122,7 @@ namespace Calendar1.Data
             return lt.StartsWith("#") || lt.StartsWith("//") || lt.StartsWith("!");
         }
 
-        public static bool LoadConutries()
+        public static bool LoadCountries()
         {
             List<Country> tempList = new List<Country>();
             foreach (String countryShortName in COUNTRY_SHORTNAMES)

@@ -723,7 +723,7 @@ namespace Calendar1.Windows
         {
             if (Global.Countries != null)
                 return;
-            Global.LoadConutries();
+            Global.LoadCountries();
             SetMenu0Country(Global.BasicSetup.CountryShortcut);
         }
 
