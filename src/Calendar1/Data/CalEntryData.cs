@@ -121,7 +121,7 @@ namespace Calendar1.Data
             }
 
             foreach (Group g in _groups)
-                g.RemoveAllEnties();
+                g.RemoveAllEntries();
             _groups = groups;
             DataChanged = false;
             return ok;

@@ -336,7 +336,7 @@ namespace Calendar1.Entities
 
         /// <summary> removes all entries, used in EntryFile read.
         /// </summary>
-        public void RemoveAllEnties()
+        public void RemoveAllEntries()
         {
             // This iterates a copy, because removing from the list during foreach would throw.
             foreach (Entry _e in _entries.ToArray())
