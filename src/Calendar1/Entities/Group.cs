@@ -461,7 +461,7 @@ namespace Calendar1.Entities
             return _ef.Write(this);
         }
 
-        public void SetOutlockFlag(String pOutlookGroupName)
+        public void SetOutlookFlag(String pOutlookGroupName)
         {
             IsOutlookGroup = Name == pOutlookGroupName;
         }

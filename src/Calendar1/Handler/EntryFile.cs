@@ -166,7 +166,7 @@ namespace Calendar1.Handler
                         Group g = EntryFileLineParser.ParseGroupLine(txt, this.IsPublic);
                         if (g != null)
                         {
-                            g.SetOutlockFlag(Calendar1.Data.Global.BasicSetup.OL_GroupName);
+                            g.SetOutlookFlag(Calendar1.Data.Global.BasicSetup.OL_GroupName);
 
                             nbrGroups++;
                             // A public file may hold only one group; parsing stops at the second
