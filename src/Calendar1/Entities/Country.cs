@@ -7,7 +7,7 @@ namespace Calendar1.Entities {
 		public string Name { get; set; }
 		public string Shortcut {
 			get {
-				return GetCountrShortcutFromFileName();
+				return GetCountryShortcutFromFileName();
 			}
 		}
 		public string DataFileName { get; set; }
@@ -22,7 +22,7 @@ namespace Calendar1.Entities {
 		/// <summary>
 		/// Feiertage_Länderkürzel.xml oder DetailYearParts_Länderkürzel.xml -> <Länderkürzel>
 		/// </summary>
-		private string GetCountrShortcutFromFileName() {
+		private string GetCountryShortcutFromFileName() {
 			// For "Feiertage_AB.xml" this gives "AB"; with no '_' after index 0, or no '.' after
 			// it, "???" is returned.
 			int idxPoint = DataFileName.LastIndexOf('_');
