@@ -220,7 +220,7 @@ namespace Calendar1.Data {
           date = GetNthWeekdayOfMonth(pHdds.Day, pHdds.Month, pYear);
           break;
         case HolidayDescr.ModusEn.WDB: // weekday on or before date  
-          date = GetLastWeekdayOnOreBeforeDate(pHdds.Day, pHdds.Month, pYear);
+          date = GetLastWeekdayOnOrBeforeDate(pHdds.Day, pHdds.Month, pYear);
           break;
       }
       if (noError) { return null; }
@@ -329,7 +329,7 @@ namespace Calendar1.Data {
     /// x000  x = weekday
     /// 000x
     /// </param>
-    private static DateTime GetLastWeekdayOnOreBeforeDate(int pDay, int pMonth, int pYear) {
+    private static DateTime GetLastWeekdayOnOrBeforeDate(int pDay, int pMonth, int pYear) {
       int wday = pDay / 100;
       // The lower two digits are the day of the month.
       int day = pDay % 100;
