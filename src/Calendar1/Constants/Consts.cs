@@ -58,7 +58,7 @@ namespace Calendar1.Constants {
 		public static SolidColorBrush NotImportantScb = Brushes.DimGray;
 		public static SolidColorBrush NormalForegroundColor = Brushes.Black;
 		public static SolidColorBrush SundayFgColor = Brushes.Red;
-		public static SolidColorBrush HalfHolidyFgColor = Brushes.Pink;
+		public static SolidColorBrush HalfHolidayFgColor = Brushes.Pink;
 		public static LinearGradientBrush CurYearHeaderBgLgb;
 		public static LinearGradientBrush CurYearAndMonthHeaderBgLgb;
 		public static LinearGradientBrush NotCurYearHeaderBgLgb;
@@ -230,7 +230,7 @@ namespace Calendar1.Constants {
 			MarkSaturdays = c.MarkSaturdays;
 			HeaderFgColor = new SolidColorBrush(c.MonthHeaderFgColor);
 			SundayFgColor = new SolidColorBrush(c.SundayFgColor);
-			HalfHolidyFgColor = new SolidColorBrush(c.HalfHolidayFgColor);
+			HalfHolidayFgColor = new SolidColorBrush(c.HalfHolidayFgColor);
 
 			CurYearHeaderBgLgb = new LinearGradientBrush();
 			CurYearHeaderBgLgb.StartPoint = new Point(0, 0);

@@ -145,7 +145,7 @@ namespace Calendar1.Windows.ViewModel
             get
             {
                 if (_date.DayOfWeek == DayOfWeek.Sunday || HolFreeLevel == HolidayFreeLevelEn.Full) return Consts.SundayFgColor;
-                if (HolFreeLevel == HolidayFreeLevelEn.Half) return Consts.HalfHolidyFgColor;
+                if (HolFreeLevel == HolidayFreeLevelEn.Half) return Consts.HalfHolidayFgColor;
                 return Consts.NormalForegroundColor;
             }
         }
@@ -158,7 +158,7 @@ namespace Calendar1.Windows.ViewModel
             get
             {
                 if (HolFreeLevel == HolidayFreeLevelEn.Full) return Consts.SundayFgColor;
-                if (HolFreeLevel == HolidayFreeLevelEn.Half) return Consts.HalfHolidyFgColor;
+                if (HolFreeLevel == HolidayFreeLevelEn.Half) return Consts.HalfHolidayFgColor;
                 return Consts.NotImportantScb;
             }
         }
