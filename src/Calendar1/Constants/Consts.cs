@@ -52,7 +52,7 @@ namespace Calendar1.Constants {
 		public static SolidColorBrush UnevenYearDayBgScb = Brushes.AliceBlue;
 		public static SolidColorBrush SundayScb;
 		public static SolidColorBrush SaturdayScb;
-		public static SolidColorBrush HolidayLgb;
+		public static SolidColorBrush HolidayScb;
 		public static SolidColorBrush CollisionScb = Brushes.LightPink;
 		public static SolidColorBrush PeriodOverlapScb = Brushes.DarkGray;
 		public static SolidColorBrush NotImportantScb = Brushes.DimGray;
@@ -264,7 +264,7 @@ namespace Calendar1.Constants {
 
 			SundayScb = new SolidColorBrush(c.SundayColor);
 			SaturdayScb = new SolidColorBrush(c.SaturdayColor);
-			HolidayLgb = new SolidColorBrush(c.HolidayColor);
+			HolidayScb = new SolidColorBrush(c.HolidayColor);
 
 			// Moves the white stop of the today gradient back and forth between offsets 0.15 and
 			// 0.85. One sweep takes 3 s, the return trip takes another 3 s, and it repeats

@@ -133,7 +133,7 @@ namespace Calendar1.Windows.ViewModel
             get
             {
                 if (Global.ShowToday && _date == Global.Today) return Consts.TodayLgb;
-                if (HolFreeLevel == HolidayFreeLevelEn.Full) return Consts.HolidayLgb;
+                if (HolFreeLevel == HolidayFreeLevelEn.Full) return Consts.HolidayScb;
                 if (_date.DayOfWeek == DayOfWeek.Sunday) return Consts.SundayScb;
                 if (_date.DayOfWeek == DayOfWeek.Saturday && Consts.MarkSaturdays) return Consts.SaturdayScb;
                 return (_date.Year % 2 == 0) ? Consts.EvenYearDayBgScb : Consts.UnevenYearDayBgScb;
