@@ -60,14 +60,14 @@ namespace Calendar1.Entities
                 // Suffixes are checked in order: shared gives "**", own gives "***", other public
                 // gives "*". The suffix is only appended for public groups; a non-public group
                 // returns the bare name.
-                String _continition = IsShared ? "**" : IsOwn ? "***" : IsPublic ? "*" : String.Empty;
+                String _suffix = IsShared ? "**" : IsOwn ? "***" : IsPublic ? "*" : String.Empty;
                 if (IsPublic)
                 {
                     // A user-given name from the file info takes priority over the stored name.
                     if (PublGrFiInfo == null || String.IsNullOrEmpty(PublGrFiInfo.GroupNameByUser))
-                        return _name + _continition;
+                        return _name + _suffix;
                     else
-                        return PublGrFiInfo.GroupNameByUser + _continition;
+                        return PublGrFiInfo.GroupNameByUser + _suffix;
                 }
                 return _name;
             }
