@@ -13,9 +13,9 @@ namespace Calendar1.Entities {
 		public string DataFileName { get; set; }
 		public List<string> StateNames { get; set; }
 
-		public Country(string pName, string pShortName) {
+		public Country(string pName, string pDataFileName) {
 			Name = pName;
-			DataFileName = pShortName;
+			DataFileName = pDataFileName;
 			StateNames = new List<string>();
 		}
 
@@ -25,10 +25,10 @@ namespace Calendar1.Entities {
 		private string GetCountryShortcutFromFileName() {
 			// For "Feiertage_AB.xml" this gives "AB"; with no '_' after index 0, or no '.' after
 			// it, "???" is returned.
-			int idxPoint = DataFileName.LastIndexOf('_');
+			int idxUnderscore = DataFileName.LastIndexOf('_');
 			int idxPointExt = DataFileName.LastIndexOf('.');
-			if(idxPoint > 0 && idxPointExt > idxPoint) {
-				return DataFileName.Substring(idxPoint + 1, idxPointExt - idxPoint - 1);
+			if(idxUnderscore > 0 && idxPointExt > idxUnderscore) {
+				return DataFileName.Substring(idxUnderscore + 1, idxPointExt - idxUnderscore - 1);
 			}
 			return "???";
 		}
