@@ -61,8 +61,8 @@ namespace Calendar1.Data
       /// </summary>
       public void StoreWindowData(string pWindowName, Window pWindow)
       {
-         List<string> wdwIdxs = _wdwDataList.Select(wd => wd.WindowName).ToList();
-         int curIdx = wdwIdxs.IndexOf(pWindowName);
+         List<string> wdwNames = _wdwDataList.Select(wd => wd.WindowName).ToList();
+         int curIdx = wdwNames.IndexOf(pWindowName);
 
          bool hasNewData = false;
          if (curIdx > -1)
