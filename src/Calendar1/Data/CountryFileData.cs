@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Xml.Serialization;
+using Calendar1.Constants;
 using Calendar1.Handler;
 using Calendar1.Entities;
 using Calendar1.Utilities;
@@ -50,7 +51,7 @@ namespace Calendar1.Data
             ErrorText = String.Empty;
             CountryShortCut = pCountryShortcut;
             // For a shortcut "DE" this builds the file name "C1_Country_DE.txt".
-            String xFileName = "C1_Country_*.txt".Replace("*", CountryShortCut);
+            String xFileName = Consts.CountryFileNamePattern.Replace("*", CountryShortCut);
             CountryFileParser.Prepare(xFileName);
             if (!CountryFileParser.IsReady)
             {

@@ -127,7 +127,7 @@ namespace Calendar1.Data
             List<Country> tempList = new List<Country>();
             foreach (String countryShortName in COUNTRY_SHORTNAMES)
             {
-                String fileName = "C1_Country_*.txt".Replace("*", countryShortName);
+                String fileName = Consts.CountryFileNamePattern.Replace("*", countryShortName);
                 CountryFileParser.Prepare(fileName);
                 if (CountryFileParser.IsReady)
                 {
