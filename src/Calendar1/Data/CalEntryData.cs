@@ -19,10 +19,6 @@ namespace Calendar1.Data
     /// </summary>
     public class CalEntryData
     {
-        /// <summary> Reminding.LevelNever: public groups with this level never remind.
-        /// </summary>
-        const int LEVEL_NEVER = -2;
-
         #region fields
         private List<Group> _groups;
         /// <summary> the one instance of the private entry file; it keeps the file header and the editor state.
@@ -174,7 +170,7 @@ namespace Calendar1.Data
         /// </summary>
         public void LateLoadForAlarming()
         {
-            foreach (Group g in _groups.Where(g => !g.EntriesLoaded && g.PublGrFiInfo != null && g.PublGrFiInfo.AlarmLevel != LEVEL_NEVER).ToList())
+            foreach (Group g in _groups.Where(g => !g.EntriesLoaded && g.PublGrFiInfo != null && g.PublGrFiInfo.AlarmLevel != Reminding.LevelNever).ToList())
                 LateEntriesLoad(g);
         }
 

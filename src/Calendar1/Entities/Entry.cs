@@ -5,6 +5,7 @@ using System.Text;
 
 using Calendar1.Constants;
 using Calendar1.Data;
+using Calendar1.Handler;
 
 namespace Calendar1.Entities
 {
@@ -15,9 +16,6 @@ namespace Calendar1.Entities
     public class Entry : IComparable
     {
         #region const
-        /// <summary> Reminding.LevelNotSet: the entry uses the reminding level of its group.
-        /// </summary>
-        private const int LEVEL_NOT_SET = -1;
         /// <summary> Time format of the entry file, read back by EntryFileLineParser.
         /// </summary>
         private const string FILE_TIME_FORMAT = "HH:mm";
@@ -168,7 +166,7 @@ namespace Calendar1.Entities
         }
 
         public Entry(Group pGroup, DateTime pDate, DateTime pToDate, String pName, String pComment)
-            : this(pGroup, pDate, pToDate, pName, pComment, LEVEL_NOT_SET, Consts.TM.NotSet) { }
+            : this(pGroup, pDate, pToDate, pName, pComment, Reminding.LevelNotSet, Consts.TM.NotSet) { }
 
         #endregion ctors
 
@@ -278,7 +276,7 @@ namespace Calendar1.Entities
             }
             if (Comment.Length > 0)
                 _sb.Append("   # " + Comment);
-            String _ctrl = (AlarmLevel != LEVEL_NOT_SET ? " Alarm=" + AlarmLevel.ToString() : String.Empty)
+            String _ctrl = (AlarmLevel != Reminding.LevelNotSet ? " Alarm=" + AlarmLevel.ToString() : String.Empty)
                            + (TextmarkerValue != Consts.TM.NotSet ? " TM=" + ((int)TextmarkerValue).ToString() : String.Empty);
             if (_ctrl.Length > 0)
                 _sb.Append("  #* " + _ctrl);

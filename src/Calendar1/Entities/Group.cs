@@ -219,7 +219,7 @@ namespace Calendar1.Entities
         }
 
         public Group(String pName, Kinds pKind, Boolean pIsPublic, Boolean pIsCommon, String pAuthor)
-            : this(pName, pKind, pIsPublic, pIsCommon, pAuthor, -2) { }
+            : this(pName, pKind, pIsPublic, pIsCommon, pAuthor, Reminding.LevelNever) { }
         public Group(String pName, Kinds pKind, Boolean pIsPublic, Boolean pIsCommon)
             : this(pName, pKind, pIsPublic, pIsCommon, String.Empty) { }
         public Group(String pName, Kinds pKind, bool pIsPublic)

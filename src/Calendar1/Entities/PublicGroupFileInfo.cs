@@ -10,6 +10,7 @@ using System.ComponentModel;
 using Calendar1.Constants;
 using Calendar1.Utilities;
 using Calendar1.Data;
+using Calendar1.Handler;
 
 using PrivoVan;
 
@@ -192,8 +193,7 @@ namespace Calendar1.Entities
       GroupNameByUser = String.Empty;
       GroupNameDisplayed = String.Empty;
       IsOwn = false;
-      // -2 lies below the documented range of -1 to 2 and marks "not yet evaluated".
-      AlarmLevel = -2;
+      AlarmLevel = Reminding.LevelNever;
       _isLocked = false;
       TextmarkerValue = Consts.TM.ExplDeleted;
       _markedEntries = new List<EntryId>();
@@ -214,7 +214,7 @@ namespace Calendar1.Entities
       HasfileError = HasContentError = false;
       Status = StatusE.Aktiv;
       IsOwn = false;
-      AlarmLevel = -2;
+      AlarmLevel = Reminding.LevelNever;
       _isLocked = false;
       _markedEntries = new List<EntryId>();
       _textmarkerValues = new List<Consts.TM>();
@@ -230,7 +230,7 @@ namespace Calendar1.Entities
       IsOwn = false;
       GroupNameByUser = String.Empty;
       GroupNameDisplayed = String.Empty;
-      AlarmLevel = -2;
+      AlarmLevel = Reminding.LevelNever;
       _markedEntries = new List<EntryId>();
       _textmarkerValues = new List<Consts.TM>();
     }
