@@ -388,7 +388,7 @@ namespace Calendar1.Entities
                 DateTime _now = DateTime.Now;
                 // The next upcoming entry is marked only for the first sort mode in the first
                 // direction, and only in the current year.
-                if ((int)pSortBy == 0 && (int)pSortDir == 0 && pDisplayYear == _now.Year)
+                if (pSortBy == SortBy.Datum && pSortDir == SortDir.Up && pDisplayYear == _now.Year)
                 {
                     foreach (DisplayEntry _de1 in _l)
                     {
