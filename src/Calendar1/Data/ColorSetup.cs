@@ -26,7 +26,7 @@ namespace Calendar1.Data
         const bool OK = true;
         const bool ERROR = false;
         /// <summary>
-        /// VAL_SW, OFFS_SUN, CNT_DESIGNS, ALPHA_MH, OK and ERROR are not referenced anywhere in
+        /// VAL_SW, OFFS_SUN, CNT_DESIGNS, OK and ERROR are not referenced anywhere in
         /// this class.
         /// </summary>
         const int VAL_SW = 80;
@@ -224,11 +224,11 @@ namespace Calendar1.Data
         /// </summary>
         static public Color[] MonthHeadNCYColors =
         {
-			Color.FromArgb (100, MonthHeaderColors[0].R, MonthHeaderColors[0].G, MonthHeaderColors[0].B),
-			Color.FromArgb (100, MonthHeaderColors[1].R, MonthHeaderColors[1].G, MonthHeaderColors[1].B),
-			Color.FromArgb (100, MonthHeaderColors[2].R, MonthHeaderColors[2].G, MonthHeaderColors[2].B),
-			Color.FromArgb (100, MonthHeaderColors[3].R, MonthHeaderColors[3].G, MonthHeaderColors[3].B),
-			Color.FromArgb (100, MonthHeaderColors[4].R, MonthHeaderColors[4].G, MonthHeaderColors[4].B)
+			Color.FromArgb (ALPHA_MH, MonthHeaderColors[0].R, MonthHeaderColors[0].G, MonthHeaderColors[0].B),
+			Color.FromArgb (ALPHA_MH, MonthHeaderColors[1].R, MonthHeaderColors[1].G, MonthHeaderColors[1].B),
+			Color.FromArgb (ALPHA_MH, MonthHeaderColors[2].R, MonthHeaderColors[2].G, MonthHeaderColors[2].B),
+			Color.FromArgb (ALPHA_MH, MonthHeaderColors[3].R, MonthHeaderColors[3].G, MonthHeaderColors[3].B),
+			Color.FromArgb (ALPHA_MH, MonthHeaderColors[4].R, MonthHeaderColors[4].G, MonthHeaderColors[4].B)
         };
 
 
