@@ -58,7 +58,7 @@ namespace Calendar1.Utilities
       double L = System.Math.Floor(d4 / 1460);
       double d1 = ((d4 - L) % 365) + L;
 
-      int calWeek = (int)System.Math.Floor((double)d1 / 7) + 1;
+      int calWeek = (int)System.Math.Floor(d1 / 7) + 1;
       int year = date.Year;
       if (calWeek == 1 && date.Month == 12)
         year++;
