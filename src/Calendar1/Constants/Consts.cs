@@ -171,7 +171,7 @@ namespace Calendar1.Constants {
 		/// translation, and the name arrays fall back to English defaults.
 		/// </summary>
 		public static void Setup() {
-			ApplUrl = Utilities.TG.@get("Gen_ApplUrl");
+			ApplUrl = Utilities.TG.get("Gen_ApplUrl");
 			ContentUrl = ApplUrl + "/PublicEvents/Content.txt";
 			ApplPublicEventsRootUrl = ApplUrl + "/PublicEvents";
 			VersionsUrl = ApplUrl + "/Menue/Versionen.html";
@@ -206,22 +206,22 @@ namespace Calendar1.Constants {
 			}
 			// DayNamesDlg is written in place, so every holder of the array sees the translated
 			// names after Setup().
-			DayNamesDlg[0] = Utilities.TG.@get("Gen_Sunday");
-			DayNamesDlg[1] = Utilities.TG.@get("Gen_Monday");
-			DayNamesDlg[2] = Utilities.TG.@get("Gen_Tuesday");
-			DayNamesDlg[3] = Utilities.TG.@get("Gen_Wednesday");
-			DayNamesDlg[4] = Utilities.TG.@get("Gen_Thursday");
-			DayNamesDlg[5] = Utilities.TG.@get("Gen_Friday");
-			DayNamesDlg[6] = Utilities.TG.@get("Gen_Saturday");
-			DayNamesShortDlg[0] = Utilities.TG.@get("Gen_Sun");
-			DayNamesShortDlg[1] = Utilities.TG.@get("Gen_Mon");
-			DayNamesShortDlg[2] = Utilities.TG.@get("Gen_Tue");
-			DayNamesShortDlg[3] = Utilities.TG.@get("Gen_Wed");
-			DayNamesShortDlg[4] = Utilities.TG.@get("Gen_Thur");
-			DayNamesShortDlg[5] = Utilities.TG.@get("Gen_Fri");
-			DayNamesShortDlg[6] = Utilities.TG.@get("Gen_Sat");
-			BirthDayGroupSign = Utilities.TG.@get("Gen_GroupSignBirthday");
-			EventGroupSign = Utilities.TG.@get("Gen_GroupSignEvent");
+			DayNamesDlg[0] = Utilities.TG.get("Gen_Sunday");
+			DayNamesDlg[1] = Utilities.TG.get("Gen_Monday");
+			DayNamesDlg[2] = Utilities.TG.get("Gen_Tuesday");
+			DayNamesDlg[3] = Utilities.TG.get("Gen_Wednesday");
+			DayNamesDlg[4] = Utilities.TG.get("Gen_Thursday");
+			DayNamesDlg[5] = Utilities.TG.get("Gen_Friday");
+			DayNamesDlg[6] = Utilities.TG.get("Gen_Saturday");
+			DayNamesShortDlg[0] = Utilities.TG.get("Gen_Sun");
+			DayNamesShortDlg[1] = Utilities.TG.get("Gen_Mon");
+			DayNamesShortDlg[2] = Utilities.TG.get("Gen_Tue");
+			DayNamesShortDlg[3] = Utilities.TG.get("Gen_Wed");
+			DayNamesShortDlg[4] = Utilities.TG.get("Gen_Thur");
+			DayNamesShortDlg[5] = Utilities.TG.get("Gen_Fri");
+			DayNamesShortDlg[6] = Utilities.TG.get("Gen_Sat");
+			BirthDayGroupSign = Utilities.TG.get("Gen_GroupSignBirthday");
+			EventGroupSign = Utilities.TG.get("Gen_GroupSignEvent");
 
 			// Screens taller than 800 pixels get 12 as the normal font size, all others get 10.
 			NormalFontSize = System.Windows.SystemParameters.PrimaryScreenHeight > 800 ? 12d : 10d;
