@@ -170,7 +170,7 @@ namespace Calendar1.Data
         /// </summary>
         public BasicSetup Clone()
         {
-            BasicSetup clo = new BasicSetup()
+            return new BasicSetup()
             {
                 ProxyNodeName = ProxyNodeName,
                 ProxyPortNr = ProxyPortNr,
@@ -202,7 +202,6 @@ namespace Calendar1.Data
                 TimeChooseMode = TimeChooseMode
 
             };
-            return clo;
         }
 
         /// <summary>

@@ -234,8 +234,7 @@ namespace Calendar1.Data
             this.StartYear = Start.Year;
             this.StartMonth = Start.Month;
 
-            CalendarTimeParams CTP = new CalendarTimeParams(StartYear, StartMonth, CntMonths);
-            return CTP;
+            return new CalendarTimeParams(StartYear, StartMonth, CntMonths);
         }
 
         /// <summary>
@@ -334,7 +333,7 @@ namespace Calendar1.Data
             double[] colWidths = new double[] { -1, -1, -1, -1 };
             // allGroupNames is passed as the selected groups and selGroupNames as all groups. The
             // example arrays have different lengths.
-            var calUserSetup = new CalUserSetup(
+            return new CalUserSetup(
                                         Start.Year, Start.Month, cntMonths, 1,
                                         allGroupNames,
                                         selGroupNames,
@@ -345,7 +344,6 @@ namespace Calendar1.Data
                                         showCollision,
                                         colWidths
                                     );
-            return calUserSetup;
         }
         // ------- private method region ---------
 

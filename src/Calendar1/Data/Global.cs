@@ -162,7 +162,6 @@ namespace Calendar1.Data
             ofd.Multiselect = false;
             ofd.Filter = "Calendar1-Files|*.txt";
             bool firstTime = true;
-            StringBuilder filenames = new StringBuilder("");
             bool? dlgResult = ofd.ShowDialog();
             // With Multiselect off, FileNames has at most one entry, so the loop takes that single
             // file.

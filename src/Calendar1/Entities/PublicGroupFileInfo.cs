@@ -333,10 +333,9 @@ namespace Calendar1.Entities
     {
       // Throws if GroupNameByUser or GroupNameDisplayed is null; the constructors set both to
       // empty.
-      string rslt= "  " + DsplPathUrl.PadRight(20) + 
+      return "  " + DsplPathUrl.PadRight(20) + 
                    "  GrNameByUser:  " + GroupNameByUser.PadRight(10) + 
                    "  GrNameAsDispl: " + GroupNameDisplayed.PadRight(15);
-      return rslt;
     }
 
     /// ---------------------------------------------------------------------------------

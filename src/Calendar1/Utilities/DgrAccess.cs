@@ -52,8 +52,7 @@ namespace Calendar1.Utilities
                     presenter = GetVisualChild<DataGridCellsPresenter>(row);
                 }
                 // Throws if the presenter is still null after scrolling.
-                DataGridCell cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
-                return cell;
+                return (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
             }
             return null;
         }

@@ -67,8 +67,6 @@ namespace Calendar1.Utilities
             _lbxTimes = new ListBox();
             _lbxTimes.BeginInit();
 
-            TimeSpan ts = TimeSpan.FromMinutes(IntervalMinutes);
-
             // times of day
             _timesOfDay = new List<DateTime>();
             _lbis = new List<ListBoxItem>();
