@@ -309,7 +309,7 @@ namespace Calendar1.Data {
       // parse the day string: CounterWeekday
       int n = pDay / 10;
       // pDay = n*10 + weekday, e.g. 31 is the third Monday. For 51 in a month with only four
-      // Mondays, line 278 steps back one week to the last Monday.
+      // Mondays, the month check below steps back one week to the last Monday.
       int wday = pDay % 10;
       DateTime dt = new DateTime(pYear, pMonth, 1);
       int diff = wday - (int)dt.DayOfWeek;
