@@ -111,16 +111,16 @@ namespace Calendar1.Data
         /// <param name="pAllGroupNames">names of all groups</param>
         /// <param name="pColorIdx">color Idxs of fore color of all groups</param>
         /// <param name="pPeriodColorIdx">color Idxs period colors corresponding to the given </param>
-        /// <param name="pTExtmarkerColorIdx">Color Idxs of text markers</param>
+        /// <param name="pTextmarkerColorIdx">Color Idxs of text markers</param>
         /// <param name="pIsBold">parallel array of 'IsBold' corresponding to the given pAllGroupNames</param>
         /// <param name="pShowCollision">parallel array of 'ShowCollision' corresponding to the given pAllGroupNames</param>
         /// <param name="pColumnWidths">array with width of 12 columns of the UserControl with the calendar</param>
         public CalUserSetup(int pStartYear, int pStartMonth, int pCntMonths, int pCntMonthsInPast, 
                             string[] pSelGroupNames, string[] pAllGroupNames, int[] pColorIdx, 
-                            int[] pPeriodColorIdx, int[] pTExtmarkerColorIdx, bool[] pIsBold, bool[] pShowCollision, 
+                            int[] pPeriodColorIdx, int[] pTextmarkerColorIdx, bool[] pIsBold, bool[] pShowCollision, 
                             double[] pColumnWidths)
             : this(pStartYear, pStartMonth, pCntMonths, pCntMonthsInPast, 
-                        pSelGroupNames, pAllGroupNames, pColorIdx, pPeriodColorIdx, pTExtmarkerColorIdx,
+                        pSelGroupNames, pAllGroupNames, pColorIdx, pPeriodColorIdx, pTextmarkerColorIdx,
                         pIsBold, pShowCollision, pColumnWidths, -1, -1, -1, -1, WindowState.Normal)
         {
 
