@@ -35,7 +35,7 @@ namespace Calendar1.Data
         {
             if (pWindow != null)
             {
-                GetWindowdata(pWindow, pHostWindow);
+                GetWindowData(pWindow, pHostWindow);
             }
 
             string fn = Path.Combine(Global.ApplDir, StickerXML_Fn);
@@ -59,7 +59,7 @@ namespace Calendar1.Data
             return ss;
         }
 
-        public void GetWindowdata(StickerWdw pStickerWdw, Window pHostWindow)
+        public void GetWindowData(StickerWdw pStickerWdw, Window pHostWindow)
         {
             if (pStickerWdw != null)
             {
