@@ -440,17 +440,17 @@ namespace Calendar1.Utilities
 
         private DateTime GetDaylightSavingTimeBegin()
         {
-            DateTime may = new DateTime(_year, 3, 31);
+            DateTime march31 = new DateTime(_year, 3, 31);
             // Stepping back from 31 March by its weekday number gives the last Sunday in March.
-            return may.AddDays(-(int)may.DayOfWeek);
+            return march31.AddDays(-(int)march31.DayOfWeek);
         }
 
         private DateTime GetDaylightSavingTimeEnd()
         {
-            DateTime may = new DateTime(_year, 10, 31);
+            DateTime october31 = new DateTime(_year, 10, 31);
             // Stepping back from 31 October by its weekday number gives the last Sunday in
             // October.
-            return may.AddDays(-(int)may.DayOfWeek);
+            return october31.AddDays(-(int)october31.DayOfWeek);
         }
 
     }
