@@ -165,7 +165,7 @@ namespace Calendar1.Data
             bool? dlgResult = ofd.ShowDialog();
             // With Multiselect off, FileNames has at most one entry, so the loop takes that single
             // file.
-            if (dlgResult.GetValueOrDefault() && dlgResult.HasValue)
+            if (dlgResult == true)
             {
                 foreach (string name in ofd.FileNames)
                 {
