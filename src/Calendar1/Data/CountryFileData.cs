@@ -80,7 +80,7 @@ namespace Calendar1.Data
                 StateNames[0] = CountryName;
                 StateShortCuts = StateNames;
             }
-            HolidayDescriptions = CountryFileParser.GetHolidyDescriptions();
+            HolidayDescriptions = CountryFileParser.GetHolidayDescriptions();
             MonthNames = CountryFileParser.GetTexts("#MonthNames");
             MonthShortNames = CountryFileParser.GetTexts("#MonthShortNames");
             DayNames = CountryFileParser.GetTexts("#DayNames");

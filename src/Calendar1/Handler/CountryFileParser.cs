@@ -28,7 +28,7 @@ namespace Calendar1.Handler
         public const string DAY_SHORTNAMES_TAG = "#DayShortNames";
         public const string Lang_BeforeXDays_TAG = "#LangBeforeXDays";
         public const string Lang_InXDays_TAG = "#LangInXDays";
-        public const string Lang_Yesterdday_TAG = "#LangYesterday";
+        public const string Lang_Yesterday_TAG = "#LangYesterday";
         public const string Lang_Today_TAG = "#LangToday";
         public const string Lang_Tomorrow_TAG = "#LangTomorrow";
         public const string Lang_DontForget_TAG = "#LangDontForget";
@@ -222,7 +222,7 @@ namespace Calendar1.Handler
             return _stateShortcuts;
         }
 
-        public static List<HolidayDescr> GetHolidyDescriptions()
+        public static List<HolidayDescr> GetHolidayDescriptions()
         {
             if (!IsReady)
                 return null;
@@ -305,7 +305,7 @@ namespace Calendar1.Handler
             }
             if (_fieldIdx == toks.Length)
             {
-                _errorDetail = string.Format("Missing 'Modus' field in holiday description line {0}! {1}", _lineNbr,AllowdModiStr());
+                _errorDetail = string.Format("Missing 'Modus' field in holiday description line {0}! {1}", _lineNbr,AllowedModiStr());
                 return null;
             }
             // The mode field and at least four fields after it are required: offset, month, free
@@ -324,7 +324,7 @@ namespace Calendar1.Handler
             ok = Enum.TryParse<HolidayDescr.ModusEn>(toks[_fieldIdx].ToUpper(), out modus);
             if (!ok)
             {
-                _errorDetail = name + ": Wrong Modus, " + AllowdModiStr();
+                _errorDetail = name + ": Wrong Modus, " + AllowedModiStr();
                 return null;
             }
 
@@ -396,7 +396,7 @@ namespace Calendar1.Handler
             return new HolidayDescr(name, modus, dayOrOffs, mm, FreeLevel, priority, shorty, info);
         }
 
-        private static string AllowdModiStr()
+        private static string AllowedModiStr()
         {
           StringBuilder sb = new StringBuilder("Allowed modi: [ ");
           foreach(string mod in _modiLis)
