@@ -16,7 +16,7 @@ namespace Calendar1.Handler {
       public const string Link_MyTischtennis_Tag = "#Link.mytischtennis";
       public const string CommentSeparator = "§§";
 
-      public const int MaxPlausisbleAge = 1000;
+      public const int MaxPlausibleAge = 1000;
 
       static string[] _filterStrs;
       static string _userGroupName;
@@ -186,7 +186,7 @@ namespace Calendar1.Handler {
                int age;
                var tok2 = toks1[i + 1];
                var isAgeOk = false;
-               if (int.TryParse(tok2, out age) && age >= 0 && age <= MaxPlausisbleAge) {
+               if (int.TryParse(tok2, out age) && age >= 0 && age <= MaxPlausibleAge) {
                   isAgeOk = true;
                   bDate = bDate.AddYears(-age);
                   pLine = pLine.Replace(tok2, "");

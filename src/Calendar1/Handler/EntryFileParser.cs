@@ -25,7 +25,7 @@ namespace Calendar1.Handler
     public const string Link_ClickTT_Tag = "#Link.click-tt";
     public const string Link_MyTischtennis_Tag = "#Link.mytischtennis";
     public const string CommentSeparator = "§§";
-    public const int MaxPlausisbleAge = 1000;
+    public const int MaxPlausibleAge = 1000;
 
     private static string[] _filterStrs;
     private static string _userGroupName;
@@ -257,7 +257,7 @@ namespace Calendar1.Handler
           int age;
           s = tokens[i1 + 1];
           bool ok2 = false;
-          if (int.TryParse(s, out age) && age >= 0 && age <= MaxPlausisbleAge)
+          if (int.TryParse(s, out age) && age >= 0 && age <= MaxPlausibleAge)
           {
             ok2 = true;
             // A following number is read as an age and moves the year back. For example, "8.6.2011
