@@ -309,7 +309,7 @@ namespace Calendar1.Handler
                 MsgBoxes.Warning(sbDlgPart.ToString() + _sbError.ToString(), title);
             }
             else
-                if (EntryFileLineParser.TTInfoOccured && !IsPublic)
+                if (EntryFileLineParser.TTInfoOccurred && !IsPublic)
                 {
                     WritePrivateGroups(_groups);
                 }

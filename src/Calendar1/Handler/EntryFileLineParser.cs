@@ -21,7 +21,7 @@ namespace Calendar1.Handler {
       static string[] _filterStrs;
       static string _userGroupName;
       public static string Error;
-      public static bool TTInfoOccured;
+      public static bool TTInfoOccurred;
       public static bool LineFilteredOut;
 
       static bool _timeRangeParseError;
@@ -30,7 +30,7 @@ namespace Calendar1.Handler {
 
       public static void Init(string pFilterStr, string pUserGroupName) {
           Error = string.Empty;
-          TTInfoOccured = false;
+          TTInfoOccurred = false;
           _filterStrs = (!string.IsNullOrEmpty(pFilterStr))
                           ? pFilterStr.Replace("\"", "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
                           : null;
@@ -216,7 +216,7 @@ namespace Calendar1.Handler {
       #region Normal Entry Lines
       static Entry ParseTerminLine(string pLine, Group pGroup) {
          if (IsTTInfoLine(pLine)) {
-            TTInfoOccured = true;
+            TTInfoOccurred = true;
             return ParseTTInfoLine(pLine, pGroup);
          }
          var pStart = DateTime.MinValue;

@@ -15,7 +15,7 @@ namespace Calendar1.Handler
   /// <summary>
   /// Parses one line of an appointment or birthday file into an Entry. State is static and shared
   /// across calls, so Init must run before a file is read, and results are read back from Error,
-  /// TTInfoOccured and LineFilteredOut after each call.
+  /// TTInfoOccurred and LineFilteredOut after each call.
   /// </summary>
   public static class EntryFileParser
   {
@@ -33,13 +33,13 @@ namespace Calendar1.Handler
     private static bool _controlTagParseError;
 
     public static string Error;
-    public static bool TTInfoOccured;
+    public static bool TTInfoOccurred;
     public static bool LineFilteredOut;
 
     public static void Init(string pFilterStr, string pUserGroupName)
     {
       Error = string.Empty;
-      TTInfoOccured = false;
+      TTInfoOccurred = false;
       // Quotes are stripped and the filter is split on commas, so "a,!b" gives an inclusion "a"
       // and an exclusion "b". A null or empty filter turns filtering off entirely.
       _filterStrs = !string.IsNullOrEmpty(pFilterStr) ?
@@ -301,7 +301,7 @@ namespace Calendar1.Handler
       // TT info line ?
       if (IsTTInfoLine(pLine))
       {
-        TTInfoOccured = true;
+        TTInfoOccurred = true;
         return ParseTTInfoLine(pLine, pGroup);
       }
 
