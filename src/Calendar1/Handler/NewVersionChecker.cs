@@ -58,9 +58,9 @@ namespace Calendar1.Handler
       get { return _currentVersion; }
     }
 
-    //----------------------------------  K11VersionShowFn  -------------------------------------
+    //----------------------------------  K1VersionShowFn  -------------------------------------
 
-    static public String K11VersionShowFn
+    static public String K1VersionShowFn
     {
       // Points into the temp folder once GetVersions has run; null before that.
       get { return _k1VersionTempFn; }
@@ -244,12 +244,12 @@ namespace Calendar1.Handler
           {
             // Keeps everything up to the second table end, then only table, body and html closing
             // lines, so the later content is cut while the HTML stays closed.
-            bool isTableENdLine = txt.Contains("/table");
-            if(isTableENdLine)
+            bool isTableEndLine = txt.Contains("/table");
+            if(isTableEndLine)
               tableCount++;
             if (tableCount < 2)
               sbContent.AppendLine(txt);
-            else if(isTableENdLine || txt.Contains("/body") || txt.Contains("/html"))
+            else if(isTableEndLine || txt.Contains("/body") || txt.Contains("/html"))
               sbContent.AppendLine(txt);
           }
           // Rewritten as UTF-16, whatever encoding the download used.
@@ -363,9 +363,9 @@ namespace Calendar1.Handler
       return res == Util.Result.Ok;
     }
 
-    //----------------------------------  WriteRefuredVersionCheckDate  ------------------------
+    //----------------------------------  WriteRefusedVersionCheckDate  ------------------------
 
-    public static bool WriteRefuredVersionCheckDate(DateTime pDate, Version pRefusedVersion)
+    public static bool WriteRefusedVersionCheckDate(DateTime pDate, Version pRefusedVersion)
     {
       string path= Path.Combine(Global.ApplDir, LastNewVersionCheckFn);
       // Same layout as WriteLastNewVersionCheckDate, but it stores the given version as refused.

@@ -1002,7 +1002,7 @@ namespace Calendar1.Windows
                         }
                         else
                         {
-                            NewVersionChecker.WriteRefuredVersionCheckDate(DateTime.Now.Date, NewVersionChecker.CurrentVersion);
+                            NewVersionChecker.WriteRefusedVersionCheckDate(DateTime.Now.Date, NewVersionChecker.CurrentVersion);
                         }
                     }
                 }

@@ -74,7 +74,7 @@ namespace Calendar1.Windows
     /// </summary>
     private void btnDetails_Click(object sender, RoutedEventArgs e)
       {
-      System.Diagnostics.Process.Start(Handler.NewVersionChecker.K11VersionShowFn);
+      System.Diagnostics.Process.Start(Handler.NewVersionChecker.K1VersionShowFn);
       }
 
 
