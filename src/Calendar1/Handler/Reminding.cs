@@ -39,7 +39,7 @@ namespace Calendar1.Handler
 
 		public static bool DoOpenCalendarAfterPopup { get; set; }
 		
-		public static void CheckAlarms(bool pShowEmptyMsgToo, bool pOnlyOnceADAy)
+		public static void CheckAlarms(bool pShowEmptyMsgToo, bool pOnlyOnceADay)
 		{
 			_today = DateTime.Now.Date;
 			_lastCheckDate = ReadLastAlarmCheckDate();
@@ -50,7 +50,7 @@ namespace Calendar1.Handler
 
 			// This is true whenever the last check was before today, not only yesterday.
 			bool alarmCheckWasYesterday = _lastCheckDate < _today;
-			if (pOnlyOnceADAy && !alarmCheckWasYesterday)
+			if (pOnlyOnceADay && !alarmCheckWasYesterday)
 			{ return; }
 
 			bool doShowBtnOpenCal = Global.CallMode == Global.CallModeEn.AutoStart 
