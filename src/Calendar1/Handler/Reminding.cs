@@ -203,11 +203,11 @@ namespace Calendar1.Handler
 				// Task im Wurzelordner registrieren (anlegen oder aktualisieren),
 				// interaktiver Logon-Kontext
 				ITaskFolder rootFolder = scheduler.GetFolder("\\");
-				// Flag 6 combines create and update, so an existing task with the same name is
-				// replaced.
+				// TASK_CREATE_OR_UPDATE combines create and update, so an existing task with the
+				// same name is replaced.
 				IRegisteredTask regTask = rootFolder.RegisterTaskDefinition
 					(TG.get("Reminding_Calendar1Reminder"),	task, 
-					6, null, null, _TASK_LOGON_TYPE.TASK_LOGON_INTERACTIVE_TOKEN, "");
+					(int)_TASK_CREATION.TASK_CREATE_OR_UPDATE, null, null, _TASK_LOGON_TYPE.TASK_LOGON_INTERACTIVE_TOKEN, "");
 			}
 			catch (Exception ex)
 			{ }
