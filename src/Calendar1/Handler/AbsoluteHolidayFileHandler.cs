@@ -150,8 +150,7 @@ namespace Calendar1.Handler
         public static List<String> GetContent(string pCountryShortcut, int pYear)
         {
 
-            var retList = Util.GetTextFileLines(Path.Combine(Path.Combine(Global.ApplDir, SubFolder), GetFileName(pCountryShortcut, pYear)), Util.TextFileReadMode.ValidLinesOnly);
-            return retList;
+            return Util.GetTextFileLines(Path.Combine(Path.Combine(Global.ApplDir, SubFolder), GetFileName(pCountryShortcut, pYear)), Util.TextFileReadMode.ValidLinesOnly);
         }
 
 

@@ -106,8 +106,7 @@ namespace Calendar1.Handler
             }
 
             // get all modi, eg. "Easter" ==> [ "EASTER", "ADVENT", etc]
-            var v = Enum.GetNames(typeof(HolidayDescr.ModusEn));
-            _modiLis = v.ToList();
+            _modiLis = Enum.GetNames(typeof(HolidayDescr.ModusEn)).ToList();
 
             return _lines != null && _lines.Length > 0;
         }
@@ -121,8 +120,7 @@ namespace Calendar1.Handler
                 _errorSb.Append(Util.ErrorText);
             }
             // get all modi, eg. "Easter" ==> [ "EASTER", "ADVENT", etc]
-            var v = Enum.GetNames(typeof(HolidayDescr.ModusEn));
-            _modiLis = v.ToList();
+            _modiLis = Enum.GetNames(typeof(HolidayDescr.ModusEn)).ToList();
 
             return _lines != null && _lines.Length > 0;
         }

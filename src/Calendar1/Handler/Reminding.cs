@@ -163,8 +163,7 @@ namespace Calendar1.Handler
 			string lns = "\n  " + pDate.ToString("d") + "\n";
 			Util.Result res = Util.WriteToTextFile(path, 
 				Util.FileWriteMode.Overwrite, System.Text.Encoding.Unicode, lns);
-			bool retval = res == Util.Result.Ok;
-			return retval;
+			return res == Util.Result.Ok;
 		}
 
 		public static void CreateScheduledTasksEntry(bool pIsEnabled)
@@ -205,11 +204,11 @@ namespace Calendar1.Handler
 				ITaskFolder rootFolder = scheduler.GetFolder("\\");
 				// TASK_CREATE_OR_UPDATE combines create and update, so an existing task with the
 				// same name is replaced.
-				IRegisteredTask regTask = rootFolder.RegisterTaskDefinition
+				rootFolder.RegisterTaskDefinition
 					(TG.get("Reminding_Calendar1Reminder"),	task, 
 					(int)_TASK_CREATION.TASK_CREATE_OR_UPDATE, null, null, _TASK_LOGON_TYPE.TASK_LOGON_INTERACTIVE_TOKEN, "");
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{ }
 		}
 
