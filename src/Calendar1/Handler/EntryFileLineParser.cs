@@ -135,7 +135,7 @@ namespace Calendar1.Handler {
             return null;
          }
          var bDate = DateTime.MinValue;
-         var alarm = -1;
+         var alarm = Reminding.LevelNotSet;
          var span = (int)Consts.TM.NotSet;
          #region Control Tag
          var controlStr = GetControlStr(pLine);
@@ -149,12 +149,12 @@ namespace Calendar1.Handler {
             if (!string.IsNullOrEmpty(v)) {
                 int n;
                 var success = Int32.TryParse(v, out n);
-                if (success && n >= -2 && n <= 31) {
+                if (success && n >= Reminding.LevelNever && n <= Reminding.MaxLevel) {
                     alarm = n;
                 } else {
-                    Error = "Invalid count of days for a reminder (" + n + "). It has to be between 0 and " + 31 + ".";
+                    Error = "Invalid count of days for a reminder (" + n + "). It has to be between 0 and " + Reminding.MaxLevel + ".";
                     _controlTagParseError = true;
-                    alarm = -1;
+                    alarm = Reminding.LevelNotSet;
                 }
             }
             int tm;
@@ -221,7 +221,7 @@ namespace Calendar1.Handler {
          }
          var pStart = DateTime.MinValue;
          var pEnd = DateTime.MinValue;
-         var alarm = -1;
+         var alarm = Reminding.LevelNotSet;
          var span = (int)Consts.TM.NotSet;
          #region Control Tag
          var controlStr = GetControlStr(pLine);
@@ -235,10 +235,10 @@ namespace Calendar1.Handler {
             if (!string.IsNullOrEmpty(v)) {
                 int n;
                 var success = Int32.TryParse(v, out n);
-                if (success && n >= -2 && n <= 31) {
+                if (success && n >= Reminding.LevelNever && n <= Reminding.MaxLevel) {
                     alarm = n;
                 } else {
-                    Error = "Ungültige  Anzahl Tage für Erinnerung (" + n + "). Diese muss zwischen 0 und " + 31 + " liegen.";
+                    Error = "Ungültige  Anzahl Tage für Erinnerung (" + n + "). Diese muss zwischen 0 und " + Reminding.MaxLevel + " liegen.";
                     _controlTagParseError = true;
                     return null;
                 }

@@ -167,7 +167,7 @@ namespace Calendar1.Handler
       {
         int v;
         bool ok = int.TryParse(s, out v);
-        if (ok && v >= 0 && v <= 5)
+        if (ok && v >= 0 && v <= (int)Consts.TM.NotSet)
         {
           // Only 0 to 5 are accepted before the cast to Consts.TM.
           pGroup.TextmarkerValue = (Consts.TM)v;
@@ -192,7 +192,7 @@ namespace Calendar1.Handler
       }
 
       DateTime dt1 = DateTime.MinValue;
-      int alarmDays = -1;
+      int alarmDays = Reminding.LevelNotSet;
       int tmColorNbr = (int)Consts.TM.NotSet;
 
       // ctrl string vorhanden ? " #* A=2 Z=0" 
@@ -211,13 +211,13 @@ namespace Calendar1.Handler
           bool ok = int.TryParse(s, out x);
           // Accepts -2 to 31, while the message names 0 as the lower bound. Unlike the termin
           // path, an invalid value still lets the line parse, with no reminder.
-          if (ok && x >= -2 && x <= 31)
+          if (ok && x >= Reminding.LevelNever && x <= Reminding.MaxLevel)
             alarmDays = x;
           else
           {
-            Error = "Invalid count of days for a reminder (" + x + "). It has to be between 0 and " + 31 + ".";
+            Error = "Invalid count of days for a reminder (" + x + "). It has to be between 0 and " + Reminding.MaxLevel + ".";
             _controlTagParseError = true;
-            alarmDays = -1;
+            alarmDays = Reminding.LevelNotSet;
           }
 
         }
@@ -309,7 +309,7 @@ namespace Calendar1.Handler
       DateTime dt1 = DateTime.MinValue;
       DateTime dt2 = DateTime.MinValue;
 
-      int alarmDays = -1;
+      int alarmDays = Reminding.LevelNotSet;
       int tmColorNbr = (int)Consts.TM.NotSet;
 
       // ctrl string vorhanden ? " #* A=2 Z=0" 
@@ -326,12 +326,12 @@ namespace Calendar1.Handler
         {
           int x;
           bool ok = int.TryParse(s, out x);
-          if (ok && x >= -2 && x <= 31)
+          if (ok && x >= Reminding.LevelNever && x <= Reminding.MaxLevel)
             alarmDays = x;
           else
           {
             // Unlike the birthday path, an invalid reminder value rejects the whole line.
-            Error = "Ungültige  Anzahl Tage für Erinnerung (" + x + "). Diese muss zwischen 0 und " + 31 + " liegen."; 
+            Error = "Ungültige  Anzahl Tage für Erinnerung (" + x + "). Diese muss zwischen 0 und " + Reminding.MaxLevel + " liegen."; 
             _controlTagParseError = true;
             return null;
           }
