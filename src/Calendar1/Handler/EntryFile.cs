@@ -148,8 +148,6 @@ namespace Calendar1.Handler
                 // written without their original indentation.
                 string txt = line.Trim();
 
-                string errortText = string.Empty;
-
                 // Kommentarzeilen sind erlaubt 
                 if (IsSingleCommentLine(txt) || WithinCommentArea(txt, ref withinCommentArea))
                 {
