@@ -148,8 +148,6 @@ namespace Calendar1.Handler
                 // written without their original indentation.
                 string txt = line.Trim();
 
-                string errortText = string.Empty;
-
                 // Kommentarzeilen sind erlaubt 
                 if (IsSingleCommentLine(txt) || WithinCommentArea(txt, ref withinCommentArea))
                 {
@@ -309,7 +307,7 @@ namespace Calendar1.Handler
                 MsgBoxes.Warning(sbDlgPart.ToString() + _sbError.ToString(), title);
             }
             else
-                if (EntryFileLineParser.TTInfoOccured && !IsPublic)
+                if (EntryFileLineParser.TTInfoOccurred && !IsPublic)
                 {
                     WritePrivateGroups(_groups);
                 }

@@ -16,12 +16,12 @@ namespace Calendar1.Handler {
       public const string Link_MyTischtennis_Tag = "#Link.mytischtennis";
       public const string CommentSeparator = "§§";
 
-      public const int MaxPlausisbleAge = 1000;
+      public const int MaxPlausibleAge = 1000;
 
       static string[] _filterStrs;
       static string _userGroupName;
       public static string Error;
-      public static bool TTInfoOccured;
+      public static bool TTInfoOccurred;
       public static bool LineFilteredOut;
 
       static bool _timeRangeParseError;
@@ -30,7 +30,7 @@ namespace Calendar1.Handler {
 
       public static void Init(string pFilterStr, string pUserGroupName) {
           Error = string.Empty;
-          TTInfoOccured = false;
+          TTInfoOccurred = false;
           _filterStrs = (!string.IsNullOrEmpty(pFilterStr))
                           ? pFilterStr.Replace("\"", "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
                           : null;
@@ -135,7 +135,7 @@ namespace Calendar1.Handler {
             return null;
          }
          var bDate = DateTime.MinValue;
-         var alarm = -1;
+         var alarm = Reminding.LevelNotSet;
          var span = (int)Consts.TM.NotSet;
          #region Control Tag
          var controlStr = GetControlStr(pLine);
@@ -149,12 +149,12 @@ namespace Calendar1.Handler {
             if (!string.IsNullOrEmpty(v)) {
                 int n;
                 var success = Int32.TryParse(v, out n);
-                if (success && n >= -2 && n <= 31) {
+                if (success && n >= Reminding.LevelNever && n <= Reminding.MaxLevel) {
                     alarm = n;
                 } else {
-                    Error = "Invalid count of days for a reminder (" + n + "). It has to be between 0 and " + 31 + ".";
+                    Error = "Invalid count of days for a reminder (" + n + "). It has to be between 0 and " + Reminding.MaxLevel + ".";
                     _controlTagParseError = true;
-                    alarm = -1;
+                    alarm = Reminding.LevelNotSet;
                 }
             }
             int tm;
@@ -186,7 +186,7 @@ namespace Calendar1.Handler {
                int age;
                var tok2 = toks1[i + 1];
                var isAgeOk = false;
-               if (int.TryParse(tok2, out age) && age >= 0 && age <= MaxPlausisbleAge) {
+               if (int.TryParse(tok2, out age) && age >= 0 && age <= MaxPlausibleAge) {
                   isAgeOk = true;
                   bDate = bDate.AddYears(-age);
                   pLine = pLine.Replace(tok2, "");
@@ -216,12 +216,12 @@ namespace Calendar1.Handler {
       #region Normal Entry Lines
       static Entry ParseTerminLine(string pLine, Group pGroup) {
          if (IsTTInfoLine(pLine)) {
-            TTInfoOccured = true;
+            TTInfoOccurred = true;
             return ParseTTInfoLine(pLine, pGroup);
          }
          var pStart = DateTime.MinValue;
          var pEnd = DateTime.MinValue;
-         var alarm = -1;
+         var alarm = Reminding.LevelNotSet;
          var span = (int)Consts.TM.NotSet;
          #region Control Tag
          var controlStr = GetControlStr(pLine);
@@ -235,10 +235,10 @@ namespace Calendar1.Handler {
             if (!string.IsNullOrEmpty(v)) {
                 int n;
                 var success = Int32.TryParse(v, out n);
-                if (success && n >= -2 && n <= 31) {
+                if (success && n >= Reminding.LevelNever && n <= Reminding.MaxLevel) {
                     alarm = n;
                 } else {
-                    Error = "Ungültige  Anzahl Tage für Erinnerung (" + n + "). Diese muss zwischen 0 und " + 31 + " liegen.";
+                    Error = "Ungültige  Anzahl Tage für Erinnerung (" + n + "). Diese muss zwischen 0 und " + Reminding.MaxLevel + " liegen.";
                     _controlTagParseError = true;
                     return null;
                 }

@@ -15,7 +15,7 @@ namespace Calendar1.Handler
   /// <summary>
   /// Parses one line of an appointment or birthday file into an Entry. State is static and shared
   /// across calls, so Init must run before a file is read, and results are read back from Error,
-  /// TTInfoOccured and LineFilteredOut after each call.
+  /// TTInfoOccurred and LineFilteredOut after each call.
   /// </summary>
   public static class EntryFileParser
   {
@@ -25,7 +25,7 @@ namespace Calendar1.Handler
     public const string Link_ClickTT_Tag = "#Link.click-tt";
     public const string Link_MyTischtennis_Tag = "#Link.mytischtennis";
     public const string CommentSeparator = "§§";
-    public const int MaxPlausisbleAge = 1000;
+    public const int MaxPlausibleAge = 1000;
 
     private static string[] _filterStrs;
     private static string _userGroupName;
@@ -33,13 +33,13 @@ namespace Calendar1.Handler
     private static bool _controlTagParseError;
 
     public static string Error;
-    public static bool TTInfoOccured;
+    public static bool TTInfoOccurred;
     public static bool LineFilteredOut;
 
     public static void Init(string pFilterStr, string pUserGroupName)
     {
       Error = string.Empty;
-      TTInfoOccured = false;
+      TTInfoOccurred = false;
       // Quotes are stripped and the filter is split on commas, so "a,!b" gives an inclusion "a"
       // and an exclusion "b". A null or empty filter turns filtering off entirely.
       _filterStrs = !string.IsNullOrEmpty(pFilterStr) ?
@@ -167,7 +167,7 @@ namespace Calendar1.Handler
       {
         int v;
         bool ok = int.TryParse(s, out v);
-        if (ok && v >= 0 && v <= 5)
+        if (ok && v >= 0 && v <= (int)Consts.TM.NotSet)
         {
           // Only 0 to 5 are accepted before the cast to Consts.TM.
           pGroup.TextmarkerValue = (Consts.TM)v;
@@ -192,7 +192,7 @@ namespace Calendar1.Handler
       }
 
       DateTime dt1 = DateTime.MinValue;
-      int alarmDays = -1;
+      int alarmDays = Reminding.LevelNotSet;
       int tmColorNbr = (int)Consts.TM.NotSet;
 
       // ctrl string vorhanden ? " #* A=2 Z=0" 
@@ -211,13 +211,13 @@ namespace Calendar1.Handler
           bool ok = int.TryParse(s, out x);
           // Accepts -2 to 31, while the message names 0 as the lower bound. Unlike the termin
           // path, an invalid value still lets the line parse, with no reminder.
-          if (ok && x >= -2 && x <= 31)
+          if (ok && x >= Reminding.LevelNever && x <= Reminding.MaxLevel)
             alarmDays = x;
           else
           {
-            Error = "Invalid count of days for a reminder (" + x + "). It has to be between 0 and " + 31 + ".";
+            Error = "Invalid count of days for a reminder (" + x + "). It has to be between 0 and " + Reminding.MaxLevel + ".";
             _controlTagParseError = true;
-            alarmDays = -1;
+            alarmDays = Reminding.LevelNotSet;
           }
 
         }
@@ -257,7 +257,7 @@ namespace Calendar1.Handler
           int age;
           s = tokens[i1 + 1];
           bool ok2 = false;
-          if (int.TryParse(s, out age) && age >= 0 && age <= MaxPlausisbleAge)
+          if (int.TryParse(s, out age) && age >= 0 && age <= MaxPlausibleAge)
           {
             ok2 = true;
             // A following number is read as an age and moves the year back. For example, "8.6.2011
@@ -301,7 +301,7 @@ namespace Calendar1.Handler
       // TT info line ?
       if (IsTTInfoLine(pLine))
       {
-        TTInfoOccured = true;
+        TTInfoOccurred = true;
         return ParseTTInfoLine(pLine, pGroup);
       }
 
@@ -309,7 +309,7 @@ namespace Calendar1.Handler
       DateTime dt1 = DateTime.MinValue;
       DateTime dt2 = DateTime.MinValue;
 
-      int alarmDays = -1;
+      int alarmDays = Reminding.LevelNotSet;
       int tmColorNbr = (int)Consts.TM.NotSet;
 
       // ctrl string vorhanden ? " #* A=2 Z=0" 
@@ -326,12 +326,12 @@ namespace Calendar1.Handler
         {
           int x;
           bool ok = int.TryParse(s, out x);
-          if (ok && x >= -2 && x <= 31)
+          if (ok && x >= Reminding.LevelNever && x <= Reminding.MaxLevel)
             alarmDays = x;
           else
           {
             // Unlike the birthday path, an invalid reminder value rejects the whole line.
-            Error = "Ungültige  Anzahl Tage für Erinnerung (" + x + "). Diese muss zwischen 0 und " + 31 + " liegen."; 
+            Error = "Ungültige  Anzahl Tage für Erinnerung (" + x + "). Diese muss zwischen 0 und " + Reminding.MaxLevel + " liegen."; 
             _controlTagParseError = true;
             return null;
           }

@@ -39,7 +39,7 @@ namespace Calendar1.Handler
 
 		public static bool DoOpenCalendarAfterPopup { get; set; }
 		
-		public static void CheckAlarms(bool pShowEmptyMsgToo, bool pOnlyOnceADAy)
+		public static void CheckAlarms(bool pShowEmptyMsgToo, bool pOnlyOnceADay)
 		{
 			_today = DateTime.Now.Date;
 			_lastCheckDate = ReadLastAlarmCheckDate();
@@ -50,7 +50,7 @@ namespace Calendar1.Handler
 
 			// This is true whenever the last check was before today, not only yesterday.
 			bool alarmCheckWasYesterday = _lastCheckDate < _today;
-			if (pOnlyOnceADAy && !alarmCheckWasYesterday)
+			if (pOnlyOnceADay && !alarmCheckWasYesterday)
 			{ return; }
 
 			bool doShowBtnOpenCal = Global.CallMode == Global.CallModeEn.AutoStart 
@@ -163,8 +163,7 @@ namespace Calendar1.Handler
 			string lns = "\n  " + pDate.ToString("d") + "\n";
 			Util.Result res = Util.WriteToTextFile(path, 
 				Util.FileWriteMode.Overwrite, System.Text.Encoding.Unicode, lns);
-			bool retval = res == Util.Result.Ok;
-			return retval;
+			return res == Util.Result.Ok;
 		}
 
 		public static void CreateScheduledTasksEntry(bool pIsEnabled)
@@ -203,13 +202,13 @@ namespace Calendar1.Handler
 				// Task im Wurzelordner registrieren (anlegen oder aktualisieren),
 				// interaktiver Logon-Kontext
 				ITaskFolder rootFolder = scheduler.GetFolder("\\");
-				// Flag 6 combines create and update, so an existing task with the same name is
-				// replaced.
-				IRegisteredTask regTask = rootFolder.RegisterTaskDefinition
+				// TASK_CREATE_OR_UPDATE combines create and update, so an existing task with the
+				// same name is replaced.
+				rootFolder.RegisterTaskDefinition
 					(TG.get("Reminding_Calendar1Reminder"),	task, 
-					6, null, null, _TASK_LOGON_TYPE.TASK_LOGON_INTERACTIVE_TOKEN, "");
+					(int)_TASK_CREATION.TASK_CREATE_OR_UPDATE, null, null, _TASK_LOGON_TYPE.TASK_LOGON_INTERACTIVE_TOKEN, "");
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{ }
 		}
 
