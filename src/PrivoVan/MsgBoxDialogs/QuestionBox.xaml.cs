@@ -21,7 +21,7 @@ namespace PrivoVan.MsgBoxDialogs
         /// <summary>
         /// With a null pSavePositionAs the window position is neither restored nor stored.
         /// </summary>
-        public QuestionBox(string pQestionText, string pTitel, string pBtnPosText, string pBtnNegText, string pSavePositionAs)
+        public QuestionBox(string pQuestionText, string pTitel, string pBtnPosText, string pBtnNegText, string pSavePositionAs)
         {
             this.InitializeComponent();
             _savePositionAs = pSavePositionAs;
@@ -33,10 +33,10 @@ namespace PrivoVan.MsgBoxDialogs
                 this.Title = pTitel;
             else
                 this.Title = TG.get("Gen_Question") + ". . . ";
-            this.QuestionText = pQestionText;
-            this.tblQestion.FontSize = 20;
-            this.tblQestion.FontStyle = FontStyles.Italic;
-            this.tblQestion.FontWeight = FontWeights.Normal;
+            this.QuestionText = pQuestionText;
+            this.tblQuestion.FontSize = 20;
+            this.tblQuestion.FontStyle = FontStyles.Italic;
+            this.tblQuestion.FontWeight = FontWeights.Normal;
             // Only null falls back to the translated Yes/No text; an empty string gives an empty
             // button.
             this.btnYes.Content = (pBtnPosText != null) ? pBtnPosText : TG.get("Gen_Yes");
@@ -50,15 +50,15 @@ namespace PrivoVan.MsgBoxDialogs
             this.DataContext = this;
             SystemSounds.Beep.Play();
         }
-        public QuestionBox(string pQestionText, string pTitel, string pBtnPosText, string pBtnNegText):
-            this(pQestionText, pTitel, pBtnPosText,pBtnNegText, null)
+        public QuestionBox(string pQuestionText, string pTitel, string pBtnPosText, string pBtnNegText):
+            this(pQuestionText, pTitel, pBtnPosText,pBtnNegText, null)
         {
         }
-        public QuestionBox(string pQestionText, string pTitel):
-            this(pQestionText, pTitel, TG.get("Gen_Yes"), TG.get("Gen_No"))
+        public QuestionBox(string pQuestionText, string pTitel):
+            this(pQuestionText, pTitel, TG.get("Gen_Yes"), TG.get("Gen_No"))
         {
         }
-        public QuestionBox(string pQestionText) : this(pQestionText, null)
+        public QuestionBox(string pQuestionText) : this(pQuestionText, null)
         {
         }
 
@@ -67,9 +67,9 @@ namespace PrivoVan.MsgBoxDialogs
         /// The title keeps its default, and both button captions are overwritten after the base
         /// setup.
         /// </summary>
-        public QuestionBox(string pQestionText, string pBtntext1, string pBtnText2):this(pQestionText)
+        public QuestionBox(string pQuestionText, string pBtnText1, string pBtnText2):this(pQuestionText)
         {
-            this.btnYes.Content = pBtntext1;
+            this.btnYes.Content = pBtnText1;
             this.btnNo.Content = pBtnText2;
         }
 
