@@ -40,7 +40,7 @@ namespace PrivoVan
         private static String _proxyServer = string.Empty;
         private static int _proxyPortNr = -1;
         private static Boolean _proxyOneTimeOpened = false;
-        private static Boolean _errorDlgOneTimeOpend = false;
+        private static Boolean _errorDlgOneTimeOpened = false;
 
         #region Properties
 
@@ -698,10 +698,10 @@ namespace PrivoVan
                     rslt = InternetResult.NoInternetConnection;
                     // The no-connection message box is shown once per process. Later failures only
                     // return the result code.
-                    if (!_errorDlgOneTimeOpend) // user shall react only once, although he may perform different (failing) actions.
+                    if (!_errorDlgOneTimeOpened) // user shall react only once, although he may perform different (failing) actions.
                     {                           // But he had to react several times, if there are no separate flags ...
                         MsgBoxes.Error(TG.get(@"Msg_NoInternetConnection") + "\n\n" + ex.Message);
-                        _errorDlgOneTimeOpend = true;
+                        _errorDlgOneTimeOpened = true;
                     }
                 }
                 else if (UrlNotFound(msg)) // 4.
@@ -1489,7 +1489,7 @@ namespace PrivoVan
 
         // Convert Roman number to arabic digits
         //
-        public static String RoemischToArabicheZiffern(String pRoemStr)
+        public static String RoemischToArabischeZiffern(String pRoemStr)
         {
             if (pRoemStr == "I")
             {
@@ -1680,13 +1680,13 @@ namespace PrivoVan
                     // at least one positive "cat", one of those must also match, and if it holds
                     // only negatives, a miss on all of them accepts it.
                     Boolean caseNegativeFound = true;
-                    Boolean notIncludedCategoryFond = true;
+                    Boolean notIncludedCategoryFound = true;
 
                     foreach (String s in cats)
                     {
                         if (!s.StartsWith("!")) // filter-case cat = catName
                         {
-                            notIncludedCategoryFond = false;
+                            notIncludedCategoryFound = false;
                             if (oeCats.Contains(s.ToLower())) // true if one category of the filter is situated in category list of fitted OL ... (may happen 0 to n times ...
                             {
                                 casePositiveFound = true;
@@ -1702,9 +1702,9 @@ namespace PrivoVan
                         }
                     }
 
-                    // notIncludedCategoryFond stays true only when the filter has no positive
+                    // notIncludedCategoryFound stays true only when the filter has no positive
                     // entries, so an item then passes unless a negative entry matched.
-                    if (notIncludedCategoryFond || casePositiveFound)
+                    if (notIncludedCategoryFound || casePositiveFound)
                     {
                         rslt = caseNegativeFound;
                     }
