@@ -1128,13 +1128,11 @@ namespace PrivoVan
         //
         public static String RemoveExt(String pPath)
         {
-            String path = null;
-            path = pPath;
             String ext = Path.GetExtension(pPath);
             // Path.GetExtension returns an empty string when there is no extension, so the name
             // then comes back unchanged.
             int portion = ext != null ? ext.Length : 0;
-            return path.Substring(0, pPath.Length - portion);
+            return pPath.Substring(0, pPath.Length - portion);
         }
 
         // Liefert true, falls pSearchStr als ganzes Wort in pText vorkommt, falls nicht: liefert false
