@@ -34,7 +34,7 @@ namespace TaskSchedulerXP
         /// </summary>
         public MonthlyDOWTrigger
             (short hour, short minutes, DaysOfTheWeek daysOfTheWeek, WhichWeek whichWeeks):
-            this (hour, minutes, daysOfTheWeek, whichWeeks,(MonthsOfTheYear)(short)4095 )
+            this (hour, minutes, daysOfTheWeek, whichWeeks,(MonthsOfTheYear)4095 )
         {
         }
         /// <summary>
