@@ -32,7 +32,7 @@ namespace Calendar1
     private SortDir _sortDir;
     private Group _selectedGroup;
     private ListBox _curLbx;      // points to one of the Listboxes in the TabControl/TabItems
-    private List<Entry> _curEntrieList;    // EntryList of the currently selected TabItems   
+    private List<Entry> _curEntryList;    // EntryList of the currently selected TabItems   
 
     private static LinearGradientBrush _listBoxLGB;
 
@@ -734,10 +734,10 @@ namespace Calendar1
       if (_dlgSearchStart.DoSearch)
       {
         // Create entry list from current group
-        if (_curEntrieList == null)
-          _curEntrieList = new List<Entry>();
+        if (_curEntryList == null)
+          _curEntryList = new List<Entry>();
         else
-          _curEntrieList.Clear();
+          _curEntryList.Clear();
 
         // The search list is rotated to start at the selected item, so matches come in order from
         // the current position. For example, with 5 items and index 3 selected, the order is 3, 4,
@@ -747,7 +747,7 @@ namespace Calendar1
         bool done = false;
         while (!done)
         {
-          _curEntrieList.Add(((DisplayEntry)((ListBoxItem)_curLbx.Items[idx]).Tag).Entry);
+          _curEntryList.Add(((DisplayEntry)((ListBoxItem)_curLbx.Items[idx]).Tag).Entry);
           idx++;
           if (idx == _curLbx.Items.Count) idx = 0;
           done = idx == currIdx;
@@ -756,7 +756,7 @@ namespace Calendar1
         Searcher srch = new Searcher(_dlgSearchStart.SearchText,
                                 _dlgSearchStart.OptionCaseSensitive,
                                 _dlgSearchStart.OptionCommentsToo,
-                                _curEntrieList);
+                                _curEntryList);
         _matchingEntries = srch.Search();
 
         HighlightEntries(_matchingEntries, HighlightBrush);
@@ -899,7 +899,7 @@ namespace Calendar1
     /// Sets the background only on items whose entry is in the list. Passing Transparent undoes the
     /// highlighting. It reads the first item before checking the count.
     /// </summary>
-    private void HighlightEntries(List<Entry> pEntryLis, Brush pHighlightBrush)
+    private void HighlightEntries(List<Entry> pEntryList, Brush pHighlightBrush)
     {
       bool found = false;
       bool done = false;
@@ -911,7 +911,7 @@ namespace Calendar1
         if (de != null)
           curEntry = de.Entry;
 
-        found = pEntryLis.Contains(curEntry);
+        found = pEntryList.Contains(curEntry);
         if (found)
         {
           ((ListBoxItem)_curLbx.Items[idx]).Background = pHighlightBrush;
