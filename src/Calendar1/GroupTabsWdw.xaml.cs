@@ -119,7 +119,7 @@ namespace Calendar1
 
       // Escape is bound both here and to Close. This handler clears the highlighting first and
       // closes only when nothing is highlighted.
-      _deHighlightMatchesCmd = new RoutedUICommand(TG.get("Cmd_DeHighlightMatches"), "DeHighlightMastches", typeof(GroupTabsWdw));
+      _deHighlightMatchesCmd = new RoutedUICommand(TG.get("Cmd_DeHighlightMatches"), "DeHighlightMatches", typeof(GroupTabsWdw));
       _deHighlightMatchesCmd.InputGestures.Add(new KeyGesture(Key.Escape, ModifierKeys.None));
 
       // Bindings anlegen
