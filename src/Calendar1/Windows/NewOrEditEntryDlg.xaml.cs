@@ -218,7 +218,7 @@ namespace Calendar1.Windows
             else
                 tbxName.Text = _entry.Name;
             tbxDate.Text = _entry.DatesToEditDlgStr();           
-            SetVisibilityTimePIcker();
+            SetVisibilityTimePicker();
 
             RbnsPeriodSingleVisib = (pDaySelKind == DaySelectionKind.Compact ? Visibility.Visible : Visibility.Collapsed);
             rbnPeriod.IsChecked = _rbnPeriodIsChecked;
@@ -563,7 +563,7 @@ namespace Calendar1.Windows
             // Index mapping relies on _groupList and the combo box items being in the same order.
             _group = _groupList[cbxGroup.SelectedIndex];
             SetRepeatModeSelVis();
-            SetVisibilityTimePIcker(); 
+            SetVisibilityTimePicker(); 
             // Name, date labels and reminder fields are reset only on a user click, not when the
             // selection is set from code during construction.
             if (_cbxGroupClicked)
@@ -648,7 +648,7 @@ namespace Calendar1.Windows
             }
             else if (tbl == tblEveryXthWeekdayOfMonth)
                 rbnEveryXthWeekdayOfMonth.IsChecked = true;
-            else if (tbl == tblEveryXtDayOfMonth)
+            else if (tbl == tblEveryXthDayOfMonth)
                 rbnEveryXthDayOfMonth.IsChecked = true;
             else if (tbl == tblEveryYear)
                 rbnEveryYear.IsChecked = true;
@@ -847,7 +847,7 @@ namespace Calendar1.Windows
 
         }
 
-        private void SetVisibilityTimePIcker()
+        private void SetVisibilityTimePicker()
         {
             if (_dialogMode != DialogMode.DisplayOnly && _group.Kind == Group.Kinds.Termin)
                 btnTimePicker.Visibility = Visibility.Visible;
@@ -889,7 +889,7 @@ namespace Calendar1.Windows
             // -----------------------------------------
             int thDayOfWk = (e.Date.Day - 1) / 7 + 1;
             tblEveryXthWeekdayOfMonth.Text = $"{TG.get("Gen_Every")} {thDayOfWk.ToString()}. {Consts.DayNames[(int)e.Date.DayOfWeek]} {TG.get("Gen_OfMonth")}";
-            tblEveryXtDayOfMonth.Text = $"{TG.get("Gen_Every")} {e.Date.Day}{TG.get("Gen_Xth")} {TG.get("Gen_OfMonth")}";
+            tblEveryXthDayOfMonth.Text = $"{TG.get("Gen_Every")} {e.Date.Day}{TG.get("Gen_Xth")} {TG.get("Gen_OfMonth")}";
 
             // Datepicker vorbereiten
             dtPick.SelectedDate = (_dtPickSelDate > DateTime.MinValue ? _dtPickSelDate : e.Date.Date.AddMonths(2));
