@@ -948,7 +948,6 @@ namespace Calendar1.Windows
 
         private Entry GetEntryFromMask()
         {
-            int groupIdx = cbxGroup.SelectedIndex;
             if (cbxGroup.SelectedIndex >= 0)
                 _group = _groupList[cbxGroup.SelectedIndex];
 
