@@ -908,9 +908,9 @@ namespace Calendar1.Windows
                 // days before the date.
                 tbxCntDaysBefore.Text = (_entry.AlarmLevel >= 0 ? _entry.AlarmLevel.ToString() : " ");
                 tblCntDaysSglPlu.Text = (_entry.AlarmLevel == 1 ? TG.get("Reminding_lbl_DayBefore") : TG.get("Reminding_lbl_DaysBefore"));
-                if (_entry.AlarmLevel == -1)
+                if (_entry.AlarmLevel == Reminding.LevelNotSet)
                     rbnAlarmingFromGroup.IsChecked = true;
-                else if (_entry.AlarmLevel == -2)
+                else if (_entry.AlarmLevel == Reminding.LevelNever)
                     rbnNoAlarming.IsChecked = true;
                 else
                 {
@@ -992,7 +992,7 @@ namespace Calendar1.Windows
             if (rbnAlarmingFromGroup.IsChecked != true)
             {
                 if (rbnNoAlarming.IsChecked == true)
-                    resultString += "  #*  Alarm=" + (-2).ToString();
+                    resultString += "  #*  Alarm=" + Reminding.LevelNever.ToString();
                 else if (rbnDoAlarming.IsChecked == true)
                 {
                     int cntDaysBefore = Util.TextBoxToInt(tbxCntDaysBefore);
@@ -1001,7 +1001,7 @@ namespace Calendar1.Windows
                     if (cntDaysBefore == Int32.MinValue)
                         return null;
                     // Reminder days are limited to 0..31.
-                    if (cntDaysBefore < 0 || cntDaysBefore > 31)
+                    if (cntDaysBefore < Reminding.MinDayCnt || cntDaysBefore > Reminding.MaxLevel)
                     {
                         MsgBoxes.Error(Reminding.AlarmLevelOORString());
                         tbxCntDaysBefore.SelectAll();
