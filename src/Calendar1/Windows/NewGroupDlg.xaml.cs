@@ -83,7 +83,7 @@ namespace Calendar1.Windows
             // many days. Otherwise the dialog starts with no reminder.
             if (_selGroup != null && _selGroup.AlarmLevel > -1)
             {
-                rbnDoAlarmimg.IsChecked = true;
+                rbnDoAlarming.IsChecked = true;
                 cnt = _selGroup.AlarmLevel;
                 TextCntDaysBefore = cnt.ToString();
             }
@@ -194,7 +194,7 @@ namespace Calendar1.Windows
 
         private void rbnDoReminding_Click(object sender, RoutedEventArgs e)
         {
-            if (rbnDoAlarmimg.IsChecked.Value)
+            if (rbnDoAlarming.IsChecked.Value)
             {
                 // Selecting the text lets a new count overwrite the old one directly.
                 tbxCntDaysBefore.SelectAll();
@@ -210,7 +210,7 @@ namespace Calendar1.Windows
         {
             // Entering the day box switches the option to "Erinnern", so a typed count is not
             // ignored.
-            rbnDoAlarmimg.IsChecked = true;
+            rbnDoAlarming.IsChecked = true;
         }
 
         private void rbnKind_Click(object sender, RoutedEventArgs e)
