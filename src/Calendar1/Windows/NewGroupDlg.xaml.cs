@@ -6,6 +6,7 @@ using Calendar1.Entities;
 using Calendar1.Constants;
 using Calendar1.Utilities;
 using Calendar1.Data;
+using Calendar1.Handler;
 using System.Windows;
 
 namespace Calendar1.Windows
@@ -90,7 +91,7 @@ namespace Calendar1.Windows
             else
             {
                 rbnNoAlarming.IsChecked = true;
-                cnt = -2;
+                cnt = Reminding.LevelNever;
                 // Blanks leave the day box visually empty when no reminder is preset.
                 TextCntDaysBefore = "  "; 
             }
@@ -239,7 +240,7 @@ namespace Calendar1.Windows
             {
                 // -2 means "no reminder", the same value the constructor uses. Any level above -1
                 // counts as a day count.
-                this._group.AlarmLevel = -2;
+                this._group.AlarmLevel = Reminding.LevelNever;
                 success = true;
             }
             else
@@ -248,10 +249,10 @@ namespace Calendar1.Windows
                 // int.MinValue marks text that could not be parsed. Accepted values are 0 through
                 // 31 inclusive.
                 if (cntDaysBefore == int.MinValue 
-                    || cntDaysBefore < 0 || cntDaysBefore > 31)
+                    || cntDaysBefore < Reminding.MinDayCnt || cntDaysBefore > Reminding.MaxLevel)
                 {
                     ApplUtil.WarningMsgBox("Anzahl Tage muss zwischen 0 und " 
-                        + 31.ToString() 
+                        + Reminding.MaxLevel.ToString() 
                         + " liegen !", "Hinweis");
                     success = false;
                 }
