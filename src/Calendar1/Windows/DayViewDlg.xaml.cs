@@ -242,10 +242,10 @@ namespace Calendar1.Windows {
 		// Create new entry
 		private void NewCmdEH(object sender, ExecutedRoutedEventArgs e) {
 			Entry curSelEntry = _cvw.CurrentItem as Entry;
-			Calendar1.Entities.Group taregtGroup = null;
+			Calendar1.Entities.Group targetGroup = null;
 
 			if (curSelEntry != null && curSelEntry.Group.IsWritable == true)
-				taregtGroup = curSelEntry.Group;
+				targetGroup = curSelEntry.Group;
 			else {
 				// NewEntry: Preference order
 				// 1. Selected groups, if writeable
@@ -256,13 +256,13 @@ namespace Calendar1.Windows {
 				if ((writeableGroups == null || writeableGroups.Count == 0) && _calEntryData.Groups != null)
 					writeableGroups = _calEntryData.Groups.Where(g => g.IsWritable == true).ToList();
 				if (writeableGroups != null && writeableGroups.Count > 0)
-					taregtGroup = writeableGroups.First();
-				if (taregtGroup == null)
+					targetGroup = writeableGroups.First();
+				if (targetGroup == null)
 					// No writable group -> No new entry
 					return;
 			}
 
-			curSelEntry = new Entry(taregtGroup, _calRowVM.Date, DateTime.MinValue, string.Empty, string.Empty);
+			curSelEntry = new Entry(targetGroup, _calRowVM.Date, DateTime.MinValue, string.Empty, string.Empty);
 
 			NewOrEditEntryDlg dlg = new NewOrEditEntryDlg(curSelEntry, _calEntryData);
 			dlg.ShowDialog();
@@ -574,9 +574,9 @@ namespace Calendar1.Windows {
 		// Count editable entries only
 		private int RealSelectedEntryCount() {
 			int cnt = 0;
-			foreach (Entry selg in _selEntries) {
-				if (selg.Group != null && selg.Group.IsWritable == true) {
-					if (!(selg.IsEndOfPeriod && _selEntries.Contains(selg.PartnerEntry)))
+			foreach (Entry selEntry in _selEntries) {
+				if (selEntry.Group != null && selEntry.Group.IsWritable == true) {
+					if (!(selEntry.IsEndOfPeriod && _selEntries.Contains(selEntry.PartnerEntry)))
 						cnt++;
 				}
 			}
