@@ -35,7 +35,7 @@ namespace Calendar1.Windows
 		public ManagePublicGroupsDlg(PublicGroupFileInfo pPgfi)
 		{
 			// commands
-			CommandBindings.Add(new CommandBinding(ApplicationCommands.Open, AkticeDeactiveCmdH, AkticeDeactiveCanExec));
+			CommandBindings.Add(new CommandBinding(ApplicationCommands.Open, ActivateDeactivateCmdH, ActivateDeactivateCanExec));
 			// ApplicationCommands.Delete is a static shared command, so this gesture applies to
 			// every window that uses it; it is added only while the command lacks it.
 			if (!ApplicationCommands.Delete.InputGestures.OfType<KeyGesture>().Any(g => g.Key == Key.Delete && g.Modifiers == ModifierKeys.None))
@@ -86,7 +86,7 @@ namespace Calendar1.Windows
 
 		#region Commands
 
-		private void AkticeDeactiveCmdH(object sender, ExecutedRoutedEventArgs e)
+		private void ActivateDeactivateCmdH(object sender, ExecutedRoutedEventArgs e)
 		{
 			// _pgfi is only set in the selection handler, so this guards the double click before
 			// any row was selected.
@@ -112,7 +112,7 @@ namespace Calendar1.Windows
 			PropChanged("BtnAcDeacTooltip");
 		}
 
-		private void AkticeDeactiveCanExec(object sender, CanExecuteRoutedEventArgs e)
+		private void ActivateDeactivateCanExec(object sender, CanExecuteRoutedEventArgs e)
 		{
 			e.CanExecute = lvwPublicGroupFieInfos != null && (lvwPublicGroupFieInfos.SelectedIndex >= 0);
 		}
@@ -310,7 +310,7 @@ namespace Calendar1.Windows
 
 		private void lvwPublicGroupFieInfos_MouseDoubleClick(object sender, MouseButtonEventArgs e)
 		{
-			AkticeDeactiveCmdH(null, null);
+			ActivateDeactivateCmdH(null, null);
 		}
 
 		private void lvwPublicGroupFieInfos_SelectionChanged(object sender, SelectionChangedEventArgs e)
