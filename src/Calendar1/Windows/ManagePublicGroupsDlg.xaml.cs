@@ -54,23 +54,23 @@ namespace Calendar1.Windows
 			MaxHeight = SystemParameters.PrimaryScreenHeight * 90.0 / 100.0;
 
 			// list view itself and list view directly bound to global values 
-			lvwPublicGroupFieInfos.ItemsSource = Global.PublicGroupFileInfos.FileInfos;
+			lvwPublicGroupFileInfos.ItemsSource = Global.PublicGroupFileInfos.FileInfos;
 			// The default view is the one the list view shows, so Refresh after reordering or
 			// removing entries makes the display follow the global list.
 			_cvw = (CollectionView)CollectionViewSource.GetDefaultView(Global.PublicGroupFileInfos.FileInfos);
 
-			lvwPublicGroupFieInfos.SelectionMode = SelectionMode.Single;
+			lvwPublicGroupFileInfos.SelectionMode = SelectionMode.Single;
 
-			if (lvwPublicGroupFieInfos.Items.Count > 0)
+			if (lvwPublicGroupFileInfos.Items.Count > 0)
 			{
 				if (pPgfi != null)
 				{
 					// If pPgfi is not in the list, setting SelectedItem leaves nothing selected.
-					lvwPublicGroupFieInfos.SelectedItem = pPgfi;
+					lvwPublicGroupFileInfos.SelectedItem = pPgfi;
 				}
 				else
 				{
-					lvwPublicGroupFieInfos.SelectedIndex = 0;// select first one
+					lvwPublicGroupFileInfos.SelectedIndex = 0;// select first one
 				}
 			}
 
@@ -114,14 +114,14 @@ namespace Calendar1.Windows
 
 		private void ActivateDeactivateCanExec(object sender, CanExecuteRoutedEventArgs e)
 		{
-			e.CanExecute = lvwPublicGroupFieInfos != null && (lvwPublicGroupFieInfos.SelectedIndex >= 0);
+			e.CanExecute = lvwPublicGroupFileInfos != null && (lvwPublicGroupFileInfos.SelectedIndex >= 0);
 		}
 
 		private void DeleteFromListCmdH(object sender, ExecutedRoutedEventArgs e)
 		{
 			// this does not actually delete a group or file, it removes only the entry from the visible list
 
-			int ix = lvwPublicGroupFieInfos.SelectedIndex;
+			int ix = lvwPublicGroupFileInfos.SelectedIndex;
 			if (ix < 0)
 			{
 				return;
@@ -145,17 +145,17 @@ namespace Calendar1.Windows
 
 		private void DeleteFromListCanExec(object sender, CanExecuteRoutedEventArgs e)
 		{
-			e.CanExecute = lvwPublicGroupFieInfos != null && (lvwPublicGroupFieInfos.SelectedIndex >= 0);
+			e.CanExecute = lvwPublicGroupFileInfos != null && (lvwPublicGroupFileInfos.SelectedIndex >= 0);
 		}
 
 		private void DeletePhysCmdH(object sender, ExecutedRoutedEventArgs e)
 		{
-			if (lvwPublicGroupFieInfos == null)
+			if (lvwPublicGroupFileInfos == null)
 			{
 				return;
 			}
 
-			var pgfi = lvwPublicGroupFieInfos.SelectedItem as PublicGroupFileInfo;
+			var pgfi = lvwPublicGroupFileInfos.SelectedItem as PublicGroupFileInfo;
 			if (pgfi == null)
 			{
 				return;
@@ -177,7 +177,7 @@ namespace Calendar1.Windows
 						_cvw.Refresh();
 						PropChanged("BtnAcceptEnabled");
 
-						int ix = lvwPublicGroupFieInfos.SelectedIndex;
+						int ix = lvwPublicGroupFileInfos.SelectedIndex;
 						if (ix < 0)
 						{
 							return;
@@ -205,12 +205,12 @@ namespace Calendar1.Windows
 		{
 			// Returning early leaves CanExecute false, which disables the command while nothing is
 			// selected.
-			if (lvwPublicGroupFieInfos == null)
+			if (lvwPublicGroupFileInfos == null)
 			{
 				return;
 			}
 
-			var pgfi = lvwPublicGroupFieInfos.SelectedItem as PublicGroupFileInfo;
+			var pgfi = lvwPublicGroupFileInfos.SelectedItem as PublicGroupFileInfo;
 			if (pgfi == null)
 			{
 				return;
@@ -260,16 +260,16 @@ namespace Calendar1.Windows
 
 		private void btnUp_Click(object sender, RoutedEventArgs e)
 		{
-			int ix = lvwPublicGroupFieInfos.SelectedIndex;
+			int ix = lvwPublicGroupFileInfos.SelectedIndex;
 			if (ix > 0)
 			{
 				// Reversing the two-element range at ix - 1 swaps the selected entry with the one
 				// above it, for example ix 3 swaps positions 2 and 3.
 				Global.PublicGroupFileInfos.FileInfos.Reverse(ix - 1, 2);
-				lvwPublicGroupFieInfos.SelectedIndex = ix - 1;
+				lvwPublicGroupFileInfos.SelectedIndex = ix - 1;
 				// Called directly so _pgfi and the up and down button states follow the moved
 				// entry.
-				lvwPublicGroupFieInfos_SelectionChanged(null, null);
+				lvwPublicGroupFileInfos_SelectionChanged(null, null);
 				_dataChanged = true;
 				PropChanged("BtnAcceptEnabled");
 				_cvw.Refresh();
@@ -279,14 +279,14 @@ namespace Calendar1.Windows
 
 		private void btnDown_Click(object sender, RoutedEventArgs e)
 		{
-			int ix = lvwPublicGroupFieInfos.SelectedIndex;
+			int ix = lvwPublicGroupFileInfos.SelectedIndex;
 			if (ix >= 0 && ix < Global.PublicGroupFileInfos.FileInfos.Count - 1)
 			{
 				// Swaps the selected entry with the one below; the bound check keeps ix + 1 inside
 				// the list.
 				Global.PublicGroupFileInfos.FileInfos.Reverse(ix, 2);
-				lvwPublicGroupFieInfos.SelectedIndex = ix + 1;
-				lvwPublicGroupFieInfos_SelectionChanged(null, null);
+				lvwPublicGroupFileInfos.SelectedIndex = ix + 1;
+				lvwPublicGroupFileInfos_SelectionChanged(null, null);
 				_dataChanged = true;
 				PropChanged("BtnAcceptEnabled");
 				_cvw.Refresh();
@@ -308,27 +308,27 @@ namespace Calendar1.Windows
 			Close();
 		}
 
-		private void lvwPublicGroupFieInfos_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+		private void lvwPublicGroupFileInfos_MouseDoubleClick(object sender, MouseButtonEventArgs e)
 		{
 			ActivateDeactivateCmdH(null, null);
 		}
 
-		private void lvwPublicGroupFieInfos_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		private void lvwPublicGroupFileInfos_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			int ix = lvwPublicGroupFieInfos.SelectedIndex;
+			int ix = lvwPublicGroupFileInfos.SelectedIndex;
 
 			if (ix >= 0)
 			{
 				// Indexing the global list by the view index assumes the view shows the entries
 				// unsorted and unfiltered.
-				_pgfi = Global.PublicGroupFileInfos[lvwPublicGroupFieInfos.SelectedIndex];
+				_pgfi = Global.PublicGroupFileInfos[lvwPublicGroupFileInfos.SelectedIndex];
 				btnUp.IsEnabled = btnDown.IsEnabled = true;
 				if (ix == 0)
 				{
 					btnUp.IsEnabled = false;
 				}
 				// With a single entry both the up and down buttons end up disabled.
-				if (ix == lvwPublicGroupFieInfos.Items.Count - 1)
+				if (ix == lvwPublicGroupFileInfos.Items.Count - 1)
 				{
 					btnDown.IsEnabled = false;
 				}
