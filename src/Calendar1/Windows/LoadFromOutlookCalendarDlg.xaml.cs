@@ -49,7 +49,7 @@ namespace Calendar1.Windows
         /// </summary>
         private void btnLoad_Click(object sender, RoutedEventArgs e)
         {
-            if (GetMaskdate())
+            if (GetMaskData())
             {
                 DoLoadFromOutlookCalendar = true;
                 // Loading proceeds even when nothing changed; DataChanged only tells the caller
@@ -65,7 +65,7 @@ namespace Calendar1.Windows
         /// </summary>
         private void btnSaveSettings_Click(object sender, RoutedEventArgs e)
         {
-            if (GetMaskdate())
+            if (GetMaskData())
             {
                 // Saving unchanged settings is refused with a message and the dialog stays open,
                 // so Setup is set only when something differs.
@@ -155,9 +155,9 @@ namespace Calendar1.Windows
         private void cbxLoadCal_Click(object sender, RoutedEventArgs e)
         {
             if (cbxLoadSubCals.IsChecked.Value)
-                tbxLoadSubCalsFiler.IsEnabled = true;
+                tbxLoadSubCalsFilter.IsEnabled = true;
             else
-                tbxLoadSubCalsFiler.IsEnabled = false;
+                tbxLoadSubCalsFilter.IsEnabled = false;
             // With neither the main nor the sub calendars chosen there is nothing to load, so both
             // Load and Save are disabled.
             if (!cbxLoadMainCal.IsChecked.Value && !cbxLoadSubCals.IsChecked.Value)
@@ -175,8 +175,8 @@ namespace Calendar1.Windows
         {
             cbxLoadMainCal.IsChecked = _setupWork.OL_LoadMainCal;
             cbxLoadSubCals.IsChecked = _setupWork.OL_LoadSubCals;
-            tbxLoadSubCalsFiler.Text = _setupWork.OL_SubCalsFilter;
-            tbxLoadSubCalsFiler.IsEnabled = cbxLoadSubCals.IsChecked.Value;
+            tbxLoadSubCalsFilter.Text = _setupWork.OL_SubCalsFilter;
+            tbxLoadSubCalsFilter.IsEnabled = cbxLoadSubCals.IsChecked.Value;
             cbxLoadAtProgramStart.IsChecked = _setupWork.OL_LoadAtProgramStart;
             tbxDaysBack.Text = _setupWork.OL_DaysBack.ToString(); ;
             tbxDaysForw.Text = _setupWork.OL_DaysForw.ToString();
@@ -186,7 +186,7 @@ namespace Calendar1.Windows
             cbxNoBirthdays.IsChecked = _setupWork.OL_NoBirthdays;
             cbxPrivatesOnly.IsChecked = _setupWork.OL_PrivateOnly;
             cbxNoPrivates.IsChecked = _setupWork.OL_NoPivates;
-            tbxCaegories.Text = _setupWork.OL_Categories;
+            tbxCategories.Text = _setupWork.OL_Categories;
         }
 
 
@@ -194,13 +194,13 @@ namespace Calendar1.Windows
         /// Maskeneinträge holen & validieren
         /// </summary>
         /// <returns>true = Daten ok</returns>
-        bool GetMaskdate()
+        bool GetMaskData()
         {
             // Values are written into the working copy as they are read, so a failed check can
             // leave it partly updated; the original is never touched.
             _setupWork.OL_LoadMainCal = cbxLoadMainCal.IsChecked.Value;
             _setupWork.OL_LoadSubCals = cbxLoadSubCals.IsChecked.Value;
-            _setupWork.OL_SubCalsFilter = tbxLoadSubCalsFiler.Text;
+            _setupWork.OL_SubCalsFilter = tbxLoadSubCalsFilter.Text;
 
             // Zeitraum =====================    
             _setupWork.OL_DaysBack = PrivoVan.Util.TextBoxToInt(tbxDaysBack, 0, BasicSetup.OutlookDaysBack_MAX);
@@ -233,7 +233,7 @@ namespace Calendar1.Windows
             _setupWork.OL_NoBirthdays = cbxNoBirthdays.IsChecked.Value;
             _setupWork.OL_PrivateOnly = cbxPrivatesOnly.IsChecked.Value;
             _setupWork.OL_NoPivates = cbxNoPrivates.IsChecked.Value;
-            _setupWork.OL_Categories = tbxCaegories.Text;
+            _setupWork.OL_Categories = tbxCategories.Text;
 
 
             // Groups are matched by exact, case-sensitive name; only the first match is checked
