@@ -23,9 +23,9 @@ namespace Calendar1.Windows
 
         public string Url { get; private set; }
         public string Filter { get; private set; }
-        public string CategryString { get; set; }
-        public Visibility CategoryVisbility { get; set; }
-        public Visibility FilterVisbility { get; set; }
+        public string CategoryString { get; set; }
+        public Visibility CategoryVisibility { get; set; }
+        public Visibility FilterVisibility { get; set; }
         public bool Error { get; private set; }
         public string ErrorText { get; private set; }
 
@@ -39,11 +39,11 @@ namespace Calendar1.Windows
             expFilter.IsExpanded = false;
 
             _firstCategory = pFirstCategory;
-            CategryString = _firstCategory;     // Titelanzeige
+            CategoryString = _firstCategory;     // Titelanzeige
             
-            CategoryVisbility = !string.IsNullOrEmpty(_firstCategory) ? Visibility.Visible : Visibility.Collapsed;
+            CategoryVisibility = !string.IsNullOrEmpty(_firstCategory) ? Visibility.Visible : Visibility.Collapsed;
             // The filter is hidden when the category name contains the localized holiday marker.
-            FilterVisbility = (!string.IsNullOrEmpty(_firstCategory) && _firstCategory.ToLower().Contains(TG.get("LFRK1_TT_FilterHolidays"))) ? Visibility.Collapsed : Visibility.Visible;
+            FilterVisibility = (!string.IsNullOrEmpty(_firstCategory) && _firstCategory.ToLower().Contains(TG.get("LFRK1_TT_FilterHolidays"))) ? Visibility.Collapsed : Visibility.Visible;
 
             if (LoadKal1ContentFile())
             {
