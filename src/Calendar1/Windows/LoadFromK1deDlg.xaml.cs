@@ -263,13 +263,12 @@ namespace Calendar1.Windows
         /// </summary>
         private string GetFullPath(string pPathEnd)
         {
-            string empty = string.Empty;
             string pathEnd = pPathEnd.TrimEnd();
             // Blank lines return an empty string and leave _fullPath unchanged, so they can become
             // separators.
             if (pathEnd.Trim().Length == 0)
             {
-                return empty;
+                return string.Empty;
             }
 
             if (string.IsNullOrEmpty(_fullPath))
