@@ -162,7 +162,7 @@ namespace Calendar1.Windows {
          PublishGroupDlg dlg = new PublishGroupDlg(grP.Name);
          dlg.ShowDialog();
          if(dlg.Confirmed) {
-            EntryFile file = new EntryFile(dlg.SelectedPath, true, dlg.WriteAccesForAll);
+            EntryFile file = new EntryFile(dlg.SelectedPath, true, dlg.WriteAccessForAll);
             bool s = file.Write(grP);
             Global.PublicGroupFileInfos.Add(new PublicGroupFileInfo(dlg.SelectedPath));
             // The private copy is deleted only after the file has been written and registered as

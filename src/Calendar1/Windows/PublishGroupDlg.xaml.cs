@@ -15,7 +15,7 @@ namespace Calendar1.Windows
 
         public string SelectedPath { get; private set; }
         public bool DeletePrivateGroup { get { return cbxDeletePrivateGroup.IsChecked.Value; } }
-        public bool WriteAccesForAll { get { return cbxWriteAccesForAll.IsChecked.Value; } }
+        public bool WriteAccessForAll { get { return cbxWriteAccessForAll.IsChecked.Value; } }
 
         /// <summary>
         /// Builds the publish dialog with a suggested path and both options off; publishing itself
@@ -27,7 +27,7 @@ namespace Calendar1.Windows
             _groupName = pGroupName;
             tblLabel.Text = TG.get("PuGr_Path", _groupName);
 
-            cbxWriteAccesForAll.IsChecked = false;
+            cbxWriteAccessForAll.IsChecked = false;
             cbxDeletePrivateGroup.IsChecked = false;
             Confirmed = false;
             // Suggested target is the group name plus ".txt" in the default public directory, e.g.
