@@ -32,7 +32,7 @@ namespace Calendar1.Windows
             // The Uri constructor throws when the TG text is not a valid absolute URI, so the
             // window would fail to open.
             Uri uri = new Uri(TG.get("NavigateUri"));
-            hplCalender1.NavigateUri = uri;
+            hplCalendar1.NavigateUri = uri;
         }
 
 

@@ -93,7 +93,7 @@ namespace Calendar1.Windows {
 
 
 
-    private void hplCalender1_Click (object sender, RoutedEventArgs e) {
+    private void hplCalendar1_Click (object sender, RoutedEventArgs e) {
       Hyperlink hpl = sender as Hyperlink;
 
       try {

@@ -101,7 +101,7 @@ namespace Calendar1.Windows
       }
 
 
-    private void hplCalender1_Click(object sender, RoutedEventArgs e)
+    private void hplCalendar1_Click(object sender, RoutedEventArgs e)
       {
       Hyperlink link = sender as Hyperlink;
       try
