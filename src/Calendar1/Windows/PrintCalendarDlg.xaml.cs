@@ -46,7 +46,7 @@ namespace Calendar1.Windows
             _calWdw = pCalWdw;
             if (string.IsNullOrEmpty(MarginStr))
             {
-                MarginStr = 5.ToString();
+                MarginStr = Printing.MRG_MM_DEFAULT.ToString();
             }
             // The free edition only shows the Print button dimmed, and clicking it opens the
             // full-version page.
@@ -194,10 +194,10 @@ namespace Calendar1.Windows
                 ok = (int.TryParse(tmpStr, out nr));
                 if (ok)
                 {
-                    ok = (nr >= 0);
+                    ok = (nr >= Printing.MRG_MM_MIN);
                     if (ok)
                     {
-                        ok = (nr <= 40);
+                        ok = (nr <= Printing.MRG_MM_MAX);
                     }
                 }
                 if (ok == false)
@@ -211,14 +211,14 @@ namespace Calendar1.Windows
 
             if (ok == false)
             {
-                _errorStr = TG.get("Print_msg_MarginLimits", 0.ToString(), 40.ToString());
+                _errorStr = TG.get("Print_msg_MarginLimits", Printing.MRG_MM_MIN.ToString(), Printing.MRG_MM_MAX.ToString());
                 return mgn;
             }
 
             if (mgns[1] < 0) { mgns[1] = mgns[0]; }
             if (mgns[2] < 0) { mgns[2] = mgns[0]; }
             if (mgns[3] < 0) { mgns[3] = mgns[1]; }
-            mgn = new Thickness(mgns[0] * 3.78, mgns[1] * 3.78, mgns[2] * 3.78, mgns[3] * 3.78);
+            mgn = new Thickness(mgns[0] * Printing.DOTS_PER_MM, mgns[1] * Printing.DOTS_PER_MM, mgns[2] * Printing.DOTS_PER_MM, mgns[3] * Printing.DOTS_PER_MM);
             return mgn;
         }
 
