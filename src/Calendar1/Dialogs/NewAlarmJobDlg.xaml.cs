@@ -579,15 +579,15 @@ namespace Calendar1.Dialogs
    return s;
   }
 
-  private string AppendTime(string pDateStr,string pTiemOfDayStr)
+  private string AppendTime(string pDateStr,string pTimeOfDayStr)
   {
    string s;
    string[] dtStrs=pDateStr.Split(new char[] { ' ' },StringSplitOptions.RemoveEmptyEntries);
 
    // Keeps the first token, the date or the day word, and replaces everything after it with the
    // new time.
-   if (dtStrs.Length==0) s=Data.CountryFileData.LangToday+" "+pTiemOfDayStr;
-   else s=dtStrs[0]+" "+pTiemOfDayStr;
+   if (dtStrs.Length==0) s=Data.CountryFileData.LangToday+" "+pTimeOfDayStr;
+   else s=dtStrs[0]+" "+pTimeOfDayStr;
    return s;
   }
 

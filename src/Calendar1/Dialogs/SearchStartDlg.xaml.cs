@@ -48,7 +48,7 @@ namespace Calendar1.Dialogs
             get { return _searchGroupsCmd; }
         }
 
-        public SearchStartDlg(Calendar1.Handler.Searcher.SearchRange pSearchRAnge)
+        public SearchStartDlg(Calendar1.Handler.Searcher.SearchRange pSearchRange)
         {
             // Must exist before InitializeComponent, because the XAML binds btnSearchGroup to
             // SearchGroupsCmd.
@@ -59,7 +59,7 @@ namespace Calendar1.Dialogs
 
             // Set before InitializeComponent and DataContext so HeadLine and GroupBtnVisibility
             // read the right range.
-            _searchRange = pSearchRAnge;
+            _searchRange = pSearchRange;
             InitializeComponent();
 
             cbxOptCaseSens.IsChecked = false;
