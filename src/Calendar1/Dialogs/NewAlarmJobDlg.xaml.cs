@@ -632,8 +632,8 @@ namespace Calendar1.Dialogs
      {
       // Loads the wave file from the application's resources using a relative URI. Any failure,
       // such as a missing resource, is shown as a message instead of being thrown.
-      StreamResourceInfo uri=Application.GetResourceStream(new Uri("../Images/alter_wecker.wav",UriKind.Relative));
-      System.Media.SoundPlayer player=new SoundPlayer(uri.Stream);
+      StreamResourceInfo streamInfo=Application.GetResourceStream(new Uri("../Images/alter_wecker.wav",UriKind.Relative));
+      System.Media.SoundPlayer player=new SoundPlayer(streamInfo.Stream);
       player.Play();
      }
      catch (Exception e)
