@@ -29,7 +29,7 @@ namespace Calendar1
       static CalEntryData _calEntryData;
       public static CalEntryData CalEntryData { get { return _calEntryData; } }
 
-      const string LastLastK1StartDateFn = "C1_LastRunDate.txt";
+      const string LastK1StartDateFn = "C1_LastRunDate.txt";
 
       /// <summary>
       /// Sets all file paths, loads setup and entry data in dependency order, and shows the welcome
@@ -238,7 +238,7 @@ namespace Calendar1
 
       public static bool WriteLastK1StartDate()
       {
-         string filename = Path.Combine(Global.ApplDir, LastLastK1StartDateFn);
+         string filename = Path.Combine(Global.ApplDir, LastK1StartDateFn);
 
          // The date is written in the current culture's short date format, and ReadLastK1StartDate
          // parses it with the same culture.
@@ -252,7 +252,7 @@ namespace Calendar1
          DateTime today = DateTime.Now.Date;
          DateTime lastDate = today;
 
-         string filename = Path.Combine(Global.ApplDir, LastLastK1StartDateFn);
+         string filename = Path.Combine(Global.ApplDir, LastK1StartDateFn);
 
          if (File.Exists(filename))
          {
