@@ -6,6 +6,7 @@ using Calendar1.Entities;
 using Calendar1.Constants;
 using Calendar1.Utilities;
 using Calendar1.Data;
+using Calendar1.Handler;
 using System.Windows;
 
 namespace Calendar1.Windows
@@ -83,14 +84,14 @@ namespace Calendar1.Windows
             // many days. Otherwise the dialog starts with no reminder.
             if (_selGroup != null && _selGroup.AlarmLevel > -1)
             {
-                rbnDoAlarmimg.IsChecked = true;
+                rbnDoAlarming.IsChecked = true;
                 cnt = _selGroup.AlarmLevel;
                 TextCntDaysBefore = cnt.ToString();
             }
             else
             {
                 rbnNoAlarming.IsChecked = true;
-                cnt = -2;
+                cnt = Reminding.LevelNever;
                 // Blanks leave the day box visually empty when no reminder is preset.
                 TextCntDaysBefore = "  "; 
             }
@@ -194,7 +195,7 @@ namespace Calendar1.Windows
 
         private void rbnDoReminding_Click(object sender, RoutedEventArgs e)
         {
-            if (rbnDoAlarmimg.IsChecked.Value)
+            if (rbnDoAlarming.IsChecked.Value)
             {
                 // Selecting the text lets a new count overwrite the old one directly.
                 tbxCntDaysBefore.SelectAll();
@@ -210,7 +211,7 @@ namespace Calendar1.Windows
         {
             // Entering the day box switches the option to "Erinnern", so a typed count is not
             // ignored.
-            rbnDoAlarmimg.IsChecked = true;
+            rbnDoAlarming.IsChecked = true;
         }
 
         private void rbnKind_Click(object sender, RoutedEventArgs e)
@@ -239,7 +240,7 @@ namespace Calendar1.Windows
             {
                 // -2 means "no reminder", the same value the constructor uses. Any level above -1
                 // counts as a day count.
-                this._group.AlarmLevel = -2;
+                this._group.AlarmLevel = Reminding.LevelNever;
                 success = true;
             }
             else
@@ -248,10 +249,10 @@ namespace Calendar1.Windows
                 // int.MinValue marks text that could not be parsed. Accepted values are 0 through
                 // 31 inclusive.
                 if (cntDaysBefore == int.MinValue 
-                    || cntDaysBefore < 0 || cntDaysBefore > 31)
+                    || cntDaysBefore < Reminding.MinDayCnt || cntDaysBefore > Reminding.MaxLevel)
                 {
                     ApplUtil.WarningMsgBox("Anzahl Tage muss zwischen 0 und " 
-                        + 31.ToString() 
+                        + Reminding.MaxLevel.ToString() 
                         + " liegen !", "Hinweis");
                     success = false;
                 }
