@@ -18,7 +18,6 @@ namespace Calendar1.Windows
 {
     public partial class CalendarWdw : Window, INotifyPropertyChanged
     {
-        #region Implements
         /// <summary>
         /// Keeps _selectedCalRows in step with row selection changes from one month column, tracks
         /// the shift anchor and end rows, widens a shift range across columns, and then rebuilds
@@ -319,7 +318,6 @@ namespace Calendar1.Windows
                 }
             }
         }
-        #endregion
 
         private void DragNDropStartedEH(Windows.ViewModel.CalRowVM pStartCalRowVM, DragDropEffects pDrDrEff)
         {

@@ -22,9 +22,6 @@ using Calendar1.Windows.ViewModel;
 
 namespace Calendar1.Windows
 {
-    /// <summary>
-    /// Interaction logic for CalendarWdw.xaml
-    /// </summary>
     public partial class CalendarWdw : Window, INotifyPropertyChanged
     {
         /// <summary>
