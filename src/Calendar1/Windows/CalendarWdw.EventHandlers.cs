@@ -447,11 +447,9 @@ namespace Calendar1.Windows
             int i = Util.TextBoxToInt(tbxCntMonth);
             if (i == int.MinValue) return;
             i++;
-            // AUTOUPDATE_CYCLES also serves as the upper limit for the month count here. The lower
-            // limit is 3, the same as in CntMonthSet.
-            if (i > AUTOUPDATE_CYCLES)
+            if (i > CalUserSetup.MAX_CNT_MONTH)
             {
-                MsgBoxes.Warning(TG.get("Msg_WrongMonthCount", 3.ToString(), AUTOUPDATE_CYCLES.ToString()));
+                MsgBoxes.Warning(TG.get("Msg_WrongMonthCount", CalUserSetup.MIN_CNT_MONTH.ToString(), CalUserSetup.MAX_CNT_MONTH.ToString()));
                 return;
             }
 
@@ -464,9 +462,9 @@ namespace Calendar1.Windows
             int i = Util.TextBoxToInt(tbxCntMonth);
             if (i == int.MinValue) return;
             i--;
-            if (i < 3)
+            if (i < CalUserSetup.MIN_CNT_MONTH)
             {
-                MsgBoxes.Warning(TG.get("Msg_WrongMonthCount", 3.ToString(), AUTOUPDATE_CYCLES.ToString()));
+                MsgBoxes.Warning(TG.get("Msg_WrongMonthCount", CalUserSetup.MIN_CNT_MONTH.ToString(), CalUserSetup.MAX_CNT_MONTH.ToString()));
                 return;
             }
             tbxCntMonth.Text = i.ToString();
@@ -498,7 +496,7 @@ namespace Calendar1.Windows
         {
             // TextBoxToInt returns int.MinValue for text that is invalid or out of range. The box
             // is then reset to the current count.
-            int i = Util.TextBoxToInt(this.tbxCntMonth, 3, AUTOUPDATE_CYCLES);
+            int i = Util.TextBoxToInt(this.tbxCntMonth, CalUserSetup.MIN_CNT_MONTH, CalUserSetup.MAX_CNT_MONTH);
             CalUserSetup cUserSetup = CreateCurrentUserSetup();
             if (i > int.MinValue)
             {
