@@ -279,8 +279,8 @@ namespace Calendar1.Windows{
             // the focus request and the call does nothing.
             btnClose.Focus();
             // The timer is started only after the columns and the sticker icon exist, so its first
-            // tick finds a fully built window. The value 5 is passed unchanged to InitNStartTimer.
-            InitNStartTimer(5);
+            // tick finds a fully built window.
+            InitNStartTimer(CLOCK_CYCLE_SEC);
             // Current is assigned only as the last step, after the commands, the columns, the
             // sticker icon and the timer are all set up, so code that reaches the window through
             // Current never sees a half-built instance. Keep this line last when adding setup

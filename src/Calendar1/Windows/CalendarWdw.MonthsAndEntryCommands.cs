@@ -139,7 +139,7 @@ namespace Calendar1.Windows
                         {
                             HorizontalAlignment = HorizontalAlignment.Right,
                             VerticalContentAlignment = VerticalAlignment.Stretch,
-                            Width = 2,
+                            Width = WIDTH_GRIDSPLITTER,
                             Tag = iMonth
                         };
                         gspl.Name = "Gspl_" + iMonth.ToString("000");
@@ -250,7 +250,7 @@ namespace Calendar1.Windows
                         {
                             HorizontalAlignment = HorizontalAlignment.Right,
                             VerticalContentAlignment = VerticalAlignment.Stretch,
-                            Width = 2
+                            Width = WIDTH_GRIDSPLITTER
                         };
                         grdMonthCals.Children.Add(gspl);
                         Grid.SetColumn(gspl, iMonth);
