@@ -62,7 +62,7 @@ namespace Calendar1.Windows{
             _renameGroupCmd = new RoutedUICommand(TG.get("Cmd_Rename"), "RenameGroup", typeof(CalendarWdw));
             _groupAlarming = new RoutedUICommand(TG.get("Cmd_GroupAlarming"), "GroupAlarming", typeof(CalendarWdw));
             _deletePrivGroup = new RoutedUICommand(TG.get("Cmd_DeleteGroup"), "DeleteGroup", typeof(CalendarWdw));
-            _publsihGroup = new RoutedUICommand(TG.get("Cmd_PublishGroup"), "PublishGroup", typeof(CalendarWdw));
+            _publishGroup = new RoutedUICommand(TG.get("Cmd_PublishGroup"), "PublishGroup", typeof(CalendarWdw));
             _movePrivGroupToLeft = new RoutedUICommand(TG.get("Cmd_ShiftGroupToLeft"), "MoveGroupToLeft", typeof(CalendarWdw));
             _movePrivGroupToRight = new RoutedUICommand(TG.get("Cmd_ShiftGroupToRight"), "MoveGroupToRight", typeof(CalendarWdw));
             // The five group text-marker commands share one display text and differ only in name.
@@ -235,7 +235,7 @@ namespace Calendar1.Windows{
             CommandBindings.Add(new CommandBinding(_deletePrivGroup, HandleDeleteGroupExecuted, HandleDeleteGroupCanExecute));
             // Publishing a group uses the same CanExecute handler as deleting a group, so both
             // commands are enabled under the same condition.
-            CommandBindings.Add(new CommandBinding(_publsihGroup, HandlePublishGroupExecuted, HandleDeleteGroupCanExecute));
+            CommandBindings.Add(new CommandBinding(_publishGroup, HandlePublishGroupExecuted, HandleDeleteGroupCanExecute));
             CommandBindings.Add(new CommandBinding(_movePrivGroupToLeft, HandleMovePrivGroupToLeftExecuted, HandleMovePrivGroupToLeftCanExecute));
             CommandBindings.Add(new CommandBinding(_movePrivGroupToRight, HandleMovePrivGroupToRightExecuted, HandleMovePrivGroupToRightCanExecute));
             CommandBindings.Add(new CommandBinding(_markAllEntriesOfGroupTM0, HandleMarkAllEntriesOfGroupTM0Executed, HandleMarkAllEntriesOfGroupTMXCanExecute));

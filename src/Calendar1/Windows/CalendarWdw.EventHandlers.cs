@@ -442,7 +442,7 @@ namespace Calendar1.Windows
             if ((e != null && (e.Key == Key.Return || e.Key == Key.Tab))) CntMonthSet();
         }
 
-        private void btnCntMonthPLus_Click(object sender, RoutedEventArgs e)
+        private void btnCntMonthPlus_Click(object sender, RoutedEventArgs e)
         {
             int i = Util.TextBoxToInt(tbxCntMonth);
             if (i == int.MinValue) return;
@@ -474,7 +474,7 @@ namespace Calendar1.Windows
         private void tbxCntMonth_MouseWheel(object sender, MouseWheelEventArgs e)
         {
             // Scrolling the wheel down increases the count and scrolling up decreases it.
-            if (e.Delta < 0) btnCntMonthPLus_Click(null, null);
+            if (e.Delta < 0) btnCntMonthPlus_Click(null, null);
             else btnCntMonthMinus_Click(null, null);
 
         }
@@ -613,7 +613,7 @@ namespace Calendar1.Windows
             _radioMode = false;
         }
 
-        private void rbnAllTerins_Click(object sender, System.Windows.RoutedEventArgs e)
+        private void rbnAllTermins_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             foreach (Group g in _allGroups)
             {

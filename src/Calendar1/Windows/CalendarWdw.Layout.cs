@@ -50,7 +50,7 @@ namespace Calendar1.Windows {
                     columns[i] = columns[i + pCntShift];
                 }
                 for (; i < columns.Length; i++) {
-                    columns[i] = _equalMonthUCWith;
+                    columns[i] = _equalMonthUCWidth;
                 }
             } 
             else if (pCntShift < 0) 
@@ -62,7 +62,7 @@ namespace Calendar1.Windows {
                     columns[i] = columns[i - n];
                 }
                 for (; i >= 0; i--) {
-                    columns[i] = _equalMonthUCWith;
+                    columns[i] = _equalMonthUCWidth;
                 }
             }
             // EventHandlers for updating the MonthCal's are activated
@@ -85,7 +85,7 @@ namespace Calendar1.Windows {
 
         /// <summary>
         /// The splitter moves the border between its column and the next one; the MinWidth
-        /// (_monthUCMinWith) of both columns limits it. A column that leaves its width at the drag
+        /// (_monthUCMinWidth) of both columns limits it. A column that leaves its width at the drag
         /// start ends the mode of equal widths, so its width is kept in the user setup.
         /// </summary>
         private void gspl_DragDelta(object sender, DragDeltaEventArgs e) {
@@ -217,7 +217,7 @@ namespace Calendar1.Windows {
         private MenuItem mni1DetailLevelHigh;
         private MenuItem mni1ShowMoonPhases;
         private MenuItem mni1SetLanguage;
-        private MenuItem mni0CalendarSettigns;
+        private MenuItem mni0CalendarSettings;
         private ToolBar tlbCommon;
         private ToolBar tlbReminding;
         private Button btnSticker;
@@ -241,11 +241,11 @@ namespace Calendar1.Windows {
         private Button btnOneMonthForw;
         private TextBox tbxCntMonth;
         private Button btnCntMonthMinus;
-        private Button btnCntMonthPLus;
+        private Button btnCntMonthPlus;
         private Button btnCntMonthSet;
         private RadioButton rbnAllOff;
         private RadioButton rbnAllOn;
-        private RadioButton rbnAllTerins;
+        private RadioButton rbnAllTermins;
         private RadioButton rbnAllBirthdays;
         private RadioButton rbnStartSetup;
         private RadioButton rbnRadioMode;
@@ -380,14 +380,14 @@ namespace Calendar1.Windows {
                          NewShortTermReminder, ManageRemindersCmd, CheckAlarms);
             menuBar.Items.Add(mniInfo);
 
-            mni0CalendarSettigns = new MenuItem();
-            mni0CalendarSettigns.Header = TG.get("CalWdw_mni_Settings");
-            AddMenuItems(mni0CalendarSettigns, CalendarOptionssCmd, ColorSetupCmd, null, CheckVersionCmd, HelpCmd, UpgradeCmd, AboutCmd, null, BuyRequestCmd, ImportKeyFileCmd);
+            mni0CalendarSettings = new MenuItem();
+            mni0CalendarSettings.Header = TG.get("CalWdw_mni_Settings");
+            AddMenuItems(mni0CalendarSettings, CalendarOptionsCmd, ColorSetupCmd, null, CheckVersionCmd, HelpCmd, UpgradeCmd, AboutCmd, null, BuyRequestCmd, ImportKeyFileCmd);
             // Upgrade, buy request and key file import are offered by licence status only.
-            ((MenuItem)mni0CalendarSettigns.Items[5]).Visibility = HelpUpgradeVisibility;
-            ((MenuItem)mni0CalendarSettigns.Items[8]).Visibility = BuyRequestMIVisibility;
-            ((MenuItem)mni0CalendarSettigns.Items[9]).Visibility = BuyRequestMIVisibility;
-            menuBar.Items.Add(mni0CalendarSettigns);
+            ((MenuItem)mni0CalendarSettings.Items[5]).Visibility = HelpUpgradeVisibility;
+            ((MenuItem)mni0CalendarSettings.Items[8]).Visibility = BuyRequestMIVisibility;
+            ((MenuItem)mni0CalendarSettings.Items[9]).Visibility = BuyRequestMIVisibility;
+            menuBar.Items.Add(mni0CalendarSettings);
 
             // Toolbars
             Style commonToolBarStyle = new Style(typeof(ToolBar));
@@ -493,10 +493,10 @@ namespace Calendar1.Windows {
             btnCntMonthMinus.Content = "-";
             btnCntMonthMinus.Click += new RoutedEventHandler(btnCntMonthMinus_Click);
             stpNavigation.Children.Add(btnCntMonthMinus);
-            btnCntMonthPLus = new Button();
-            btnCntMonthPLus.Content = "+";
-            btnCntMonthPLus.Click += new RoutedEventHandler(btnCntMonthPLus_Click);
-            stpNavigation.Children.Add(btnCntMonthPLus);
+            btnCntMonthPlus = new Button();
+            btnCntMonthPlus.Content = "+";
+            btnCntMonthPlus.Click += new RoutedEventHandler(btnCntMonthPlus_Click);
+            stpNavigation.Children.Add(btnCntMonthPlus);
             btnCntMonthSet = new Button();
             btnCntMonthSet.Content = "OK";
             btnCntMonthSet.ToolTip = tbxCntMonth.ToolTip;
@@ -523,10 +523,10 @@ namespace Calendar1.Windows {
             rbnAllOn.Content = TG.get("CalWdw_rbn_AllOn");
             rbnAllOn.Click += new RoutedEventHandler(rbnAll_Click);
             stpGroupModes.Children.Add(rbnAllOn);
-            rbnAllTerins = new RadioButton();
-            rbnAllTerins.Content = TG.get("CalWdw_rbn_AllEvents");
-            rbnAllTerins.Click += new RoutedEventHandler(rbnAllTerins_Click);
-            stpGroupModes.Children.Add(rbnAllTerins);
+            rbnAllTermins = new RadioButton();
+            rbnAllTermins.Content = TG.get("CalWdw_rbn_AllEvents");
+            rbnAllTermins.Click += new RoutedEventHandler(rbnAllTermins_Click);
+            stpGroupModes.Children.Add(rbnAllTermins);
             rbnAllBirthdays = new RadioButton();
             rbnAllBirthdays.Content = TG.get("CalWdw_rbn_AllBirthdays");
             rbnAllBirthdays.Click += new RoutedEventHandler(rbnAllBirthdays_Click);

@@ -91,7 +91,7 @@ namespace Calendar1.Windows
                 _calUserSetup.ApplyWindowPosAndSize(this);
             }
 
-            _equalMonthUCWith = GetEqualMonthWidth(_calUserSetup.WindowWidth);
+            _equalMonthUCWidth = GetEqualMonthWidth(_calUserSetup.WindowWidth);
 
             int month = _calTimParams.StartMonth;
             int year = _calTimParams.StartYear;
@@ -113,9 +113,9 @@ namespace Calendar1.Windows
 
                 // Stored widths are used by index. Columns past the stored array, or stored as -1,
                 // get the equal width.
-                double colWidth = iMonth < _calUserSetup.ColumnWidths.Length ? _calUserSetup.ColumnWidths[iMonth] : _equalMonthUCWith;
+                double colWidth = iMonth < _calUserSetup.ColumnWidths.Length ? _calUserSetup.ColumnWidths[iMonth] : _equalMonthUCWidth;
                 if (colWidth == -1)
-                    colWidth = _equalMonthUCWith;
+                    colWidth = _equalMonthUCWidth;
 
                 if (_monthCalUCs[iMonth] == null)
                 {
@@ -125,7 +125,7 @@ namespace Calendar1.Windows
                                                                new DragNDropStartEH(DragNDropStartedEH),
                                                                new CalRowDroppedEH(DragNDropEndedEH),
                                                                new CursorHorMoveEH(CursorHorVertMoveEH));
-                    grdMonthCals.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(colWidth, GridUnitType.Pixel), MinWidth = _monthUCMinWith });
+                    grdMonthCals.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(colWidth, GridUnitType.Pixel), MinWidth = _monthUCMinWidth });
                     grdMonthCals.Children.Add(_monthCalUCs[iMonth]);
                     Grid.SetColumn(_monthCalUCs[iMonth], iMonth);
                     Grid.SetRow(_monthCalUCs[iMonth], 0);
@@ -213,7 +213,7 @@ namespace Calendar1.Windows
             BeginInit();
             CalRowVM.IsBigFont = pPrintUserSettings.IsBigFont;
 
-            _equalMonthUCWith = Math.Floor(SystemParameters.PrimaryScreenWidth * STANDARD_WIDTH_FACTOR / _calTimParams.CntMonth);
+            _equalMonthUCWidth = Math.Floor(SystemParameters.PrimaryScreenWidth * STANDARD_WIDTH_FACTOR / _calTimParams.CntMonth);
 
             int month = _calTimParams.StartMonth;
             int year = _calTimParams.StartYear;
@@ -239,7 +239,7 @@ namespace Calendar1.Windows
                                                                new CalRowsSelectedEH(this.CalRowsSelectedEH),
                                                                new CalRowSelectedEH(CalRowDoubleClickEH),
                                                                null, null, null);
-                    grdMonthCals.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(colWidth, GridUnitType.Pixel), MinWidth = _monthUCMinWith });
+                    grdMonthCals.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(colWidth, GridUnitType.Pixel), MinWidth = _monthUCMinWidth });
                     grdMonthCals.Children.Add(_monthCalUCs[iMonth]);
                     Grid.SetColumn(_monthCalUCs[iMonth], iMonth);
                     Grid.SetRow(_monthCalUCs[iMonth], 0);
@@ -400,7 +400,7 @@ namespace Calendar1.Windows
         /// <summary>
         /// The width of each month column when all are equal and fill the window (never narrower
         /// than the standard width): frame, vertical scroll bar and splitters are taken off first.
-        /// Sets _monthUCMinWith to a third of it.
+        /// Sets _monthUCMinWidth to a third of it.
         /// </summary>
         private double GetEqualMonthWidth(double pWindowWidth)
         {
@@ -408,7 +408,7 @@ namespace Calendar1.Windows
             int cntMonth = _calTimParams.CntMonth;
             double equalWidth = Math.Floor((windowWidth - 2 * WINDOW_FRAME_WIDTH - SystemParameters.VerticalScrollBarWidth
                                             - (cntMonth - 1) * WIDTH_GRIDSPLITTER) / cntMonth);
-            _monthUCMinWith = Math.Floor(equalWidth / 3);
+            _monthUCMinWidth = Math.Floor(equalWidth / 3);
             return equalWidth;
         }
 
@@ -418,14 +418,14 @@ namespace Calendar1.Windows
         /// </summary>
         private void ExpandCompressColWidths(double pNewWindowWidth)
         {
-            _equalMonthUCWith = GetEqualMonthWidth(pNewWindowWidth);
+            _equalMonthUCWidth = GetEqualMonthWidth(pNewWindowWidth);
             double sumWidths = grdMonthCals.ColumnDefinitions.Sum(c => c.ActualWidth);
-            double factor = sumWidths > 0 ? _equalMonthUCWith * grdMonthCals.ColumnDefinitions.Count / sumWidths : 1;
+            double factor = sumWidths > 0 ? _equalMonthUCWidth * grdMonthCals.ColumnDefinitions.Count / sumWidths : 1;
             foreach (ColumnDefinition colDef in grdMonthCals.ColumnDefinitions)
             {
-                double colWidth = (_differentColWidthMode && sumWidths > 0) ? Math.Floor(colDef.ActualWidth * factor) : _equalMonthUCWith;
-                colDef.MinWidth = _monthUCMinWith;
-                colDef.Width = new GridLength(Math.Max(colWidth, _monthUCMinWith), GridUnitType.Pixel);
+                double colWidth = (_differentColWidthMode && sumWidths > 0) ? Math.Floor(colDef.ActualWidth * factor) : _equalMonthUCWidth;
+                colDef.MinWidth = _monthUCMinWidth;
+                colDef.Width = new GridLength(Math.Max(colWidth, _monthUCMinWidth), GridUnitType.Pixel);
             }
         }
 

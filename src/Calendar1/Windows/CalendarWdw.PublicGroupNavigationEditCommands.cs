@@ -425,10 +425,10 @@ namespace Calendar1.Windows
         {
             // All month columns get the same pixel width, derived from the current window width.
             // Stored per-column widths are then reset, so the next setup does not restore them.
-            _equalMonthUCWith = GetEqualMonthWidth(ActualWidth);
+            _equalMonthUCWidth = GetEqualMonthWidth(ActualWidth);
             foreach (ColumnDefinition vColDef in grdMonthCals.ColumnDefinitions)
             {
-                vColDef.Width = new GridLength(_equalMonthUCWith, GridUnitType.Pixel);
+                vColDef.Width = new GridLength(_equalMonthUCWidth, GridUnitType.Pixel);
             }
             _calUserSetup.ResetColumnWidths();
             _differentColWidthMode = false;
@@ -767,7 +767,7 @@ namespace Calendar1.Windows
         /// </summary>
         private void ResetPreSelection()
         {
-            foreach (RadioButton vRbn in new RadioButton[] { rbnAllOff, rbnAllOn, rbnAllTerins, rbnAllBirthdays, rbnStartSetup })
+            foreach (RadioButton vRbn in new RadioButton[] { rbnAllOff, rbnAllOn, rbnAllTermins, rbnAllBirthdays, rbnStartSetup })
             {
                 vRbn.IsChecked = false;
             }

@@ -79,10 +79,10 @@ namespace Calendar1.Windows {
     private CalendarTimeParams _calTimParams;
     private CalendarTimeParams _HomeCal;
     /// <summary>
-    /// _equalMonthUCWith is the width each month control gets when all columns are equal;
-    /// _monthUCMinWith is the lower bound for a column while resizing.
+    /// _equalMonthUCWidth is the width each month control gets when all columns are equal;
+    /// _monthUCMinWidth is the lower bound for a column while resizing.
     /// </summary>
-    private double _equalMonthUCWith, _monthUCMinWith;
+    private double _equalMonthUCWidth, _monthUCMinWidth;
     /// <summary>
     /// Column width remembered at the start of a splitter drag, so the new width can be compared
     /// with or measured from it.
@@ -136,10 +136,7 @@ namespace Calendar1.Windows {
     private static RoutedUICommand _renameGroupCmd = new RoutedUICommand();
     private static RoutedUICommand _groupAlarming = new RoutedUICommand();
     private static RoutedUICommand _deletePrivGroup = new RoutedUICommand();
-    /// <summary>
-    /// The field name is misspelled; XAML and code use it only through the PublishGroup property.
-    /// </summary>
-    private static RoutedUICommand _publsihGroup = new RoutedUICommand();
+    private static RoutedUICommand _publishGroup = new RoutedUICommand();
     private static RoutedUICommand _movePrivGroupToLeft = new RoutedUICommand();
     private static RoutedUICommand _movePrivGroupToRight = new RoutedUICommand();
     private static RoutedUICommand _markAllEntriesOfGroupTM0 = new RoutedUICommand();
@@ -224,7 +221,7 @@ namespace Calendar1.Windows {
     public static RoutedUICommand RenameGroup { get { return _renameGroupCmd; } } 
     public static RoutedUICommand GroupAlarming { get { return _groupAlarming; } } 
     public static RoutedUICommand DeletePrivGroup { get { return _deletePrivGroup; } } 
-    public static RoutedUICommand PublishGroup { get { return _publsihGroup; } } 
+    public static RoutedUICommand PublishGroup { get { return _publishGroup; } } 
     public static RoutedUICommand MovePrivGroupToLeft { get { return _movePrivGroupToLeft; } } 
     public static RoutedUICommand MovePrivGroupToRight { get { return _movePrivGroupToRight; } } 
     public static RoutedUICommand MarkAllEntriesOfGroupTM0 { get { return _markAllEntriesOfGroupTM0; } }
@@ -252,10 +249,7 @@ namespace Calendar1.Windows {
     public static RoutedUICommand GroupFilter { get { return _groupFilter; } }
     public static RoutedUICommand CheckAlarms { get { return _checkAlarms; } }
 
-    /// <summary>
-    /// The property name carries a doubled "s"; XAML bindings must use this exact spelling.
-    /// </summary>
-    public static RoutedUICommand CalendarOptionssCmd { get { return _calendarOptionsCmd; } }
+    public static RoutedUICommand CalendarOptionsCmd { get { return _calendarOptionsCmd; } }
     public static RoutedUICommand NewShortTermReminder { get { return _newShortTermReminder; } }
     public static RoutedUICommand NewShortTermEntryReminder { get { return _newShortTermEntryReminder; } }
     public static RoutedUICommand ManageRemindersCmd { get { return _manageRemindersCmd; } }
