@@ -631,18 +631,18 @@ namespace Calendar1.Windows {
       }
       // --------------------------------------------------------
       private void HandleColorSetupCmdExecuted(object sender, ExecutedRoutedEventArgs e) {
-         ColorSetupDlg calOptionsDlg = new ColorSetupDlg(Global.ColorSetup);
-         calOptionsDlg.ShowDialog();
-         if(calOptionsDlg.UseAndSaveSetupDone) {
-            Global.ColorSetup = calOptionsDlg.WorkSetup;
+         ColorSetupDlg colorSetupDlg = new ColorSetupDlg(Global.ColorSetup);
+         colorSetupDlg.ShowDialog();
+         if(colorSetupDlg.UseAndSaveSetupDone) {
+            Global.ColorSetup = colorSetupDlg.WorkSetup;
             Global.ColorSetup.SaveToXML();
             // Consts.Setup runs before the rebuild so the rebuilt window picks up the new colours.
             // UseSetupDone applies them for this session only and does not save them.
             Consts.Setup();
             CreateCalendarWdw(null, null);
          }
-         else if(calOptionsDlg.UseSetupDone) {
-            Global.ColorSetup = calOptionsDlg.WorkSetup;
+         else if(colorSetupDlg.UseSetupDone) {
+            Global.ColorSetup = colorSetupDlg.WorkSetup;
             Consts.Setup();
             CreateCalendarWdw(null, null);
          }
