@@ -587,12 +587,12 @@ namespace Calendar1.Windows
                 // no row selected it is stored once on the dialog's date.
                 if (_dlgNewOrEditEntry.Entries.Count == 1 && _dlgNewOrEditEntry.Entry.Group.Kind == Group.Kinds.Termin)
                 {
-                    Entry enttryTmp = _dlgNewOrEditEntry.Entries[0];
+                    Entry entryTmp = _dlgNewOrEditEntry.Entries[0];
                     if (SelectionCompact() && _dlgNewOrEditEntry.UsePeriod)
                     {
-                        _calEntryData.AddEntry(new Entry(enttryTmp.Group, enttryTmp.Date, enttryTmp.ToDate,
-                                                               enttryTmp.Name, enttryTmp.Comment,
-                                                               enttryTmp.AlarmLevel, enttryTmp.TextmarkerValue));
+                        _calEntryData.AddEntry(new Entry(entryTmp.Group, entryTmp.Date, entryTmp.ToDate,
+                                                               entryTmp.Name, entryTmp.Comment,
+                                                               entryTmp.AlarmLevel, entryTmp.TextmarkerValue));
                     }
                     else if (_selectedCalRows.Count > 0)
                     {
@@ -606,7 +606,7 @@ namespace Calendar1.Windows
                         // "Kurs" on three rows gives Kurs-1, Kurs-2 and Kurs-3.
                         if (_dlgNewOrEditEntry.IsAutoNumerationSet)
                         {
-                            Util.ExtractNumber(enttryTmp.Name,  out rawPrefix, out autonum, out rawPostFix);
+                            Util.ExtractNumber(entryTmp.Name,  out rawPrefix, out autonum, out rawPostFix);
                             if (autonum == -1)
                             {
                                 rawPrefix += "-";
@@ -616,25 +616,25 @@ namespace Calendar1.Windows
 
                         foreach (CalRowVM calRowVM in _selectedCalRows)
                         {
-                            DateTime fromDt = new DateTime(calRowVM.Date.Year, calRowVM.Date.Month, calRowVM.Date.Day, enttryTmp.Date.Hour, enttryTmp.Date.Minute, enttryTmp.Date.Second);
+                            DateTime fromDt = new DateTime(calRowVM.Date.Year, calRowVM.Date.Month, calRowVM.Date.Day, entryTmp.Date.Hour, entryTmp.Date.Minute, entryTmp.Date.Second);
                             if (!_dlgNewOrEditEntry.IsAutoNumerationSet)
-                                newName = enttryTmp.Name;
+                                newName = entryTmp.Name;
                             else
                             {
                                 newName = String.Format("{0}{1}{2}", rawPrefix, autonum.ToString(), rawPostFix);
                                 autonum++;
                             }
 
-                            _calEntryData.AddEntry(new Entry(enttryTmp.Group, fromDt, DateTime.MinValue,
-                                                           newName, enttryTmp.Comment,
-                                                           enttryTmp.AlarmLevel, enttryTmp.TextmarkerValue));
+                            _calEntryData.AddEntry(new Entry(entryTmp.Group, fromDt, DateTime.MinValue,
+                                                           newName, entryTmp.Comment,
+                                                           entryTmp.AlarmLevel, entryTmp.TextmarkerValue));
                         }
                     }
                     else
                     {
-                        _calEntryData.AddEntry(new Entry(enttryTmp.Group, enttryTmp.Date, DateTime.MinValue,
-                                                               enttryTmp.Name, enttryTmp.Comment,
-                                                               enttryTmp.AlarmLevel, enttryTmp.TextmarkerValue));
+                        _calEntryData.AddEntry(new Entry(entryTmp.Group, entryTmp.Date, DateTime.MinValue,
+                                                               entryTmp.Name, entryTmp.Comment,
+                                                               entryTmp.AlarmLevel, entryTmp.TextmarkerValue));
                     }
                 }
                 else
@@ -751,8 +751,8 @@ namespace Calendar1.Windows
             }
 
             // Entries of read-only groups open in the dialog as view-only.
-            bool isewentryToEdit = !(pEntryToEdit.Group.IsWritable); 
-            _dlgNewOrEditEntry = new NewOrEditEntryDlg(pEntryToEdit, _calEntryData, DaySelectionKind.Single, isewentryToEdit);
+            bool dlgIsReadOnly = !(pEntryToEdit.Group.IsWritable); 
+            _dlgNewOrEditEntry = new NewOrEditEntryDlg(pEntryToEdit, _calEntryData, DaySelectionKind.Single, dlgIsReadOnly);
             _dlgNewOrEditEntry.ShowDialog();
 
              // wenn die Gruppe eine öffentliche Gruppe ist, dann entferne den Sperrvermerk
@@ -774,11 +774,11 @@ namespace Calendar1.Windows
                 // level so both ends stay the same.
                 if (newEntry.IsBeginOfPeriod || newEntry.IsEndOfPeriod)
                 {
-                    Entry partnerEntryToRepalceOrMove = pEntryToEdit.PartnerEntry;
-                    if (partnerEntryToRepalceOrMove != null)
+                    Entry partnerEntryToReplaceOrMove = pEntryToEdit.PartnerEntry;
+                    if (partnerEntryToReplaceOrMove != null)
                     {
-                        partnerEntryToRepalceOrMove.Name = newEntry.Name;
-                        partnerEntryToRepalceOrMove.AlarmLevel = newEntry.AlarmLevel;
+                        partnerEntryToReplaceOrMove.Name = newEntry.Name;
+                        partnerEntryToReplaceOrMove.AlarmLevel = newEntry.AlarmLevel;
                     }
                 }
 

@@ -35,12 +35,12 @@ namespace Calendar1.Windows
                     {
                         // The current user setup is captured before the entries are reloaded. The
                         // rebuilt window can then keep the present layout and selections.
-                        var vCalUserstup = CreateCurrentUserSetup();
+                        var vCalUserSetup = CreateCurrentUserSetup();
                         if (_calEntryData.DataChanged) _calEntryData.WriteToEntryFile();   // pending private changes first, as DoRefreshCalendar does
                         _calEntryData.LoadEntries();
                         // The whole window is rebuilt from the reloaded groups, so the new public
                         // group gets its own selector.
-                        CreateCalendarWdw(_calEntryData.Groups, vCalUserstup);
+                        CreateCalendarWdw(_calEntryData.Groups, vCalUserSetup);
                     }
                     else
                     {
@@ -72,10 +72,10 @@ namespace Calendar1.Windows
                     var rc = Data.Global.PublicGroupFileInfos.LoadNewNetFileInfo(vDlg.Url, vDlg.Filter);
                     if (rc)
                     {
-                        var vCalUserstup = CreateCurrentUserSetup();
+                        var vCalUserSetup = CreateCurrentUserSetup();
                         if (_calEntryData.DataChanged) _calEntryData.WriteToEntryFile();   // pending private changes first, as DoRefreshCalendar does
                         _calEntryData.LoadEntries();
-                        CreateCalendarWdw(_calEntryData.Groups, vCalUserstup);
+                        CreateCalendarWdw(_calEntryData.Groups, vCalUserSetup);
                     }
                     else
                     {
@@ -380,8 +380,8 @@ namespace Calendar1.Windows
         {
             // The medium step is half the displayed months, but at least 2. For example, 6 months
             // gives 3, and 3 months gives 1, which becomes 2.
-            var vIcrement = _calTimParams.CntMonth / 2;
-            _calTimParams.IncrCal((vIcrement > 1) ? vIcrement : 2);
+            var vIncrement = _calTimParams.CntMonth / 2;
+            _calTimParams.IncrCal((vIncrement > 1) ? vIncrement : 2);
             DoRefreshCalendarLight();
         }
 
@@ -401,8 +401,8 @@ namespace Calendar1.Windows
         private void HandleGoBwd2CmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
             // Same halving rule as the forward medium step, with a minimum of 2.
-            var vIcrement = _calTimParams.CntMonth / 2;
-            _calTimParams.DecrCal((vIcrement > 1) ? vIcrement : 2);
+            var vIncrement = _calTimParams.CntMonth / 2;
+            _calTimParams.DecrCal((vIncrement > 1) ? vIncrement : 2);
             DoRefreshCalendarLight();
         }
 
