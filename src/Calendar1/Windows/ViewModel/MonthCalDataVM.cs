@@ -219,7 +219,7 @@ namespace Calendar1.Windows.ViewModel
 
             // The period list spans all groups; ClearPeriods at each group start removes only
             // incomplete periods, so complete ones from earlier groups are kept.
-            List<Period> _periodEntryList = new List<Period>();
+            List<Period> periodEntryList = new List<Period>();
 
             // erst alle Einträge rausschmeißen
             foreach (CalRowVM day in _days)
@@ -229,12 +229,12 @@ namespace Calendar1.Windows.ViewModel
 
             foreach (Group group in pDisplayGroups)
             {
-                ClearPeriods(_periodEntryList);
+                ClearPeriods(periodEntryList);
                 foreach (Entry entry in group.Entries)
                 {
                     if (entry.IsBeginOfPeriod && entry.PartnerEntry != null)
                     {
-                        _periodEntryList.Add(new Period(entry.Date, entry.PartnerEntry.Date, entry.PeriodName, group.GroupBgColorIdx));
+                        periodEntryList.Add(new Period(entry.Date, entry.PartnerEntry.Date, entry.PeriodName, group.GroupBgColorIdx));
                     }
 
                     DateTime dtFromEntry = entry.Date;
@@ -278,17 +278,17 @@ namespace Calendar1.Windows.ViewModel
                 }
             }
 
-            bool isNextDayMonday = false;
-            bool isRowNr0 = true;
+            bool placeWeekMark = false;
+            bool weekMarkDone = true;
             foreach (CalRowVM row in _days)
             {
                 // The flag passed on is true on Mondays or whenever the previous row's call
                 // returned false.
-                isNextDayMonday = (row.Date.DayOfWeek == DayOfWeek.Monday) || !isRowNr0;
-                isRowNr0 = row.SetCalRowTextsAndColors(isNextDayMonday);
+                placeWeekMark = (row.Date.DayOfWeek == DayOfWeek.Monday) || !weekMarkDone;
+                weekMarkDone = row.SetCalRowTextsAndColors(placeWeekMark);
 
 
-                foreach (Period period in _periodEntryList)
+                foreach (Period period in periodEntryList)
                 {
                     if (period.from == DateTime.MinValue) continue;
                     if (row.Date >= period.from.Date && row.Date <= period.to.Date)
