@@ -41,7 +41,7 @@ namespace Calendar1.UserControls
             for (int i = 0; i < 96; i++)
             {
                 _timeSpans.Add(ts0);
-                _lbis.Add(TiemSpanToLbi(ts0));
+                _lbis.Add(TimeSpanToLbi(ts0));
                 ts0 = ts0.Add(ts15);
             }
             lbxTimes.ItemsSource = _lbis;    
@@ -49,7 +49,7 @@ namespace Calendar1.UserControls
         private void lbxTimes_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
         }
-        private ListBoxItem TiemSpanToLbi(TimeSpan pTs)
+        private ListBoxItem TimeSpanToLbi(TimeSpan pTs)
         {
             return new ListBoxItem { Content = Util.TimeSpanString(pTs)};
         }
