@@ -74,7 +74,7 @@ namespace Calendar1.UserControls
 
             // Scales the group selectors by the ratio of preview width to calendar width, with an
             // extra factor of 1.2; the calendar must already be laid out, or ActualWidth is 0.
-            Double xMag = (Double)(this.Width / pCalWdw.grdMonthCals.ActualWidth) * 1.2;
+            Double xMag = this.Width / pCalWdw.grdMonthCals.ActualWidth * 1.2;
             CalendarImage = new VisualBrush(pCalWdw.grdMonthCals);
             if (pPrintUserSettings.ShowGroupSelectors)
             {

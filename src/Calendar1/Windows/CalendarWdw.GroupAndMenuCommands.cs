@@ -545,7 +545,7 @@ namespace Calendar1.Windows {
          Group g = this.GetPrivateGroupToTreat(e);
          // A new group takes the kind of the group it is based on. When there is no group, it is
          // private.
-         Group.Kinds gt = (Group.Kinds)(g != null ? g.Kind : Group.Kinds.Termin);
+         Group.Kinds gt = g != null ? g.Kind : Group.Kinds.Termin;
          this.NewGroupExecuted(g, gt);
       }
       // --------------------------------------------------------
