@@ -193,8 +193,7 @@ namespace Calendar1.Windows
         /// </summary>
         private MonthCalendarUC GetMonthUC(DateTime pDate)
         {
-            MonthCalendarUC mcUC = _monthCalUCs.Where(r => r.Month == pDate.Month).First();
-            return mcUC;
+            return _monthCalUCs.Where(r => r.Month == pDate.Month).First();
         }
 
         //From MonthCalendarUC (wrapper-class VM) when a date-cell is double-clicked
@@ -204,8 +203,7 @@ namespace Calendar1.Windows
             // opens the day view.
             if (pSelCalRow == null) { return; }
             _lastSelectedCalRow = pSelCalRow;
-            int i = _lastSelectedCalRow.Entries.Count;
-            if (i <= 0)
+            if (_lastSelectedCalRow.Entries.Count <= 0)
             {
                 HandleNewEntryExecuted(null, null);
             }
