@@ -62,7 +62,7 @@ namespace Calendar1.Windows{
             _renameGroupCmd = new RoutedUICommand(TG.get("Cmd_Rename"), "RenameGroup", typeof(CalendarWdw));
             _groupAlarming = new RoutedUICommand(TG.get("Cmd_GroupAlarming"), "GroupAlarming", typeof(CalendarWdw));
             _deletePrivGroup = new RoutedUICommand(TG.get("Cmd_DeleteGroup"), "DeleteGroup", typeof(CalendarWdw));
-            _publsihGroup = new RoutedUICommand(TG.get("Cmd_PublishGroup"), "PublishGroup", typeof(CalendarWdw));
+            _publishGroup = new RoutedUICommand(TG.get("Cmd_PublishGroup"), "PublishGroup", typeof(CalendarWdw));
             _movePrivGroupToLeft = new RoutedUICommand(TG.get("Cmd_ShiftGroupToLeft"), "MoveGroupToLeft", typeof(CalendarWdw));
             _movePrivGroupToRight = new RoutedUICommand(TG.get("Cmd_ShiftGroupToRight"), "MoveGroupToRight", typeof(CalendarWdw));
             // The five group text-marker commands share one display text and differ only in name.
@@ -235,7 +235,7 @@ namespace Calendar1.Windows{
             CommandBindings.Add(new CommandBinding(_deletePrivGroup, HandleDeleteGroupExecuted, HandleDeleteGroupCanExecute));
             // Publishing a group uses the same CanExecute handler as deleting a group, so both
             // commands are enabled under the same condition.
-            CommandBindings.Add(new CommandBinding(_publsihGroup, HandlePublishGroupExecuted, HandleDeleteGroupCanExecute));
+            CommandBindings.Add(new CommandBinding(_publishGroup, HandlePublishGroupExecuted, HandleDeleteGroupCanExecute));
             CommandBindings.Add(new CommandBinding(_movePrivGroupToLeft, HandleMovePrivGroupToLeftExecuted, HandleMovePrivGroupToLeftCanExecute));
             CommandBindings.Add(new CommandBinding(_movePrivGroupToRight, HandleMovePrivGroupToRightExecuted, HandleMovePrivGroupToRightCanExecute));
             CommandBindings.Add(new CommandBinding(_markAllEntriesOfGroupTM0, HandleMarkAllEntriesOfGroupTM0Executed, HandleMarkAllEntriesOfGroupTMXCanExecute));
@@ -279,8 +279,8 @@ namespace Calendar1.Windows{
             // the focus request and the call does nothing.
             btnClose.Focus();
             // The timer is started only after the columns and the sticker icon exist, so its first
-            // tick finds a fully built window. The value 5 is passed unchanged to InitNStartTimer.
-            InitNStartTimer(5);
+            // tick finds a fully built window.
+            InitNStartTimer(CLOCK_CYCLE_SEC);
             // Current is assigned only as the last step, after the commands, the columns, the
             // sticker icon and the timer are all set up, so code that reaches the window through
             // Current never sees a half-built instance. Keep this line last when adding setup

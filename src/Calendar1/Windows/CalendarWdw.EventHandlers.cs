@@ -18,7 +18,6 @@ namespace Calendar1.Windows
 {
     public partial class CalendarWdw : Window, INotifyPropertyChanged
     {
-        #region Implements
         /// <summary>
         /// Keeps _selectedCalRows in step with row selection changes from one month column, tracks
         /// the shift anchor and end rows, widens a shift range across columns, and then rebuilds
@@ -194,8 +193,7 @@ namespace Calendar1.Windows
         /// </summary>
         private MonthCalendarUC GetMonthUC(DateTime pDate)
         {
-            MonthCalendarUC mcUC = _monthCalUCs.Where(r => r.Month == pDate.Month).First();
-            return mcUC;
+            return _monthCalUCs.Where(r => r.Month == pDate.Month).First();
         }
 
         //From MonthCalendarUC (wrapper-class VM) when a date-cell is double-clicked
@@ -205,8 +203,7 @@ namespace Calendar1.Windows
             // opens the day view.
             if (pSelCalRow == null) { return; }
             _lastSelectedCalRow = pSelCalRow;
-            int i = _lastSelectedCalRow.Entries.Count;
-            if (i <= 0)
+            if (_lastSelectedCalRow.Entries.Count <= 0)
             {
                 HandleNewEntryExecuted(null, null);
             }
@@ -319,7 +316,6 @@ namespace Calendar1.Windows
                 }
             }
         }
-        #endregion
 
         private void DragNDropStartedEH(Windows.ViewModel.CalRowVM pStartCalRowVM, DragDropEffects pDrDrEff)
         {
@@ -444,16 +440,14 @@ namespace Calendar1.Windows
             if ((e != null && (e.Key == Key.Return || e.Key == Key.Tab))) CntMonthSet();
         }
 
-        private void btnCntMonthPLus_Click(object sender, RoutedEventArgs e)
+        private void btnCntMonthPlus_Click(object sender, RoutedEventArgs e)
         {
             int i = Util.TextBoxToInt(tbxCntMonth);
             if (i == int.MinValue) return;
             i++;
-            // AUTOUPDATE_CYCLES also serves as the upper limit for the month count here. The lower
-            // limit is 3, the same as in CntMonthSet.
-            if (i > AUTOUPDATE_CYCLES)
+            if (i > CalUserSetup.MAX_CNT_MONTH)
             {
-                MsgBoxes.Warning(TG.get("Msg_WrongMonthCount", 3.ToString(), AUTOUPDATE_CYCLES.ToString()));
+                MsgBoxes.Warning(TG.get("Msg_WrongMonthCount", CalUserSetup.MIN_CNT_MONTH.ToString(), CalUserSetup.MAX_CNT_MONTH.ToString()));
                 return;
             }
 
@@ -466,9 +460,9 @@ namespace Calendar1.Windows
             int i = Util.TextBoxToInt(tbxCntMonth);
             if (i == int.MinValue) return;
             i--;
-            if (i < 3)
+            if (i < CalUserSetup.MIN_CNT_MONTH)
             {
-                MsgBoxes.Warning(TG.get("Msg_WrongMonthCount", 3.ToString(), AUTOUPDATE_CYCLES.ToString()));
+                MsgBoxes.Warning(TG.get("Msg_WrongMonthCount", CalUserSetup.MIN_CNT_MONTH.ToString(), CalUserSetup.MAX_CNT_MONTH.ToString()));
                 return;
             }
             tbxCntMonth.Text = i.ToString();
@@ -478,7 +472,7 @@ namespace Calendar1.Windows
         private void tbxCntMonth_MouseWheel(object sender, MouseWheelEventArgs e)
         {
             // Scrolling the wheel down increases the count and scrolling up decreases it.
-            if (e.Delta < 0) btnCntMonthPLus_Click(null, null);
+            if (e.Delta < 0) btnCntMonthPlus_Click(null, null);
             else btnCntMonthMinus_Click(null, null);
 
         }
@@ -500,7 +494,7 @@ namespace Calendar1.Windows
         {
             // TextBoxToInt returns int.MinValue for text that is invalid or out of range. The box
             // is then reset to the current count.
-            int i = Util.TextBoxToInt(this.tbxCntMonth, 3, AUTOUPDATE_CYCLES);
+            int i = Util.TextBoxToInt(this.tbxCntMonth, CalUserSetup.MIN_CNT_MONTH, CalUserSetup.MAX_CNT_MONTH);
             CalUserSetup cUserSetup = CreateCurrentUserSetup();
             if (i > int.MinValue)
             {
@@ -617,7 +611,7 @@ namespace Calendar1.Windows
             _radioMode = false;
         }
 
-        private void rbnAllTerins_Click(object sender, System.Windows.RoutedEventArgs e)
+        private void rbnAllTermins_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             foreach (Group g in _allGroups)
             {

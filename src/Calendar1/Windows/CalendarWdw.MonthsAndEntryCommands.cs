@@ -22,9 +22,6 @@ using Calendar1.Windows.ViewModel;
 
 namespace Calendar1.Windows
 {
-    /// <summary>
-    /// Interaction logic for CalendarWdw.xaml
-    /// </summary>
     public partial class CalendarWdw : Window, INotifyPropertyChanged
     {
         /// <summary>
@@ -94,7 +91,7 @@ namespace Calendar1.Windows
                 _calUserSetup.ApplyWindowPosAndSize(this);
             }
 
-            _equalMonthUCWith = GetEqualMonthWidth(_calUserSetup.WindowWidth);
+            _equalMonthUCWidth = GetEqualMonthWidth(_calUserSetup.WindowWidth);
 
             int month = _calTimParams.StartMonth;
             int year = _calTimParams.StartYear;
@@ -116,9 +113,9 @@ namespace Calendar1.Windows
 
                 // Stored widths are used by index. Columns past the stored array, or stored as -1,
                 // get the equal width.
-                double colWidth = iMonth < _calUserSetup.ColumnWidths.Length ? _calUserSetup.ColumnWidths[iMonth] : _equalMonthUCWith;
+                double colWidth = iMonth < _calUserSetup.ColumnWidths.Length ? _calUserSetup.ColumnWidths[iMonth] : _equalMonthUCWidth;
                 if (colWidth == -1)
-                    colWidth = _equalMonthUCWith;
+                    colWidth = _equalMonthUCWidth;
 
                 if (_monthCalUCs[iMonth] == null)
                 {
@@ -128,7 +125,7 @@ namespace Calendar1.Windows
                                                                new DragNDropStartEH(DragNDropStartedEH),
                                                                new CalRowDroppedEH(DragNDropEndedEH),
                                                                new CursorHorMoveEH(CursorHorVertMoveEH));
-                    grdMonthCals.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(colWidth, GridUnitType.Pixel), MinWidth = _monthUCMinWith });
+                    grdMonthCals.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(colWidth, GridUnitType.Pixel), MinWidth = _monthUCMinWidth });
                     grdMonthCals.Children.Add(_monthCalUCs[iMonth]);
                     Grid.SetColumn(_monthCalUCs[iMonth], iMonth);
                     Grid.SetRow(_monthCalUCs[iMonth], 0);
@@ -142,7 +139,7 @@ namespace Calendar1.Windows
                         {
                             HorizontalAlignment = HorizontalAlignment.Right,
                             VerticalContentAlignment = VerticalAlignment.Stretch,
-                            Width = 2,
+                            Width = WIDTH_GRIDSPLITTER,
                             Tag = iMonth
                         };
                         gspl.Name = "Gspl_" + iMonth.ToString("000");
@@ -216,7 +213,7 @@ namespace Calendar1.Windows
             BeginInit();
             CalRowVM.IsBigFont = pPrintUserSettings.IsBigFont;
 
-            _equalMonthUCWith = Math.Floor(SystemParameters.PrimaryScreenWidth * STANDARD_WIDTH_FACTOR / _calTimParams.CntMonth);
+            _equalMonthUCWidth = Math.Floor(SystemParameters.PrimaryScreenWidth * STANDARD_WIDTH_FACTOR / _calTimParams.CntMonth);
 
             int month = _calTimParams.StartMonth;
             int year = _calTimParams.StartYear;
@@ -242,7 +239,7 @@ namespace Calendar1.Windows
                                                                new CalRowsSelectedEH(this.CalRowsSelectedEH),
                                                                new CalRowSelectedEH(CalRowDoubleClickEH),
                                                                null, null, null);
-                    grdMonthCals.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(colWidth, GridUnitType.Pixel), MinWidth = _monthUCMinWith });
+                    grdMonthCals.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(colWidth, GridUnitType.Pixel), MinWidth = _monthUCMinWidth });
                     grdMonthCals.Children.Add(_monthCalUCs[iMonth]);
                     Grid.SetColumn(_monthCalUCs[iMonth], iMonth);
                     Grid.SetRow(_monthCalUCs[iMonth], 0);
@@ -253,7 +250,7 @@ namespace Calendar1.Windows
                         {
                             HorizontalAlignment = HorizontalAlignment.Right,
                             VerticalContentAlignment = VerticalAlignment.Stretch,
-                            Width = 2
+                            Width = WIDTH_GRIDSPLITTER
                         };
                         grdMonthCals.Children.Add(gspl);
                         Grid.SetColumn(gspl, iMonth);
@@ -403,7 +400,7 @@ namespace Calendar1.Windows
         /// <summary>
         /// The width of each month column when all are equal and fill the window (never narrower
         /// than the standard width): frame, vertical scroll bar and splitters are taken off first.
-        /// Sets _monthUCMinWith to a third of it.
+        /// Sets _monthUCMinWidth to a third of it.
         /// </summary>
         private double GetEqualMonthWidth(double pWindowWidth)
         {
@@ -411,7 +408,7 @@ namespace Calendar1.Windows
             int cntMonth = _calTimParams.CntMonth;
             double equalWidth = Math.Floor((windowWidth - 2 * WINDOW_FRAME_WIDTH - SystemParameters.VerticalScrollBarWidth
                                             - (cntMonth - 1) * WIDTH_GRIDSPLITTER) / cntMonth);
-            _monthUCMinWith = Math.Floor(equalWidth / 3);
+            _monthUCMinWidth = Math.Floor(equalWidth / 3);
             return equalWidth;
         }
 
@@ -421,14 +418,14 @@ namespace Calendar1.Windows
         /// </summary>
         private void ExpandCompressColWidths(double pNewWindowWidth)
         {
-            _equalMonthUCWith = GetEqualMonthWidth(pNewWindowWidth);
+            _equalMonthUCWidth = GetEqualMonthWidth(pNewWindowWidth);
             double sumWidths = grdMonthCals.ColumnDefinitions.Sum(c => c.ActualWidth);
-            double factor = sumWidths > 0 ? _equalMonthUCWith * grdMonthCals.ColumnDefinitions.Count / sumWidths : 1;
+            double factor = sumWidths > 0 ? _equalMonthUCWidth * grdMonthCals.ColumnDefinitions.Count / sumWidths : 1;
             foreach (ColumnDefinition colDef in grdMonthCals.ColumnDefinitions)
             {
-                double colWidth = (_differentColWidthMode && sumWidths > 0) ? Math.Floor(colDef.ActualWidth * factor) : _equalMonthUCWith;
-                colDef.MinWidth = _monthUCMinWith;
-                colDef.Width = new GridLength(Math.Max(colWidth, _monthUCMinWith), GridUnitType.Pixel);
+                double colWidth = (_differentColWidthMode && sumWidths > 0) ? Math.Floor(colDef.ActualWidth * factor) : _equalMonthUCWidth;
+                colDef.MinWidth = _monthUCMinWidth;
+                colDef.Width = new GridLength(Math.Max(colWidth, _monthUCMinWidth), GridUnitType.Pixel);
             }
         }
 
@@ -590,12 +587,12 @@ namespace Calendar1.Windows
                 // no row selected it is stored once on the dialog's date.
                 if (_dlgNewOrEditEntry.Entries.Count == 1 && _dlgNewOrEditEntry.Entry.Group.Kind == Group.Kinds.Termin)
                 {
-                    Entry enttryTmp = _dlgNewOrEditEntry.Entries[0];
+                    Entry entryTmp = _dlgNewOrEditEntry.Entries[0];
                     if (SelectionCompact() && _dlgNewOrEditEntry.UsePeriod)
                     {
-                        _calEntryData.AddEntry(new Entry(enttryTmp.Group, enttryTmp.Date, enttryTmp.ToDate,
-                                                               enttryTmp.Name, enttryTmp.Comment,
-                                                               enttryTmp.AlarmLevel, enttryTmp.TextmarkerValue));
+                        _calEntryData.AddEntry(new Entry(entryTmp.Group, entryTmp.Date, entryTmp.ToDate,
+                                                               entryTmp.Name, entryTmp.Comment,
+                                                               entryTmp.AlarmLevel, entryTmp.TextmarkerValue));
                     }
                     else if (_selectedCalRows.Count > 0)
                     {
@@ -609,7 +606,7 @@ namespace Calendar1.Windows
                         // "Kurs" on three rows gives Kurs-1, Kurs-2 and Kurs-3.
                         if (_dlgNewOrEditEntry.IsAutoNumerationSet)
                         {
-                            Util.ExtractNumber(enttryTmp.Name,  out rawPrefix, out autonum, out rawPostFix);
+                            Util.ExtractNumber(entryTmp.Name,  out rawPrefix, out autonum, out rawPostFix);
                             if (autonum == -1)
                             {
                                 rawPrefix += "-";
@@ -619,25 +616,25 @@ namespace Calendar1.Windows
 
                         foreach (CalRowVM calRowVM in _selectedCalRows)
                         {
-                            DateTime fromDt = new DateTime(calRowVM.Date.Year, calRowVM.Date.Month, calRowVM.Date.Day, enttryTmp.Date.Hour, enttryTmp.Date.Minute, enttryTmp.Date.Second);
+                            DateTime fromDt = new DateTime(calRowVM.Date.Year, calRowVM.Date.Month, calRowVM.Date.Day, entryTmp.Date.Hour, entryTmp.Date.Minute, entryTmp.Date.Second);
                             if (!_dlgNewOrEditEntry.IsAutoNumerationSet)
-                                newName = enttryTmp.Name;
+                                newName = entryTmp.Name;
                             else
                             {
                                 newName = String.Format("{0}{1}{2}", rawPrefix, autonum.ToString(), rawPostFix);
                                 autonum++;
                             }
 
-                            _calEntryData.AddEntry(new Entry(enttryTmp.Group, fromDt, DateTime.MinValue,
-                                                           newName, enttryTmp.Comment,
-                                                           enttryTmp.AlarmLevel, enttryTmp.TextmarkerValue));
+                            _calEntryData.AddEntry(new Entry(entryTmp.Group, fromDt, DateTime.MinValue,
+                                                           newName, entryTmp.Comment,
+                                                           entryTmp.AlarmLevel, entryTmp.TextmarkerValue));
                         }
                     }
                     else
                     {
-                        _calEntryData.AddEntry(new Entry(enttryTmp.Group, enttryTmp.Date, DateTime.MinValue,
-                                                               enttryTmp.Name, enttryTmp.Comment,
-                                                               enttryTmp.AlarmLevel, enttryTmp.TextmarkerValue));
+                        _calEntryData.AddEntry(new Entry(entryTmp.Group, entryTmp.Date, DateTime.MinValue,
+                                                               entryTmp.Name, entryTmp.Comment,
+                                                               entryTmp.AlarmLevel, entryTmp.TextmarkerValue));
                     }
                 }
                 else
@@ -754,8 +751,8 @@ namespace Calendar1.Windows
             }
 
             // Entries of read-only groups open in the dialog as view-only.
-            bool isewentryToEdit = !(pEntryToEdit.Group.IsWritable); 
-            _dlgNewOrEditEntry = new NewOrEditEntryDlg(pEntryToEdit, _calEntryData, DaySelectionKind.Single, isewentryToEdit);
+            bool dlgIsReadOnly = !(pEntryToEdit.Group.IsWritable); 
+            _dlgNewOrEditEntry = new NewOrEditEntryDlg(pEntryToEdit, _calEntryData, DaySelectionKind.Single, dlgIsReadOnly);
             _dlgNewOrEditEntry.ShowDialog();
 
              // wenn die Gruppe eine öffentliche Gruppe ist, dann entferne den Sperrvermerk
@@ -777,11 +774,11 @@ namespace Calendar1.Windows
                 // level so both ends stay the same.
                 if (newEntry.IsBeginOfPeriod || newEntry.IsEndOfPeriod)
                 {
-                    Entry partnerEntryToRepalceOrMove = pEntryToEdit.PartnerEntry;
-                    if (partnerEntryToRepalceOrMove != null)
+                    Entry partnerEntryToReplaceOrMove = pEntryToEdit.PartnerEntry;
+                    if (partnerEntryToReplaceOrMove != null)
                     {
-                        partnerEntryToRepalceOrMove.Name = newEntry.Name;
-                        partnerEntryToRepalceOrMove.AlarmLevel = newEntry.AlarmLevel;
+                        partnerEntryToReplaceOrMove.Name = newEntry.Name;
+                        partnerEntryToReplaceOrMove.AlarmLevel = newEntry.AlarmLevel;
                     }
                 }
 
