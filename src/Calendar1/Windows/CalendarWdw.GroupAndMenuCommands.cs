@@ -516,7 +516,7 @@ namespace Calendar1.Windows {
                // be updated.
                if(dlg.UpdateAllEntries) {
                   foreach(Entry en in grP.Entries) {
-                     en.AlarmLevel = -1;
+                     en.AlarmLevel = Reminding.LevelNotSet;
                   }
                }
                _calEntryData.DataChanged = true;
