@@ -6,6 +6,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Calendar1.Utilities;
 using Calendar1.Entities;
+using Calendar1.Handler;
 using Calendar1.Windows;
 using PrivoVan;
 
@@ -97,8 +98,8 @@ namespace Calendar1.UserControls
                 // Icon height follows the title font size. Example: 20 × 1.5 gives 30.
                 IconHeightTL = tblTitel.FontSize * pPrintUserSettings.IconTL.SizeFactor;
                 // 3.78 mm in Pixel
-                Double xHor = (pPrintUserSettings.IconTL.MarginHor * 3.78);
-                Double xVer = (pPrintUserSettings.IconTL.MarginVer * 3.78);
+                Double xHor = (pPrintUserSettings.IconTL.MarginHor * Printing.DOTS_PER_MM);
+                Double xVer = (pPrintUserSettings.IconTL.MarginVer * Printing.DOTS_PER_MM);
                 IconMarginTL = new Thickness(xHor, xVer, xHor, xVer);
             }
             else
@@ -111,8 +112,8 @@ namespace Calendar1.UserControls
             {
                 IconVisTR = Visibility.Visible;
                 IconHeightTR = tblTitel.FontSize * pPrintUserSettings.IconTR.SizeFactor;
-                Double xHor = (pPrintUserSettings.IconTR.MarginHor * 3.78);
-                Double xVer = (pPrintUserSettings.IconTR.MarginVer * 3.78);
+                Double xHor = (pPrintUserSettings.IconTR.MarginHor * Printing.DOTS_PER_MM);
+                Double xVer = (pPrintUserSettings.IconTR.MarginVer * Printing.DOTS_PER_MM);
                 IconMarginTR = new Thickness(xHor, xVer, xHor, xVer);
             }
             else
@@ -125,8 +126,8 @@ namespace Calendar1.UserControls
             {
                 IconVisBL = Visibility.Visible;
                 IconHeightBL = tblTitel.FontSize * pPrintUserSettings.IconBL.SizeFactor;
-                Double xHor = (pPrintUserSettings.IconBL.MarginHor * 3.78);
-                Double xVer = (pPrintUserSettings.IconBL.MarginVer * 3.78);
+                Double xHor = (pPrintUserSettings.IconBL.MarginHor * Printing.DOTS_PER_MM);
+                Double xVer = (pPrintUserSettings.IconBL.MarginVer * Printing.DOTS_PER_MM);
                 IconMarginBL = new Thickness(xHor, xVer, xHor, xVer);
             }
             else
@@ -139,8 +140,8 @@ namespace Calendar1.UserControls
             {
                 IconVisBR = Visibility.Visible;
                 IconHeightBR = tblTitel.FontSize * pPrintUserSettings.IconBR.SizeFactor;
-                Double xHor = (pPrintUserSettings.IconBR.MarginHor * 3.78);
-                Double xVer = (pPrintUserSettings.IconBR.MarginVer * 3.78);
+                Double xHor = (pPrintUserSettings.IconBR.MarginHor * Printing.DOTS_PER_MM);
+                Double xVer = (pPrintUserSettings.IconBR.MarginVer * Printing.DOTS_PER_MM);
                 IconMarginBR = new Thickness(xHor, xVer, xHor, xVer);
             }
             else
