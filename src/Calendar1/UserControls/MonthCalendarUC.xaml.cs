@@ -29,7 +29,7 @@ namespace Calendar1.UserControls
         private CalRowSelectedEH _rowDoubleClick;
         private DragNDropStartEH _dragStart;
         private CalRowDroppedEH _dropped;
-        private CursorHorMoveEH _cursorMove;
+        private CursorMoveEH _cursorMove;
 
         /// <summary>
         /// While set, SelectionChanged events come from code; the change is reported once, from
@@ -68,7 +68,7 @@ namespace Calendar1.UserControls
         /// </summary>
         public MonthCalendarUC(int pIndex, double pColWidth, PrintUserSettings pPrintUserSettings,
                                CalRowsSelectedEH pRowsSelected, CalRowSelectedEH pRowDoubleClick,
-                               DragNDropStartEH pDragStart, CalRowDroppedEH pDropped, CursorHorMoveEH pCursorMove)
+                               DragNDropStartEH pDragStart, CalRowDroppedEH pDropped, CursorMoveEH pCursorMove)
         {
             InitializeComponent();
             _index = pIndex;

@@ -124,7 +124,7 @@ namespace Calendar1.Windows
                                                                new CalRowSelectedEH(CalRowDoubleClickEH),
                                                                new DragNDropStartEH(DragNDropStartedEH),
                                                                new CalRowDroppedEH(DragNDropEndedEH),
-                                                               new CursorHorMoveEH(CursorHorVertMoveEH));
+                                                               new CursorMoveEH(CursorHorVertMoveEH));
                     grdMonthCals.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(colWidth, GridUnitType.Pixel), MinWidth = _monthUCMinWidth });
                     grdMonthCals.Children.Add(_monthCalUCs[iMonth]);
                     Grid.SetColumn(_monthCalUCs[iMonth], iMonth);

@@ -15,9 +15,9 @@ namespace Calendar1.Windows
   /// idx with the rows added and removed from the selection plus the key state; doneByUser
   /// separates user action from code-driven selection.
   /// </summary>
-  public delegate void CalRowsSelectedEH(int idx, List<CalRowVM> addedRows, List<CalRowVM> removedRows, bool pArrowKeyPressed, bool controlPresssed, bool shiftPressed, bool doneByUser);
+  public delegate void CalRowsSelectedEH(int idx, List<CalRowVM> addedRows, List<CalRowVM> removedRows, bool pArrowKeyPressed, bool controlPressed, bool shiftPressed, bool doneByUser);
   public delegate void CalRowSelectedEH(CalRowVM selCalRow);
-  public delegate void CursorHorMoveEH(int monthIdx, CalRowVM selCalRow, Direction direction);
+  public delegate void CursorMoveEH(int monthIdx, CalRowVM selCalRow, Direction direction);
   public delegate void DragNDropStartEH(CalRowVM selCalRow, DragDropEffects eff);
 
   /// <summary>
